@@ -1,0 +1,14 @@
+using UnityEngine;
+
+[System.Serializable]
+public class AnimationScrollTexture : MonoBehaviour
+{
+    public float Speed = 0.25f;
+
+    public void FixedUpdate()
+    {
+        // Time-based, not accumulated: Speed 0.25 scrolls one full texture height every 4 seconds.
+        float oset = Time.time * -Speed;
+        GetComponent<Renderer>().material.mainTextureOffset = new Vector2(0, oset);
+    }
+}

@@ -1,0 +1,19 @@
+public class DifficultyWinAchievement : Achievement
+{
+    public GameDifficulty difficulty;
+
+    protected override void Awake()
+    {
+        notification = Notification.VICTORY;
+        base.Awake();
+    }
+
+    public override void Notify(Notification n, object data)
+    {
+        // Counts wins at the chosen difficulty or any lower enum value.
+        if (Game.instance.Difficulty <= difficulty)
+        {
+            base.Notify(n, data);
+        }
+    }
+}
