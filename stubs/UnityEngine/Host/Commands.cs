@@ -1,0 +1,179 @@
+// Stand-in of the Unity engine (see README.md): the input device and the screen. The start reads typed
+// commands and this turns them into input; tests use the same calls.
+//   click <path> | click <x> <y>   drag <path> <path>   type <path> <text>   select <path> <index>
+//   key <name>   wait <seconds>    show                 quit
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine.Host
+{
+    /// <summary>A component that has something to show on the screen (a text, a button).</summary>
+    public interface IShowable { string Show(); }
+
+    /// <summary>A UI element that takes the pointer's commands (a button, a toggle, a field).</summary>
+    public interface IPointerTarget
+    {
+        bool Click();
+    }
+
+    public static class ObjectPath
+    {
+        public static string Of(GameObject go)
+        {
+            var names = new List<string>();
+            for (Transform t = go.transform; t != null; t = t.parent) names.Insert(0, t.name);
+            return string.Join("/", names);
+        }
+
+        /// <summary>
+        /// Finds by path. Relative: the path's segments go down from start's children ("" is start).
+        /// Otherwise the first segment names start itself, or a name without '/' is looked for anywhere below start.
+        /// </summary>
+        public static GameObject Find(GameObject start, string path, bool activeOnly, bool relative = false)
+        {
+            if (start == null) return null;
+            if (relative)
+            {
+                Transform t = start.transform;
+                foreach (string seg in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    t = t.children.FirstOrDefault(c => c.name == seg && (!activeOnly || c.gameObject.activeInHierarchy));
+                    if (t == null) return null;
+                }
+                return t.gameObject;
+            }
+            if (!path.Contains("/"))
+                return Runtime.Hierarchy(start).FirstOrDefault(g => !g.transform.isHidden && g.name == path && (!activeOnly || g.activeInHierarchy));
+            string[] segs = path.TrimStart('/').Split(new[] { '/' }, 2);
+            if (start.name != segs[0]) return null;
+            return segs.Length == 1 ? start : Find(start, segs[1], activeOnly, true);
+        }
+
+        /// <summary>An object of the loaded scenes by its path from a root, the active ones first.</summary>
+        public static GameObject Resolve(string path)
+        {
+            foreach (bool active in new[] { true, false })
+                foreach (GameObject root in Runtime.RootObjects())
+                {
+                    GameObject go = path.Contains("/") ? Find(root, path, active) : Find(root, path, active);
+                    if (go) return go;
+                }
+            return null;
+        }
+    }
+
+    public static class Commands
+    {
+        public static KeyCode ParseKey(string name)
+        {
+            if (Enum.TryParse(name, true, out KeyCode key)) return key;
+            if (name.Length == 1 && char.IsLetter(name[0])) return (KeyCode)char.ToLowerInvariant(name[0]);
+            return KeyCode.None;
+        }
+
+        /// <summary>Runs one command line and returns what it prints (show, errors).</summary>
+        public static string Execute(string line)
+        {
+            string[] words = (line ?? "").Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return "";
+            switch (words[0])
+            {
+                case "click":
+                    if (words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                        && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                        return ClickAt(new Vector2(x, y));
+                    return words.Length > 1 ? Click(string.Join(" ", words.Skip(1))) : "usage: click <path> | click <x> <y>";
+                case "key":
+                    if (words.Length < 2) return "usage: key <name>";
+                    return Key(ParseKey(words[1]));
+                case "wait":
+                    if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float s)) return "usage: wait <seconds>";
+                    Runtime.Wait(s);
+                    return "";
+                case "show": return Show();
+                case "quit": Application.Quit(); return "";
+                default:
+                    foreach (var handler in Handlers)
+                    {
+                        string result = handler(words);
+                        if (result != null) return result;
+                    }
+                    return "unknown command: " + words[0];
+            }
+        }
+
+        /// <summary>Commands of other engine parts (drag, type, select): null when the command is not theirs.</summary>
+        public static readonly List<Func<string[], string>> Handlers = new List<Func<string[], string>>();
+
+        static void Press(Vector3 screen, GameObject pointed)
+        {
+            InputState i = Runtime.input;
+            i.mousePosition = screen;
+            i.pointed = pointed;
+            i.mouseHeld = true;
+            i.mouseDownFrame = Runtime.frameCount + 1;
+            Runtime.Frame();
+            i.mouseHeld = false;
+            i.mouseUpFrame = Runtime.frameCount + 1;
+            Runtime.Frame();
+        }
+
+        /// <summary>A click at screen coordinates, measured as the immediate-mode GUI does (from the top left).</summary>
+        public static string ClickAt(Vector2 gui)
+        {
+            Runtime.input.guiClick = gui;
+            Runtime.input.guiClickFrame = Runtime.frameCount + 2;
+            Press(new Vector3(gui.x, Screen.height - gui.y, 0), null);
+            return "";
+        }
+
+        /// <summary>Clicks the object at the path: a UI element takes the press, else its collider is clicked.</summary>
+        public static string Click(string path)
+        {
+            GameObject go = ObjectPath.Resolve(path);
+            if (go == null) return "no object " + path;
+            if (!go.activeInHierarchy) return path + " is not active";
+            foreach (IPointerTarget target in go.GetComponents<IPointerTarget>())
+                if (target.Click()) { Runtime.Frame(); return ""; }
+            if (go.GetComponent<Collider>() == null) return path + " has nothing to click";
+            Press(Runtime.input.mousePosition, go);
+            return "";
+        }
+
+        public static string Key(KeyCode key)
+        {
+            if (key == KeyCode.None) return "unknown key";
+            InputState i = Runtime.input;
+            i.keyDown.Clear();
+            i.keyDown.Add(key);
+            i.keyDownFrame = Runtime.frameCount + 1;
+            Runtime.Frame();
+            i.keyUpFrame = Runtime.frameCount + 1;
+            Runtime.Frame();
+            i.keyDown.Clear();
+            return "";
+        }
+
+        /// <summary>The active texts and buttons with their paths, and what the immediate-mode GUI drew last.</summary>
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject root in Runtime.RootObjects())
+                foreach (GameObject go in Runtime.Hierarchy(root))
+                {
+                    if (!go.activeInHierarchy || go.transform.isHidden) continue;
+                    foreach (IShowable s in go.GetComponents<IShowable>())
+                    {
+                        if (s is Behaviour b && !b.enabled) continue;
+                        string text = s.Show();
+                        if (text != null) sb.Append(ObjectPath.Of(go)).Append(": ").AppendLine(text);
+                    }
+                }
+            foreach (string drawn in GUI.Drawn) sb.AppendLine(drawn);
+            return sb.ToString();
+        }
+    }
+}
