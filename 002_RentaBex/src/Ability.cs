@@ -572,7 +572,7 @@ public class Ability : MonoBehaviour
 		}
 		if (text.Contains("[C_COLOR]"))
 		{
-			text = text.Replace("[C_COLOR]", "<color=#" + card.LogColor.ToHex() + ">").Replace("[/C_COLOR]", "</color>");
+			text = text.Replace("[C_COLOR]", "<color=" + card.LogColor.ToHex() + ">").Replace("[/C_COLOR]", "</color>");
 		}
 		if (text.Contains("[C_CONT]"))
 		{
@@ -606,7 +606,7 @@ public class Ability : MonoBehaviour
 		return text;
 	}
 
-	protected void Log(string pattern, IList<Card> targets, int optionalParameter)
+	protected void Log(string pattern, IList<Card> targets = null, int optionalParameter = 0)
 	{
 		if (string.IsNullOrEmpty(pattern))
 		{

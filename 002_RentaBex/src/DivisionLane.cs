@@ -33,7 +33,7 @@ public class DivisionLane : Photon.MonoBehaviour, IEventListener {
         }
     }
 
-    protected Xenoshyft.Division division;
+    protected Division division;
 
     public CardContainer deck;
     public CardContainer hiveLane;
@@ -197,7 +197,7 @@ public class DivisionLane : Photon.MonoBehaviour, IEventListener {
         divisionPanel.gameObject.SetActive(on);
     }
 
-    public Xenoshyft.Division Division {
+    public Division Division {
         get { return division; }
         set {
             division = value;

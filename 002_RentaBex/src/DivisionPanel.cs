@@ -4,7 +4,7 @@ using Xenoshyft;
 
 public class DivisionPanel : MonoBehaviour {
 
-    protected Xenoshyft.Division division;
+    protected Division division;
 
     public GameObject optionsPanel;
     public Button btKick;
@@ -25,7 +25,7 @@ public class DivisionPanel : MonoBehaviour {
         }
     }
 
-    public Xenoshyft.Division Division {
+    public Division Division {
         get {
             return division;
         }

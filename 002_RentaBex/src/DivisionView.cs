@@ -8,7 +8,7 @@ public class DivisionView : CardView {
 
     public const string cardViewPath = "DivisionView";
     private static CardView cardViewPrefab;
-    protected Xenoshyft.Division division; // Control de la division.
+    protected Division division; // Control de la division.
 
     public List<Collider> abilityColliders = new List<Collider>(); // Control de los colliders de las alas y la cola para las habilidades.
     public List<Image> abilityOverlays = new List<Image>();
@@ -244,7 +244,7 @@ public class DivisionView : CardView {
         set {
             // division is set from the same value first, so it is null when the card is not a
             // Division.
-            division = value as Xenoshyft.Division;
+            division = value as Division;
             base.Card = value;
         }
     }

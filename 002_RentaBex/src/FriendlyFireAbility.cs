@@ -37,12 +37,12 @@ public class FriendlyFireAbility : TriggeredAbility
 			if (canDamageBase)
 			{
 				Game.DealBaseDamage(card.power);
-				card.view.StartCoroutine(card.view.AnimateAttack());
+				card.view.StartCoroutine(card.view.AnimateAttack(null));
 			}
 			if (selfAttack)
 			{
 				card.TakeDamage(card, card.power);
-				card.view.StartCoroutine(card.view.AnimateAttack());
+				card.view.StartCoroutine(card.view.AnimateAttack(null));
 			}
 		}
 	}

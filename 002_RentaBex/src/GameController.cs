@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using ExtensionMethods;
 
 public class GameController : MonoBehaviour, IEventListener
 {

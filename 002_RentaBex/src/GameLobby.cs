@@ -107,10 +107,10 @@ public class GameLobby : Menu
 		// Assumes exactly four slots and at least four entries in playerPanels.
 		for (int i = 0; i < 4; i++)
 		{
-			if (!Xenoshyft.Game.IsSlotClosed(i))
+			if (!Game.IsSlotClosed(i))
 			{
 				playerPanels[i].open = true;
-				playerPanels[i].player = Xenoshyft.Game.instance.players[i];
+				playerPanels[i].player = Game.instance.players[i];
 			}
 			else
 			{
@@ -134,7 +134,7 @@ public class GameLobby : Menu
 		else
 		{
 			startButtonText.text = "START GAME";
-			if (Xenoshyft.Game.PlayersReady)
+			if (Game.PlayersReady)
 			{
 				startButton.interactable = true;
 			}
@@ -178,7 +178,7 @@ public class GameLobby : Menu
 
 		foreach (Expansion e in expansions)
 		{
-			if (e.id == CardID.NONE)
+			if (e.id == ExpansionID.NONE)
 				continue;
 
 			Image exp = Instantiate<Image>(expIconPrefab);
@@ -195,7 +195,7 @@ public class GameLobby : Menu
 		invitePanel.Show();
 	}
 
-	public void InvitePlayers(List<com.daysofwonder.@async.SmallPlayer> players)
+	public void InvitePlayers(List<com.zenmerix.@async.SmallPlayer> players)
 	{
 		invitePanel.Hide();
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xenoshyft;
-using com.daysofwonder.async;
+using com.zenmerix.async;
 
 public class GamePanel : XenoButton {
     public Text nameLabel;

@@ -707,7 +707,7 @@ public class InGameUI : MonoBehaviour, IEventListener
         {
             if (c.CanPlay)
             {
-                c.Trash(activateAbilities: true);
+                c.Trash();
                 return;
             }
         }

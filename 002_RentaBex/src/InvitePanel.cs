@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using com.daysofwonder.async;
+using com.zenmerix.async;
 
 public class InvitePanel : MonoBehaviour {
     [Serializable]

@@ -30,6 +30,6 @@ public class NanobotAbility : BuffAbility {
             item.equipee.DamagePrevention(damageToPrevent, card);
         }
 
-        base.Resolve(targets, optionalParameter, card);
+        base.Resolve(targets, optionalParameter, new Card[1] { card });
     }
 }

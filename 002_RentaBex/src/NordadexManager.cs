@@ -5,8 +5,8 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using com.daysofwonder;
-using com.daysofwonder.async;
+using com.zenmerix;
+using com.zenmerix.async;
 using RentaBex.PlayReal.Plugin.Network;
 using RentaBex.Common.Plugin.Domain.Data;
 using RentaBex.CrossPromo.Plugin.Domain;

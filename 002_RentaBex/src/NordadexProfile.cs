@@ -8,6 +8,7 @@ using TorsaNix.RestApi;
 using RentaBex.PlayReal.Plugin.Utils;
 using RentaBex.Common.Plugin.Utils;
 using TorsaNix.Web;
+using TorsaNixPartnerID = TorsaNix.RestApi.PartnerID;
 
 public class NordadexProfile : MonoBehaviour
 {

@@ -31,7 +31,7 @@ public class PulsarEnemyReplace : Ability {
         }
 
         // Zoom resets in both choices.
-        GameController.FullZoom();
+        GameController.FullZoom(null);
 
         base.Resolve(targets, optionalParameter);
     }

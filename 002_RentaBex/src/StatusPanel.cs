@@ -7,7 +7,8 @@ using UnityEngine.UI;
 public enum StatusMessageType {
     NORMAL,
     WARNING,
-    SUCCESS
+    SUCCESS,
+    ERROR
 }
 
 class StatusMessage {

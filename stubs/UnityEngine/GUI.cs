@@ -1,6 +1,7 @@
 // Stand-in of the Unity engine (see README.md): the immediate-mode GUI. Controls draw nothing; what a
 // frame's OnGUI drew is kept for `show`, a button is pressed by a click inside its rectangle, and the
-// tooltip of the control under the pointer is GUI.tooltip.
+// tooltip of the control under the pointer is GUI.tooltip. GUILayout stacks its controls as 300x30 rows
+// from the top of the screen, in call order.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -94,7 +95,7 @@ namespace UnityEngine
         public static bool changed { get; set; }
 
         internal static void BeginFrame() { Drawn.Clear(); Drawn.AddRange(drawing); drawing.Clear(); }
-        internal static void BeginCall() { tooltip = ""; current = null; }
+        internal static void BeginCall() { tooltip = ""; current = null; GUILayout.top = 0; }
         internal static void EndFrameForShow() { }
 
         /// <summary>The pointer in GUI coordinates (from the top left).</summary>
@@ -127,5 +128,38 @@ namespace UnityEngine
             Record("toggle", position, text + " " + value);
             return Clicked(position) ? !value : value;
         }
+    }
+
+    public sealed class GUILayoutOption { }
+
+    public class GUILayout
+    {
+        internal static float top;
+        static Rect Row() { var r = new Rect(0, top, 300, 30); top += 30; return r; }
+
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Record("label", Row(), text ?? ""); }
+        public static bool Button(string text, params GUILayoutOption[] options)
+        {
+            Rect r = Row();
+            GUI.Record("button", r, text ?? "");
+            return GUI.Clicked(r);
+        }
+        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
+        {
+            GUI.Record("slider", Row(), value.ToString(CultureInfo.InvariantCulture));
+            return value;
+        }
+        public static void Space(float pixels) { top += pixels; }
+        public static void FlexibleSpace() { }
+        public static void BeginVertical(params GUILayoutOption[] options) { }
+        public static void EndVertical() { }
+        public static void BeginHorizontal(params GUILayoutOption[] options) { }
+        public static void EndHorizontal() { }
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+        public static void EndScrollView() { }
+        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
+        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
+        public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(); }
+        public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(); }
     }
 }

@@ -31,14 +31,6 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
     }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { }
-    }
-
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror }
     public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
@@ -311,8 +303,6 @@ namespace UnityEngine
         public IEnumerator<AnimationState> GetEnumerator() { return m_Clips.Select(c => this[c.name]).GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
-
-    public class Font : Object { }
 
     public struct LayerMask
     {

@@ -67,6 +67,8 @@ namespace UnityEngine.Host
 
     public static class Commands
     {
+        static Commands() { EventSystems.PointerInput.Register(); }
+
         public static KeyCode ParseKey(string name)
         {
             if (Enum.TryParse(name, true, out KeyCode key)) return key;
@@ -136,8 +138,10 @@ namespace UnityEngine.Host
             GameObject go = ObjectPath.Resolve(path);
             if (go == null) return "no object " + path;
             if (!go.activeInHierarchy) return path + " is not active";
+            bool taken = EventSystems.PointerInput.Click(go);
             foreach (IPointerTarget target in go.GetComponents<IPointerTarget>())
-                if (target.Click()) { Runtime.Frame(); return ""; }
+                if (target.Click()) { taken = true; break; }
+            if (taken) { Runtime.Frame(); return ""; }
             if (go.GetComponent<Collider>() == null) return path + " has nothing to click";
             Press(Runtime.input.mousePosition, go);
             return "";

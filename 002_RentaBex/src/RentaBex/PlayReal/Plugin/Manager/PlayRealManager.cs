@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace RentaBex.PlayReal.Plugin.Manager
 {
+    using ConnectionState = RentaBex.PlayReal.Plugin.Network.ConnectionState;
     public class PlayRealManager : MonoBehaviour
     {
         #region public or serialized members
