@@ -10,9 +10,18 @@ public static partial class Scenes
     /// <summary>Registers every scene by name, in build order.</summary>
     public static void Register()
     {
+        RegisterMenus();
+        RegisterGame();
+        RegisterDebug();
         Add("SampleSceneGUI", SampleSceneGUI);
         Add("BL_SampleSceneGUI", BloodSampleSceneGUI);
     }
+
+    /// <summary>The boot and menu scenes (MenuScenes.cs) and the game's scenes (GameScene.cs).</summary>
+    static partial void RegisterMenus();
+    static partial void RegisterGame();
+    /// <summary>The debug scenes: XenoDebugger and AchievementTester (DebugScenes.cs).</summary>
+    static partial void RegisterDebug();
 
     static void Add(string name, Action build)
     {

@@ -1,6 +1,11 @@
-// Starts a scene the way the start does, in a fresh engine with its data in a temporary folder, and
-// drives it with the start's input commands.
+// Starts a scene the way the start does, in a fresh engine and a fresh game (its statics as a new
+// process has them) with its data in a temporary folder, and drives it with the start's input commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -12,6 +17,7 @@ public static class Play
     public static void Start(string scene, string dataFolder = null)
     {
         Runtime.Reset();
+        ResetStatics();
         Application.persistentDataPath = dataFolder ?? Directory.CreateTempSubdirectory("game-test").FullName;
         Scenes.Register();
         Runtime.Start(scene);
@@ -22,6 +28,23 @@ public static class Play
         string output = "";
         foreach (string c in commands) output += Commands.Execute(c);
         return output;
+    }
+
+    static Dictionary<FieldInfo, object> firstValues;
+
+    /// <summary>The game's static fields back to the values they had before the first game ran; collections emptied.</summary>
+    static void ResetStatics()
+    {
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        firstValues ??= typeof(Scenes).Assembly.GetReferencedAssemblies().Where(a => a.Name == "Assembly-CSharp")
+            .SelectMany(a => Assembly.Load(a).GetTypes()).Where(t => !t.ContainsGenericParameters && !t.Name.Contains("<"))
+            .SelectMany(t => t.GetFields(statics)).Where(f => !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
+        foreach (var pair in firstValues)
+        {
+            if (!pair.Key.IsInitOnly) pair.Key.SetValue(null, pair.Value);
+            if (pair.Value is IList list && !list.IsFixedSize) list.Clear();
+            else if (pair.Value is IDictionary map) map.Clear();
+        }
     }
 
     public static GameObject Find(string path) { return ObjectPath.Resolve(path); }

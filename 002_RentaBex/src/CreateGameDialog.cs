@@ -114,17 +114,17 @@ public class CreateGameDialog : DialogBox
 
         enemyDropdown.AddOptions(enemyTypes.ConvertAll<string>((type) => type.ToString().ToUpper()));
 
-        // Setting the dropdown value fires CoreGameChanged, which chooses the matching enemy and
-        // in turn filters the expansions.
+        // The shown core is applied with CoreGameChanged (a dropdown set to its current value fires
+        // no change), which chooses the matching enemy and in turn filters the expansions.
         if (coreBoxes.Contains(ExpansionID.DREADMIRE))
         {
-            coreGameDropdown.value = coreBoxes.IndexOf(ExpansionID.DREADMIRE);
+            CoreGameChanged(coreGameDropdown.value = coreBoxes.IndexOf(ExpansionID.DREADMIRE));
         }
         else
         {
-            // If DREADMIRE is absent, the HIVE enemy is applied directly. IndexOf returns -1 when
-            // HIVE is missing, and the lookup in EnemyTypeChanged would then throw.
-            EnemyTypeChanged(enemyTypes.IndexOf(EnemyType.HIVE));
+            // If DREADMIRE is absent, the shown core (ONSLAUGHT) is applied with the HIVE enemy.
+            // With no core at all, the lookup in CoreGameChanged throws.
+            CoreGameChanged(coreGameDropdown.value);
         }
 
         SetDifficulty();
@@ -139,10 +139,10 @@ public class CreateGameDialog : DialogBox
         switch (coreGame)
         {
             case ExpansionID.ONSLAUGHT:
-                enemyDropdown.value = enemyTypes.IndexOf(EnemyType.HIVE);
+                EnemyTypeChanged(enemyDropdown.value = enemyTypes.IndexOf(EnemyType.HIVE));
                 break;
             case ExpansionID.DREADMIRE:
-                enemyDropdown.value = enemyTypes.IndexOf(EnemyType.BROOD);
+                EnemyTypeChanged(enemyDropdown.value = enemyTypes.IndexOf(EnemyType.BROOD));
                 break;
             default:
                 break;

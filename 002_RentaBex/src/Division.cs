@@ -391,8 +391,8 @@ public class Division : Card
                     targets.Add(target);
                 }
             }
-            // Equivalent to Count >= 3, so each pass can remove three entries.
-            while (targets.Count / 3f >= 1)
+            // Equivalent to Count >= 3 while troop deck 1 has a card to give, so each pass can remove three entries.
+            while (targets.Count / 3f >= 1 && Game.troopDecks[1].TopCard)
             {
                 Card targetCard = targets[0];
                 targets.RemoveAt(0);
@@ -416,8 +416,8 @@ public class Division : Card
                     targets.Add(target);
                 }
             }
-            // Equivalent to Count >= 2.
-            while (targets.Count / 2f >= 1)
+            // Equivalent to Count >= 2 while troop deck 2 has a card to give.
+            while (targets.Count / 2f >= 1 && Game.troopDecks[2].TopCard)
             {
                 Card targetCard = targets[0];
                 targets.RemoveAt(0);

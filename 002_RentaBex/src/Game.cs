@@ -1701,8 +1701,8 @@ public class Game : Photon.MonoBehaviour, IEventListener {
         NortecCard card = PhotonView.Find(cardViewID).GetComponent<NortecCard>();
         Division div = PhotonView.Find(divisionViewID).GetComponent<Division>();
 
-        //Check if the request is still valid (the card is still in the user deck)
-        if (card.container.type != ContainerType.DECK) {
+        //Check if the request is still valid (the card is still on the dashboard)
+        if (card.container.type != ContainerType.ALIEN_DECK) {
             Debug.LogWarning("Sorry, the card " + card + " is on container " + card.container + " from "+card.Owner);
             photonView.photonView.RPC("RPC_CancelAcquireCard", div.controller.photonPlayer, cardViewID, card.container.photonView.viewID);
             return;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 /// <summary>
-/// Shared card that can be bought from hand in the acquire phase with xenosathem.
+/// Shared card that can be bought from the dashboard in the acquire phase with xenosathem.
 /// </summary>
 public class NortecCard : Card
 {
@@ -17,14 +17,14 @@ public class NortecCard : Card
             {
                 // Cost is checked against the local player's active division; debug mode skips the
                 // check.
-                if (container.type == ContainerType.HAND && 
+                if (container.type == ContainerType.EXPLORE && 
                     (Division.activeDivision.Xenosathem >= cost || GameController.instance.DEBUG_MODE))
                 {
                     return true;
                 }
                 return false;
             }
-            else if (Game.currentPhase == GamePhase.DEPLOY && container.type == ContainerType.HAND)
+            else if (Game.currentPhase == GamePhase.DEPLOY && container.type == ContainerType.EXPLORE)
                 return false;
 
             return true;

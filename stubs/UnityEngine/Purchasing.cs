@@ -1,6 +1,7 @@
 // Stand-in of Unity IAP (see README.md): a billing stand-in. It initialises with the products it is given
 // and answers unpaid: no product has a receipt and a purchase fails (payment declined). Only a test's
-// own call, StoreStandIn.MarkPaid, lets a product's purchase go through; nothing is ever restored.
+// own call, StoreStandIn.MarkPaid, marks a product paid: it has a receipt, its purchase goes through
+// and a restore hands it back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,7 +71,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         /// <summary>The store's catalogue: one price for every product.</summary>
         public ProductMetadata metadata { get; } = new ProductMetadata { localizedPriceString = "$4.99", isoCurrencyCode = "USD" };
-        public bool hasReceipt => receipt != null;
+        public bool hasReceipt => receipt != null || StoreStandIn.IsPaid(definition.id);
         public string receipt { get; internal set; }
     }
 
@@ -136,13 +137,17 @@ namespace UnityEngine.Purchasing
             }
 
             public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
-            /// <summary>Nothing was bought before, so nothing is restored.</summary>
-            public void RestoreTransactions(Action<bool> callback) { callback(false); }
+            /// <summary>The restore goes through and hands back the paid products (none unless a test marked one).</summary>
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                foreach (Product p in products.all.Where(p => StoreStandIn.IsPaid(p.definition.id))) listener.ProcessPurchase(new PurchaseEventArgs(p));
+                callback(true);
+            }
             public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
         }
     }
 
-    /// <summary>For tests only: marks a product whose next purchase the store accepts. Nothing else pays.</summary>
+    /// <summary>For tests only: marks a product paid, so it has a receipt and its purchase goes through. Nothing else pays.</summary>
     public static class StoreStandIn
     {
         static readonly HashSet<string> paid = new HashSet<string>();

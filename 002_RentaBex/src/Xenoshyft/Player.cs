@@ -75,7 +75,7 @@ namespace Xenoshyft
 			photonPlayer = photonView.instantiationData[1] as PhotonPlayer;
 
 			// The master client is automatically readied
-			if( photonPlayer.isMasterClient && Game.currentPhase == GamePhase.NONE )
+			if( photonPlayer.isMasterClient && Game.currentPhase == GamePhase.PRE_GAME )
 			{
 				ready = true;
 			}
@@ -175,7 +175,7 @@ namespace Xenoshyft
 		void OnMasterClientSwitched( PhotonPlayer newMasterClient )
 		{
 			// Shouldn't happen, but just in case, the master client is automatically readied
-			if( newMasterClient == photonPlayer && Game.instance && Game.currentPhase == GamePhase.NONE )
+			if( newMasterClient == photonPlayer && Game.instance && Game.currentPhase == GamePhase.PRE_GAME )
 			{
 				ready = true;
 			}

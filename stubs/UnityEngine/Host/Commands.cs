@@ -24,8 +24,20 @@ namespace UnityEngine.Host
         public static string Of(GameObject go)
         {
             var names = new List<string>();
-            for (Transform t = go.transform; t != null; t = t.parent) names.Insert(0, t.name);
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                int index = t.parent == null ? 0 : t.parent.children.TakeWhile(c => c != t).Count(c => c.name == t.name);
+                names.Insert(0, index > 0 ? t.name + "[" + index + "]" : t.name);
+            }
             return string.Join("/", names);
+        }
+
+        /// <summary>A path segment: "Name", or "Name[i]" for the i-th (from 0) of siblings of that name.</summary>
+        static (string, int) Segment(string seg)
+        {
+            int open = seg.LastIndexOf('[');
+            if (open > 0 && seg.EndsWith("]") && int.TryParse(seg.Substring(open + 1, seg.Length - open - 2), out int i)) return (seg.Substring(0, open), i);
+            return (seg, 0);
         }
 
         /// <summary>
@@ -40,7 +52,8 @@ namespace UnityEngine.Host
                 Transform t = start.transform;
                 foreach (string seg in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    t = t.children.FirstOrDefault(c => c.name == seg && (!activeOnly || c.gameObject.activeInHierarchy));
+                    (string name, int index) = Segment(seg);
+                    t = t.children.Where(c => c.name == name && (!activeOnly || c.gameObject.activeInHierarchy)).Skip(index).FirstOrDefault();
                     if (t == null) return null;
                 }
                 return t.gameObject;
@@ -138,10 +151,15 @@ namespace UnityEngine.Host
             GameObject go = ObjectPath.Resolve(path);
             if (go == null) return "no object " + path;
             if (!go.activeInHierarchy) return path + " is not active";
-            bool taken = EventSystems.PointerInput.Click(go);
-            foreach (IPointerTarget target in go.GetComponents<IPointerTarget>())
-                if (target.Click()) { taken = true; break; }
-            if (taken) { Runtime.Frame(); return ""; }
+            bool taken = false;
+            Runtime.QueueInput(() =>
+            {
+                taken = EventSystems.PointerInput.Click(go);
+                foreach (IPointerTarget target in go.GetComponents<IPointerTarget>())
+                    if (target.Click()) { taken = true; break; }
+            });
+            Runtime.Frame();
+            if (taken) return "";
             if (go.GetComponent<Collider>() == null) return path + " has nothing to click";
             Press(Runtime.input.mousePosition, go);
             return "";

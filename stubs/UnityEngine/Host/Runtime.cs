@@ -54,6 +54,7 @@ namespace UnityEngine.Host
         static readonly List<Action> pendingLoads = new List<Action>();
         static readonly Stack<List<GameObject>> batches = new Stack<List<GameObject>>();
         static readonly List<Action> tickers = new List<Action>();
+        static readonly List<Action> inputEvents = new List<Action>();
 
         internal static readonly List<SceneData> scenes = new List<SceneData>();
         internal static SceneData activeScene, loadingScene, ddolScene;
@@ -70,7 +71,7 @@ namespace UnityEngine.Host
         public static void Reset()
         {
             foreach (GameObject go in all.ToArray()) if (!go.destroyed && go.transform.m_Parent == null) DestroyNow(go);
-            all.Clear(); behaviours.Clear(); destroyQueue.Clear(); pendingLoads.Clear(); batches.Clear(); tickers.Clear();
+            all.Clear(); behaviours.Clear(); destroyQueue.Clear(); pendingLoads.Clear(); batches.Clear(); tickers.Clear(); inputEvents.Clear();
             Coroutines.Clear();
             scenes.Clear(); activeScene = loadingScene = ddolScene = null;
             SceneBuilders.Clear(); BuildScenes.Clear();
@@ -341,6 +342,9 @@ namespace UnityEngine.Host
         /// <summary>An engine part run once a frame after the coroutines (legacy animation, UI fades).</summary>
         public static void AddTicker(Action tick) { tickers.Add(tick); }
 
+        /// <summary>An input event for the next frame, delivered before Update as the event system does.</summary>
+        public static void QueueInput(Action e) { inputEvents.Add(e); }
+
         /// <summary>Loads the first scene of the build list, as the player does on start.</summary>
         public static void Start(string firstScene)
         {
@@ -371,6 +375,7 @@ namespace UnityEngine.Host
                 foreach (MonoBehaviour mb in input.pointed.GetComponents<MonoBehaviour>())
                     if (mb.isActiveAndEnabled && Messages.Send(mb, "OnMouseDown", new object[0], out object result) && result != null)
                         Debug.Log(ObjectPath.Of(mb.gameObject) + " OnMouseDown -> " + result);
+            foreach (Action e in inputEvents.ToArray()) { inputEvents.Remove(e); e(); }
             Broadcast("Update", true);
             Coroutines.Tick();
             foreach (Action tick in tickers.ToArray()) tick();
