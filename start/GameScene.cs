@@ -31,7 +31,6 @@ public static partial class Scenes
         // Where the board's parts are laid: dashboards at the far end, then the lanes, hands and division cards.
         gc.waveDashboardHolder = GHolder("WaveDashboardHolder", root, new Vector3(0, 0, 180));
         gc.itemDashboardHolder = GHolder("ItemDashboardHolder", root, new Vector3(0, 0, 120));
-        gc.weatherDeckHolder = GHolder("WeatherDeckHolder", root, new Vector3(160, 0, 180));
         gc.currentDivisionHolder = GHolder("CurrentDivisionHolder", root, new Vector3(-160, 0, -140));
         gc.divisionHolders = new Transform[4];
         gc.laneHolders = new Transform[4];
@@ -55,6 +54,7 @@ public static partial class Scenes
         weather.table = Object<MeshRenderer>("Table", weather.transform);
         weather.fog = Object<MeshRenderer>("Fog", weather.transform);
         weather.rain = Object<ParticleSystem>("Rain", weather.transform);
+        Achievements();
     }
 
     static Transform GHolder(string name, Transform parent, Vector3 position)

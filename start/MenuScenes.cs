@@ -201,6 +201,7 @@ public static partial class Scenes
         MainMenu main = Menu<MainMenu>(c, "MainMenu", null, null);
         main.acceptInvitations = true;
         MenuButton(main, "NewGame", "PLAY");
+        MenuButton(main, "Tutorial", "TUTORIAL");
         MenuButton(main, "CardLibrary", "CARD LIBRARY");
         main.storeButton = MenuButton(main, "Xenostore", "XENOSTORE");
         MenuButton(main, "Options", "OPTIONS");

@@ -22,7 +22,7 @@ public static class Program
             Console.Error.WriteLine("no scene " + scene + "; scenes: " + string.Join(", ", Runtime.SceneBuilders.Keys));
             return 2;
         }
-        Runtime.Start(scene);
+        Scenes.Boot(scene);
         string line;
         while (!Runtime.QuitRequested && (line = Console.ReadLine()) != null)
         {

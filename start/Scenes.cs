@@ -13,6 +13,7 @@ public static partial class Scenes
         RegisterMenus();
         RegisterGame();
         RegisterDebug();
+        Add("AchievementTester", AchievementTester);
         Add("SampleSceneGUI", SampleSceneGUI);
         Add("BL_SampleSceneGUI", BloodSampleSceneGUI);
     }
@@ -20,8 +21,15 @@ public static partial class Scenes
     /// <summary>The boot and menu scenes (MenuScenes.cs) and the game's scenes (GameScene.cs).</summary>
     static partial void RegisterMenus();
     static partial void RegisterGame();
-    /// <summary>The debug scenes: XenoDebugger and AchievementTester (DebugScenes.cs).</summary>
+    /// <summary>The debug scene XenoDebugger (DebugScenes.cs); AchievementTester is in AchievementScenes.cs.</summary>
     static partial void RegisterDebug();
+
+    /// <summary>Starts the player on a scene and lets the boot run (the intro plays for two seconds) before input is read.</summary>
+    public static void Boot(string scene)
+    {
+        Runtime.Start(scene);
+        Runtime.Wait(3);
+    }
 
     static void Add(string name, Action build)
     {

@@ -19,10 +19,8 @@ public class MenuTests
     /// <summary>Boots as the player does, past the intro, to the main menu.</summary>
     static string Boot(string data = null)
     {
-        // A new run starts in a fresh process: the store is not set up yet.
-        typeof(ExpansionManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Play.Start("AppController", data ?? NewFolder());
-        return Play.Do("wait 3", "show");
+        return Play.Do("show");
     }
 
     /// <summary>Boots and answers the first-run privacy question.</summary>

@@ -29,9 +29,8 @@ public class OnlineTests
     /// <summary>Boots to the new-game menu, past the first-run privacy question.</summary>
     static void NewGame()
     {
-        typeof(ExpansionManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Play.Start("AppController");
-        Play.Do("wait 3", "click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1", "click MenuCanvas/MainMenu/NewGame", "wait 1");
+        Play.Do("click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1", "click MenuCanvas/MainMenu/NewGame", "wait 1");
     }
 
     /// <summary>Logs in through the popups that ONLINE (or PROFILE) opens without a token.</summary>
@@ -80,14 +79,7 @@ public class OnlineTests
     /// </summary>
     static Xenoshyft.Player RemotePlayer(PhotonPlayer remote, int slot)
     {
-        const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
-        typeof(PhotonView).GetField("pendingViews", statics).SetValue(null, 1);
-        typeof(PhotonView).GetField("pendingOwner", statics).SetValue(null, remote.ID);
-        typeof(PhotonView).GetField("pendingData", statics).SetValue(null, new object[] { slot, remote });
-        var player = Object.Instantiate((Xenoshyft.Player)Prefabs.Load("Game/Player", typeof(Xenoshyft.Player)));
-        typeof(PhotonView).GetField("pendingViews", statics).SetValue(null, 0);
-        Messages.Send(player, "OnPhotonInstantiate", new object[] { new PhotonMessageInfo() }, out _);
-        return player;
+        return PhotonCloud.Instantiate(remote, "Game/Player", new object[] { slot, remote }).GetComponent<Xenoshyft.Player>();
     }
 
     // ---------------------------------------------------------------- account (J11)

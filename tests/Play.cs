@@ -20,7 +20,7 @@ public static class Play
         ResetStatics();
         Application.persistentDataPath = dataFolder ?? Directory.CreateTempSubdirectory("game-test").FullName;
         Scenes.Register();
-        Runtime.Start(scene);
+        Scenes.Boot(scene);
     }
 
     public static string Do(params string[] commands)
@@ -30,20 +30,22 @@ public static class Play
         return output;
     }
 
-    static Dictionary<FieldInfo, object> firstValues;
+    static Dictionary<FieldInfo, (object value, object[] items)> firstValues;
 
-    /// <summary>The game's static fields back to the values they had before the first game ran; collections emptied.</summary>
+    /// <summary>The game's static fields back to the values (and collections to the contents) they had before the first game ran.</summary>
     static void ResetStatics()
     {
         const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         firstValues ??= typeof(Scenes).Assembly.GetReferencedAssemblies().Where(a => a.Name == "Assembly-CSharp")
             .SelectMany(a => Assembly.Load(a).GetTypes()).Where(t => !t.ContainsGenericParameters && !t.Name.Contains("<"))
-            .SelectMany(t => t.GetFields(statics)).Where(f => !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
+            .SelectMany(t => t.GetFields(statics)).Where(f => !f.IsLiteral)
+            .ToDictionary(f => f, f => { object v = f.GetValue(null); return (v, v is ICollection c && !(v is Array) ? c.Cast<object>().ToArray() : null); });
         foreach (var pair in firstValues)
         {
-            if (!pair.Key.IsInitOnly) pair.Key.SetValue(null, pair.Value);
-            if (pair.Value is IList list && !list.IsFixedSize) list.Clear();
-            else if (pair.Value is IDictionary map) map.Clear();
+            (object value, object[] items) = pair.Value;
+            if (!pair.Key.IsInitOnly) pair.Key.SetValue(null, value);
+            if (value is IList list && !list.IsFixedSize) { list.Clear(); foreach (object item in items) list.Add(item); }
+            else if (value is IDictionary map) { map.Clear(); foreach (DictionaryEntry e in items.Cast<DictionaryEntry>()) map.Add(e.Key, e.Value); }
         }
     }
 

@@ -97,8 +97,8 @@ public class StoreTests
         Assert.Equal("", PlayerPrefs.GetString("receipt." + core.unibillID));
         Assert.Equal(ExpansionManager.GetPrice(core), Select(ExpansionID.ONSLAUGHT));
 
-        Play.Do("click " + Store + "Restore");
-        Assert.Contains("restor", Status());
+        Play.Do("click " + Store + "Restore", "wait 4");   // after the message before it
+        Assert.Equal("Your purchases have been restored!", Status());
     }
 
     [Fact]

@@ -14,6 +14,7 @@ public class BuffPerTroopAbility : BuffAbility
 			return;
 		}
 		ClearBuff();// remove existing limit
+		if(troopCount == 0) { lastCount = 0; return; }	// no troop, no buff: a zero factor would lose the per-troop bonus
 
 		// after we have removed the limit, we will multiple the bonus
 		powerBonus *= troopCount;
@@ -67,7 +68,7 @@ public class BuffPerTroopAbility : BuffAbility
 	protected override void RemoveBuff (Card c)
 	{	
 		base.RemoveBuff(c);
-		if(troopCount > 0) 
+		if(lastCount > 0) 
 		{ 
 			// Divides by the last count to return the bonuses to their per-troop values.
 			powerBonus /= lastCount;

@@ -145,7 +145,9 @@ public class CardContainer : Photon.MonoBehaviour, IEnumerable<Card>
 
 	void Leave(Card c)
 	{
-		if (c.container) c.container.RPC_RemoveCard(c.photonView.viewID);
+		// Out of a lane slot through LaneSlot.RemoveCard (sent by the master): a troop takes its equipment along, an item is unequipped.
+		if (c.container is LaneSlot && PhotonNetwork.isMasterClient) c.container.RemoveCard(c);
+		else if (c.container) c.container.RPC_RemoveCard(c.photonView.viewID);
 	}
 
 	void Enter(Card c)

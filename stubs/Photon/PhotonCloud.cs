@@ -3,6 +3,7 @@
 // below, for tests, stand for the other clients and for the network.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.Host;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -45,6 +46,12 @@ public static class PhotonCloud
         room.Add(player);
         if (room == PhotonNetwork.room) Runtime.SendToAll("OnPhotonPlayerConnected", player);
         return player;
+    }
+
+    /// <summary>For tests: that client instantiates a networked prefab; this client gets the object, owned by it.</summary>
+    public static GameObject Instantiate(PhotonPlayer owner, string prefabName, object[] data)
+    {
+        return PhotonNetwork.DoInstantiate(prefabName, Vector3.zero, Quaternion.identity, data, owner.ID);
     }
 
     /// <summary>For tests: that client goes offline; leaving this client's room sends OnPhotonPlayerDisconnected, and

@@ -351,7 +351,7 @@ public static class PhotonNetwork
 
     /// <summary>Copies the Resources prefab; its views take new ids, the owner and the data as they are built (before
     /// any Awake); then OnPhotonInstantiate reaches the scripts of the new root.</summary>
-    static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, object[] data, int owner)
+    internal static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, object[] data, int owner)
     {
         var prefab = Prefabs.Load(prefabName, typeof(GameObject)) as GameObject;
         if (prefab == null)

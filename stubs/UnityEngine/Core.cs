@@ -140,7 +140,7 @@ namespace UnityEngine
         public static bool GetKeyDown(string key) => GetKeyDown(Commands.ParseKey(key));
         public static bool GetKeyUp(string key) => GetKeyUp(Commands.ParseKey(key));
         public static bool GetButtonDown(string button) => false;
-        public static float GetAxis(string axis) => 0f;
+        public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" && Runtime.input.scrollFrame == Runtime.frameCount ? Runtime.input.scroll : 0f;
         public static Touch[] touches => new Touch[0];
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentOutOfRangeException(nameof(index));

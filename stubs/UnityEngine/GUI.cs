@@ -1,5 +1,5 @@
 // Stand-in of the Unity engine (see README.md): the immediate-mode GUI. Controls draw nothing; what a
-// frame's OnGUI drew is kept for `show`, a button is pressed by a click inside its rectangle, and the
+// frame's OnGUI drew is kept for `show`, a button is pressed (a slider set) by a click inside its rectangle, and the
 // tooltip of the control under the pointer is GUI.tooltip. GUILayout stacks its controls as 300x30 rows
 // from the top of the screen, in call order.
 using System;
@@ -146,7 +146,9 @@ namespace UnityEngine
         }
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
         {
-            GUI.Record("slider", Row(), value.ToString(CultureInfo.InvariantCulture));
+            Rect r = Row();
+            if (GUI.Clicked(r)) value = Mathf.Lerp(leftValue, rightValue, (Runtime.input.guiClick.Value.x - r.x) / r.width);
+            GUI.Record("slider", r, value.ToString(CultureInfo.InvariantCulture));
             return value;
         }
         public static void Space(float pixels) { top += pixels; }

@@ -306,6 +306,7 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random(0);
         static int state;
+        static Random() { Host.Runtime.ResetHooks += () => seed = 0; }
         // The seed is the generator's state: setting it restarts the sequence, reading it gives where it now stands.
         public static int seed
         {

@@ -20,7 +20,7 @@ namespace UnityEngine
         public int GetInstanceID() { return id; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
-        public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
+        public override string ToString() { return IsNull(this) ? "null" : (this is Component c ? c.name : name) + " (" + GetType().FullName + ")"; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public static implicit operator bool(Object o) { return !IsNull(o); }

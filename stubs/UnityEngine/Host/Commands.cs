@@ -1,7 +1,7 @@
 // Stand-in of the Unity engine (see README.md): the input device and the screen. The start reads typed
 // commands and this turns them into input; tests use the same calls.
 //   click <path> | click <x> <y>   drag <path> <path>   type <path> <text>   select <path> <index>
-//   key <name>   wait <seconds>    show                 quit
+//   key <name>   scroll <amount>   wait <seconds>       show                 quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -104,6 +104,12 @@ namespace UnityEngine.Host
                 case "key":
                     if (words.Length < 2) return "usage: key <name>";
                     return Key(ParseKey(words[1]));
+                case "scroll":
+                    if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float turn)) return "usage: scroll <amount>";
+                    Runtime.input.scroll = turn;
+                    Runtime.input.scrollFrame = Runtime.frameCount + 1;
+                    Runtime.Frame();
+                    return "";
                 case "wait":
                     if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float s)) return "usage: wait <seconds>";
                     Runtime.Wait(s);

@@ -30,6 +30,9 @@ namespace UnityEngine.Host
         public int mouseDownFrame = -1, mouseUpFrame = -1;
         public readonly HashSet<KeyCode> keyDown = new HashSet<KeyCode>();
         public int keyDownFrame = -1, keyUpFrame = -1;
+        /// <summary>The mouse wheel's turn in the frame it was scrolled (the axis "Mouse ScrollWheel").</summary>
+        public float scroll;
+        public int scrollFrame = -1;
         /// <summary>The object under the pointer: what Physics.Raycast reports as hit.</summary>
         public GameObject pointed;
         /// <summary>A click at GUI coordinates, delivered to OnGUI in this frame.</summary>
