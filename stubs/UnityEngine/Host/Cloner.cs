@@ -74,7 +74,15 @@ namespace UnityEngine.Host
         }
 
         /// <summary>Fields the engine serializes: all of an engine type's own, and a script's public or [SerializeField] ones of a serializable type.</summary>
+        static readonly Dictionary<Type, FieldInfo[]> serialized = new Dictionary<Type, FieldInfo[]>();
+
         public static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            if (!serialized.TryGetValue(type, out FieldInfo[] fields)) serialized[type] = fields = FindSerializedFields(type).ToArray();
+            return fields;
+        }
+
+        static IEnumerable<FieldInfo> FindSerializedFields(Type type)
         {
             for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Fields))

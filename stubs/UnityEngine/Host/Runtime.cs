@@ -392,7 +392,8 @@ namespace UnityEngine.Host
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
-                if (mb.destroyed || !mb.awoken || !mb.isActiveAndEnabled || afterStart && !mb.startCalled) continue;
+                if (mb.destroyed || !mb.awoken || Messages.Find(mb.GetType(), message, 0) == null) continue;
+                if (!mb.isActiveAndEnabled || afterStart && !mb.startCalled) continue;
                 if (message == "OnGUI") GUI.BeginCall();
                 Messages.Send(mb, message);
             }
