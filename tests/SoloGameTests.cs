@@ -93,20 +93,33 @@ public class SoloGameTests
     /// <summary>A button of the open dialog (a dismissed one may still be fading out under the same name).</summary>
     static string Answer(int button) => PathOf(DialogBox.dialogBoxes.Last().buttons[button]);
 
-    /// <summary>Done (Space), confirming the warning when one comes.</summary>
+    /// <summary>Done (Space), confirming the warning when one comes; a first Done may only turn down an offered ability.</summary>
     static void Done()
     {
         GamePhase phase = Game.currentPhase;
-        Play.Do("wait 0.4", "key Space");   // a second Done within 15 fixed steps is ignored
-        if (Game.currentPhase == phase && DialogBox.dialogBoxes.Count > 0) Play.Do("click " + Answer(1));
+        for (int i = 0; i < 2 && Game.currentPhase == phase; i++)
+        {
+            Play.Do("wait 0.4", "key Space");   // a second Done within 15 fixed steps is ignored
+            if (Game.currentPhase == phase && DialogBox.dialogBoxes.Count > 0) Play.Do("click " + Answer(1));
+        }
     }
 
-    /// <summary>Steps through combat with Space (Done) whenever it waits for the player, until the condition holds.</summary>
+    /// <summary>Answers an ability that asks for a troop of the lane (a hero swap, an enemy's demand) with the first it takes.</summary>
+    static bool Target()
+    {
+        Ability aim = GameController.targetingAbility;
+        Card target = aim ? Div.lane.nortecSlots.SelectMany(s => s.cards).FirstOrDefault(aim.CanTarget) : null;
+        if (target) Play.Do("click " + PathOf(target), "wait 0.5");   // a second click within 0.25 s would zoom it instead
+        return target;
+    }
+
+    /// <summary>Steps through combat with Space (Done) whenever it waits for the player, and answers what asks for a troop,
+    /// until the condition holds.</summary>
     static void Fight(Func<bool> until, float seconds = 120)
     {
         Until(() =>
         {
-            if (until()) return true;
+            if (until() || Target()) return until();
             if (!Xenoshyft.Player.Ready && InGameUI.instance.doneButton.interactable) Play.Do("key Space");
             return false;
         }, seconds);
@@ -362,9 +375,6 @@ public class SoloGameTests
     {
         StartSoloGame(0, 0);   // easy
         Assert.Equal(20, Game.baseHP);
-        // No troop the core sells holds the data's third wave for long: the base is given the hit points
-        // to stand nine rounds of overruns (the rounds, waves, trades and the end are the game's own).
-        Game.baseHP = 1000;
         Func<CardID, int> owned = id => Div.hand.cards.Concat(Div.deck.cards).Concat(Div.deck.trash).Count(c => c.id == id);
         Func<CardID, int> trashed = id => Div.deck.trash.Count(c => c.id == id);
         int trades = 0;
@@ -372,18 +382,26 @@ public class SoloGameTests
         {
             Assert.Equal(("Round " + round + "/9", "Wave " + ((round + 2) / 3) + "/3"), (Label("RoundLabel"), Label("WaveLabel")));
             Assert.Contains(Div.hand.cards, c => c.id == Game.troopDecks[Game.wave - 1].card_id);   // the wave's handout
+            // The costliest troop it can pay for, while it can; then every troop in the hand to a free slot.
             PlayResources();
+            for (Card t; (t = Game.troopDecks.Skip(3).Select(d => d.TopCard).Where(c => c && c.CanPlay).OrderByDescending(c => c.cost).FirstOrDefault()) != null; ) Buy(t);
             Done();
+            for (Card t; (t = Div.hand.cards.FirstOrDefault(c => c is Troop)) != null && Div.lane.nortecSlots.Any(s => s.Count == 0); )
+                Deploy(t, Div.lane.nortecSlots.FindIndex(s => s.Count == 0));
             Done();
             // Entering the wrap-up, from wave 2 each three trashed Xenosathem go for a XENOSATHEM3 (trashed),
             // and in wave 3 each two trashed XENOSATHEM3 for a XENOSATHEM6.
             var (x1, x3, x6) = (owned(CardID.XENOSATHEM), owned(CardID.XENOSATHEM3), owned(CardID.XENOSATHEM6));
             int k1 = Game.wave > 1 ? trashed(CardID.XENOSATHEM) / 3 : 0, k3 = Game.wave > 2 ? (trashed(CardID.XENOSATHEM3) + k1) / 2 : 0;
             FightCombat();
-            Assert.Equal(GamePhase.WRAP_UP, Game.currentPhase);
-            Assert.Equal((x1 - 3 * k1, x3 + k1 - 2 * k3, x6 + k3), (owned(CardID.XENOSATHEM), owned(CardID.XENOSATHEM3), owned(CardID.XENOSATHEM6)));
+            // With no hand or lane left to tend the wrap-up passes by itself, into the next round's handout;
+            // with a hero to swap in it offers the swap.
+            CardID handout = Game.currentPhase == GamePhase.ACQUIRE ? Game.troopDecks[Game.wave - 1].card_id : CardID.NONE;
+            Func<CardID, int> kept = id => owned(id) - (id == handout ? 1 : 0);
+            Assert.Equal((x1 - 3 * k1, x3 + k1 - 2 * k3, x6 + k3), (kept(CardID.XENOSATHEM), kept(CardID.XENOSATHEM3), kept(CardID.XENOSATHEM6)));
             trades += k1 + k3;
-            Done();
+            while (Target()) { }
+            if (Game.currentPhase == GamePhase.WRAP_UP) Done();
         }
         Assert.True(trades > 0);
         Assert.Equal(GamePhase.GAME_OVER, Game.currentPhase);
