@@ -15,7 +15,7 @@ public class AbilityTests
     static Division Div => Division.activeDivision;
     static string Hand => ObjectPath.Of(Div.hand.view.gameObject);
     static string Slot(int i) => ObjectPath.Of(Div.lane.nortecSlots[i].gameObject);
-    static string PathOf(Card c)
+    internal static string PathOf(Card c)
     {
         GameObject v = c.view.gameObject;
         if (v.transform.parent.Cast<Transform>().Count(t => t.name == v.name) > 1) v.name += "#" + c.photonView.viewID;
@@ -24,18 +24,22 @@ public class AbilityTests
     static Card InHand(CardID id) => Div.hand.cards.First(c => c.id == id);
     static void DoubleClick(Card c) { string p = PathOf(c); Play.Do("click " + p, "click " + p, "wait 0.3"); }
 
-    /// <summary>A solo game of the first core with one division (picked in the lobby); the debug scene seeds the first
-    /// item decks and puts the enemies on top of the first wave's hive deck.</summary>
-    static void StartGame(string division, CardID[] items, params CardID[] enemies)
+    static void StartGame(string division, CardID[] items, params CardID[] enemies) => StartGame(division, 1, 1, items, enemies);
+
+    /// <summary>A solo game of the first core with one division (picked in the lobby) at a difficulty (0 easy, 1 normal,
+    /// 2 hard); the debug scene starts it at that round, seeds the first item decks and puts the enemies on top of the
+    /// round's hive deck.</summary>
+    internal static void StartGame(string division, int round, int difficulty, CardID[] items, CardID[] enemies)
     {
         typeof(ExpansionManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Play.Start("XenoDebugger");
         XenoDebugger d = XenoDebugger.instance;
-        d.debugWeather = Weather.NONE; d.debugWave = 1; d.debugRound = 1;
+        d.debugWeather = Weather.NONE; d.debugWave = (round + 2) / 3; d.debugRound = round;
         d.debugItemCards = items.ToList(); d.debugEnemyCards = enemies.ToList(); d.debugTrashedCards.Clear();
         Play.Do("wait 3", "click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1");
         UnityEngine.Purchasing.StoreStandIn.MarkPaid(ExpansionManager.GetByID(ExpansionID.ONSLAUGHT).unibillID);
         Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1",
+            "select MenuCanvas/CreateGameDialog(Clone)/Layout/Difficulty " + difficulty,
             "click MenuCanvas/CreateGameDialog(Clone)/OK", "wait 1", "click MenuCanvas/SoloLobby/Slot1/Division/Select", "wait 1");
         GameObject button = UnityEngine.Object.FindObjectsOfType<DivisionSelectionButton>().First(b => b.buttonTitle.text == division).gameObject;
         Play.Do("click " + ObjectPath.Of(button), "click MenuCanvas/LobbyDivisionDialog(Clone)/Confirm", "wait 1", "click MenuCanvas/SoloLobby/StartGame");
@@ -45,7 +49,7 @@ public class AbilityTests
     }
 
     /// <summary>Buys the top cards of the item decks holding these ids, then goes on to the deploy phase.</summary>
-    static List<Card> BuyAndDeploy(params CardID[] ids)
+    internal static List<Card> BuyAndDeploy(params CardID[] ids)
     {
         var bought = new List<Card>();
         foreach (CardID id in ids)
@@ -60,14 +64,14 @@ public class AbilityTests
         return bought;
     }
 
-    static void Done()
+    internal static void Done()
     {
         GamePhase phase = Game.currentPhase;
         Play.Do("key Space", "wait 0.3");
         if (Game.currentPhase == phase && Play.Find(UI + "ConfirmDialog(Clone)")) Play.Do("click " + UI + "ConfirmDialog(Clone)/Button1", "wait 0.3");
     }
 
-    static void Deploy(Card c, int slot) { Play.Do("drag " + PathOf(c) + " " + Slot(slot), "wait 0.3"); }
+    internal static void Deploy(Card c, int slot) { Play.Do("drag " + PathOf(c) + " " + Slot(slot), "wait 0.3"); }
 
     static void NoFaults() => Assert.Empty(Runtime.LogLines.Where(l => l.StartsWith("EXCEPTION") && !l.Contains(".sav'")));
 

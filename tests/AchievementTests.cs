@@ -1,6 +1,7 @@
 // Achievements (J10, J15): progress from game events in a solo game and the award through analytics (the
 // games service has no user), none in the tutorial, the Extras screen without a user, and the tester panel.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -20,32 +21,10 @@ public class AchievementTests
         Play.Do("click " + Dialog + "Button1", "wait 1");   // analytics: yes
     }
 
-    /// <summary>Buys the core (paid by the test's own MarkPaid) and starts a solo game at that difficulty (0 easy, 1 normal, 2 hard).</summary>
-    static void StartSolo(int difficulty)
-    {
-        MainMenu();
-        UnityEngine.Purchasing.StoreStandIn.MarkPaid("expansion.onslaught");
-        Play.Do("click MenuCanvas/MainMenu/Xenostore", "wait 1");
-        ((IPointerTarget)UnityEngine.Object.FindObjectsOfType<ExpansionSelectionButton>().First(b => b.Expansion.id == ExpansionID.ONSLAUGHT).GetComponent<Button>()).Click();
-        Play.Do("wait 0.1", "click MenuCanvas/Xenostore/Details/Unlock", "wait 1", "key Escape", "wait 1");
-        UnityEngine.Random.InitState(1);
-        Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1",
-            "select MenuCanvas/CreateGameDialog(Clone)/Layout/Difficulty " + difficulty, "click MenuCanvas/CreateGameDialog(Clone)/OK", "wait 1",
-            "click MenuCanvas/SoloLobby/StartGame");
-        Until(() => Game.currentPhase == GamePhase.ACQUIRE, 20);
-    }
-
     static void Until(Func<bool> done, float seconds)
     {
         for (float t = 0; !done() && t < seconds; t += 0.1f) Play.Do("wait 0.1");
         Assert.True(done());
-    }
-
-    /// <summary>Done (Space), answering yes to the warning about what is left.</summary>
-    static void Ready()
-    {
-        Play.Do("wait 1", "key Space", "wait 0.3");
-        foreach (DialogBox d in UnityEngine.Object.FindObjectsOfType<DialogBox>()) Play.Do("click " + ObjectPath.Of(d.gameObject) + "/Button1", "wait 0.3");
     }
 
     static Achievement Ach(string title) => UnityEngine.Object.FindObjectOfType<AchievementManager>().achievements.Single(a => a.name == title);
@@ -53,56 +32,85 @@ public class AchievementTests
 
     static Division Div => Division.activeDivision;
 
-    /// <summary>A card of that id put in the own hand, as a hero swap or a purchase leaves it.</summary>
-    static Card ToHand(CardID id)
+    /// <summary>Done (Space) through combat, answering what asks for a troop, until it is over.</summary>
+    static void Fight()
     {
-        Card c = PhotonNetwork.InstantiateSceneObject(Card.PathForID(id), Vector3.zero, Quaternion.identity, 0, null).GetComponent<Card>();
-        Div.hand.AddCard(c);
-        return c;
+        Until(() => Game.currentPhase == GamePhase.COMBAT, 5);
+        for (int guard = 0; guard < 600 && Game.currentPhase == GamePhase.COMBAT; guard++)
+            if (!SoloGameTests.Target()) Play.Do(Xenoshyft.Player.Ready ? "wait 0.1" : "key Space", "wait 0.2");
     }
 
-    /// <summary>Plays the last round to its end: Done through combat until the game is over.</summary>
-    static void FinishGame()
+    /// <summary>Done, answering an offered hero swap first.</summary>
+    static void Done()
     {
-        Ready();
-        for (int guard = 0; guard < 300 && Game.currentPhase != GamePhase.GAME_OVER; guard++)
-            Play.Do(Xenoshyft.Player.Ready ? "wait 0.1" : "key Space", "wait 0.3");
-        Assert.Equal(GamePhase.GAME_OVER, Game.currentPhase);
+        GamePhase phase = Game.currentPhase;
+        for (int i = 0; i < 3 && Game.currentPhase == phase; i++)
+            if (!SoloGameTests.Target()) AbilityTests.Done();
+    }
+
+    static void Throw(ItemCard instant, Card enemy)
+    {
+        Play.Do("drag " + AbilityTests.PathOf(instant) + " WeatherEffects/Table", "wait 0.2", "click " + AbilityTests.PathOf(enemy), "wait 0.5");
     }
 
     [Fact]
-    public void AnEquippedHeroThreeInstantsAndAWinWithoutDamageAwardEveryKind()
+    public void AHeroSwappedInAndDeployedWithThreePiecesOfEquipmentAndThreeInstantsInARoundAward()
     {
-        StartSolo(1);   // normal, the Med Bay, alone
+        // Round 1 (the debug scene makes buying free): a Berserker, shielded by the Med Bay's ability, holds the lane; at the
+        // wrap-up its hero is offered in its place, and the swap puts the Brigadier General in the hand.
+        CardID[] items = { CardID.MKIII_PLASMA_ARC_SHOTGUN, CardID.ATN_CAMO_SKIN, CardID.NANOBOT, CardID.FRAG_GRENADE, CardID.INFERNO_GRENADE };
+        AbilityTests.StartGame("MED BAY", 1, 1, items, new[] { CardID.GATHERER, CardID.REGENERATOR, CardID.GATHERER, CardID.GRAVE_TITAN_TARANTULA });
         Assert.Equal(9, UnityEngine.Object.FindObjectOfType<AchievementManager>().transform.childCount);
-        Game.Round = 9;
-        Ready();
+        Card berserker = AbilityTests.BuyAndDeploy(CardID.BERSERKER)[0];
+        AbilityTests.Deploy(berserker, 0);
+        Play.Do("wait 0.6", "click GameController/InGameUI/ActiveDivisionPanel/ActiveDivisionIcon", "wait 0.5");   // zoomed, it moves
+        Play.Do("click " + ObjectPath.Of(Div.view.gameObject) + "/Abilities/Ability0", "wait 0.1", "click " + AbilityTests.PathOf(berserker), "wait 0.5");
+        Assert.Equal(2, berserker.DmgPrevention);
+        AbilityTests.Done();
+        Fight();
+        Play.Do("wait 0.2");
+        Assert.IsType<HeroicTroopSwap>(GameController.targetingAbility);
+        Play.Do("click " + AbilityTests.PathOf(berserker), "wait 0.5");
+        Card hero = Div.hand.cards.Single(c => c.id == CardID.BRIGADIER_GENERAL);
+        AbilityTests.Done();
 
-        // Deploy (the request a card dropped on a lane slot makes): the hero, then three pieces of equipment on it.
-        Card hero = Game.heroicTroopsDeck.TopCard;
-        Div.hand.AddCard(hero);
-        hero.PlayCardRequest(Div.lane.nortecSlots[0]);
+        // Round 2: the hero deployed, then three pieces of equipment on it.
+        List<Card> bought = AbilityTests.BuyAndDeploy(items.Append(CardID.FRAG_GRENADE).ToArray());
+        Assert.False(Awarded(1));
+        AbilityTests.Deploy(hero, 0);
         Assert.True(Awarded(1));
-        foreach (CardID id in new[] { CardID.MKIII_PLASMA_ARC_SHOTGUN, CardID.ATN_CAMO_SKIN, CardID.NANOBOT })
+        foreach (Card piece in bought.Take(3))
         {
             Assert.False(Awarded(2));
-            ToHand(id).PlayCardRequest(Div.lane.nortecSlots[0]);
+            AbilityTests.Deploy(piece, 0);
         }
-        Assert.Equal(3, hero.equipment.Count);
+        Assert.Equal(3, ((Troop)hero).equipment.Count);
         Assert.True(Awarded(2));
-        for (int i = 1; i < 4 && Div.hand.cards.Any(c => c.type == CardType.TROOP); i++)   // the militia defends too
-            Div.hand.cards.First(c => c.type == CardType.TROOP).PlayCardRequest(Div.lane.nortecSlots[i]);
 
-        // Three instant items of the own hand played this round (as Card.PlayAbility announces them).
-        foreach (CardID id in new[] { CardID.MED_PACK, CardID.INFERNO_GRENADE, CardID.PULSAR_BOMB })
+        // In the reaction step, three instants thrown at the enemy in front (a Grave Titan, which takes them all).
+        AbilityTests.Done();
+        for (int i = 0; i < 60 && !(Game.combatPhase == CombatPhase.REACTION && !Xenoshyft.Player.Ready); i++)
+            Play.Do(Xenoshyft.Player.Ready ? "wait 0.2" : "key Space", "wait 0.2");
+        Play.Do("click " + AbilityTests.PathOf(Div.lane.hiveLane[0]), "wait 0.5");   // a click ends the combat view
+        foreach (ItemCard instant in bought.Skip(3))
         {
             Assert.False(Awarded(3));
-            NotificationCenter.NetAnnounce(Notification.ABILITY_PLAYED, ToHand(id), -1, PhotonTargets.All);
+            Throw(instant, Div.lane.hiveLane[0]);
         }
         Assert.True(Awarded(3));
+    }
 
-        FinishGame();
-        Assert.Equal(15, Game.baseHP);
+    [Fact]
+    public void AWinOnNormalWithoutBaseDamageAwardsTheCleanRoundAndGameTheDifficultyAndTheDivision()
+    {
+        // The last round (the debug scene's), the lane held by four Hunter Killers bought for free.
+        AbilityTests.StartGame("MED BAY", 9, 1, new CardID[0], new[] { CardID.PUPPETEER, CardID.WITHERER, CardID.FLESH_TICK_SWARM });
+        List<Card> troops = AbilityTests.BuyAndDeploy(Enumerable.Repeat(CardID.HUNTER_KILLER, 4).ToArray());
+        for (int i = 0; i < 4; i++) AbilityTests.Deploy(troops[i], i);
+        Done();
+        Fight();
+        Done();
+        Assert.Equal((GamePhase.GAME_OVER, 15), (Game.currentPhase, Game.baseHP));
         Assert.True(Awarded(4) && Awarded(5));   // a round and a game without base damage
         Assert.True(Awarded(6) && Awarded(7) && Awarded(8));   // normal or harder, the Med Bay, one player
         Assert.Contains(Runtime.LogLines, l => l.StartsWith("Amplitude: ACHIEVEMENT_UNLOCK") && l.Contains("\"achievement_id\":\"7\""));
@@ -113,10 +121,12 @@ public class AchievementTests
     [Fact]
     public void AWinOnEasyWithBaseDamageEarnsNeitherVeteranNorACleanRoundOrGame()
     {
-        StartSolo(0);
-        Game.Round = 9;
-        Ready();
-        FinishGame();   // nobody defends
+        AbilityTests.StartGame("MED BAY", 9, 0, new CardID[0], new CardID[0]);
+        Done();
+        Done();
+        Fight();   // nobody defends
+        Done();
+        Assert.Equal(GamePhase.GAME_OVER, Game.currentPhase);
         Assert.InRange(Game.baseHP, 1, 19);
         Assert.True(Awarded(7));
         Assert.False(Awarded(4) || Awarded(5) || Awarded(6));

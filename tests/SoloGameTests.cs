@@ -105,7 +105,7 @@ public class SoloGameTests
     }
 
     /// <summary>Answers an ability that asks for a troop of the lane (a hero swap, an enemy's demand) with the first it takes.</summary>
-    static bool Target()
+    internal static bool Target()
     {
         Ability aim = GameController.targetingAbility;
         Card target = aim ? Div.lane.nortecSlots.SelectMany(s => s.cards).FirstOrDefault(aim.CanTarget) : null;
