@@ -290,9 +290,9 @@ public class Ability : MonoBehaviour
 			{
 				return false;
 			}
-			// During combat, abilities can be played only at combat start, during reactions or at
-			// combat end.
-			if (Game.currentPhase == GamePhase.COMBAT && (Game.combatPhase != CombatPhase.COMBAT_END && Game.combatPhase != CombatPhase.REACTION && Game.combatPhase != CombatPhase.COMBAT_START))
+			// During combat, abilities can be played only at combat start, on a reveal (before its
+			// effects resolve), during reactions or at combat end.
+			if (Game.currentPhase == GamePhase.COMBAT && (Game.combatPhase != CombatPhase.COMBAT_END && Game.combatPhase != CombatPhase.REACTION && Game.combatPhase != CombatPhase.COMBAT_START && Game.combatPhase != CombatPhase.REVEAL))
 			{
 				return false;
 			}

@@ -35,11 +35,11 @@ public enum ContainerOperation { ADD, INSERTED, ADDED, REMOVE, REMOVED, TRASHED 
 public enum GamePhase { NONE, NULL, PRE_GAME, GAME_START, DRAW, ACQUIRE, DEPLOY, COMBAT, WRAP_UP, GAME_OVER, BRAWL }
 
 /// <summary>COMBAT_START, then REVEAL to WRAP_UP in a cycle (Game.NextCombatPhase); the rest are never
-/// stepped into.</summary>
+/// stepped into. Blockers are assigned, and reveal effects resolved, in the reveal step.</summary>
 public enum CombatPhase
 {
 	NONE, COMBAT_START, REVEAL, REACTION, FIGHT, ADVANCEMENT, WRAP_UP,
-	ENCOUNTER, INITIATIVE, BLOCK_ASSIGNMENT, DAMAGE, RESOLVING, COMBAT_END
+	ENCOUNTER, INITIATIVE, DAMAGE, COMBAT_END, BLOCK_ASSIGNMENT = REVEAL, RESOLVING = REVEAL
 }
 
 /// <summary>The value is the base's hit points per division; a lower value is harder.</summary>
