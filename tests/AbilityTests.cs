@@ -10,39 +10,56 @@ using Xunit;
 
 public class AbilityTests
 {
-    const string UI = "GameController/InGameUI/", Table = "WeatherEffects/Table";
+    internal const string UI = "GameController/InGameUI/", Table = "WeatherEffects/Table";
 
-    static Division Div => Division.activeDivision;
-    static string Hand => ObjectPath.Of(Div.hand.view.gameObject);
-    static string Slot(int i) => ObjectPath.Of(Div.lane.nortecSlots[i].gameObject);
+    internal static Division Div => Division.activeDivision;
+    internal static string Hand => ObjectPath.Of(Div.hand.view.gameObject);
+    internal static string Slot(int i) => ObjectPath.Of(Div.lane.nortecSlots[i].gameObject);
     internal static string PathOf(Card c)
     {
         GameObject v = c.view.gameObject;
         if (v.transform.parent.Cast<Transform>().Count(t => t.name == v.name) > 1) v.name += "#" + c.photonView.viewID;
         return ObjectPath.Of(v);
     }
-    static Card InHand(CardID id) => Div.hand.cards.First(c => c.id == id);
-    static void DoubleClick(Card c) { string p = PathOf(c); Play.Do("click " + p, "click " + p, "wait 0.3"); }
+    internal static Card InHand(CardID id) => Div.hand.cards.First(c => c.id == id);
+    internal static void DoubleClick(Card c) { string p = PathOf(c); Play.Do("click " + p, "click " + p, "wait 0.3"); }
 
     static void StartGame(string division, CardID[] items, params CardID[] enemies) => StartGame(division, 1, 1, items, enemies);
 
     /// <summary>A solo game of the first core with one division (picked in the lobby) at a difficulty (0 easy, 1 normal,
-    /// 2 hard); the debug scene starts it at that round, seeds the first item decks and puts the enemies on top of the
-    /// round's hive deck.</summary>
-    internal static void StartGame(string division, int round, int difficulty, CardID[] items, CardID[] enemies)
+    /// 2 hard), started and played up to its first acquire phase: see Open.</summary>
+    internal static void StartGame(string division, int round, int difficulty, CardID[] items, CardID[] enemies, params ExpansionID[] expansions)
+    {
+        Open(division, round, difficulty, items, enemies, new CardID[0], Weather.NONE, expansions);
+        Started();
+    }
+
+    /// <summary>The solo game as far as its start: the debug scene starts it at that round in that weather, seeds the first
+    /// item decks, puts the enemies on top of the round's hive deck and the trashed cards in the discard pile; the
+    /// expansions are paid (by the test's own MarkPaid) and chosen in the create dialog.</summary>
+    internal static void Open(string division, int round, int difficulty, CardID[] items, CardID[] enemies, CardID[] trashed, Weather weather, ExpansionID[] expansions)
     {
         typeof(ExpansionManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Play.Start("XenoDebugger");
         XenoDebugger d = XenoDebugger.instance;
-        d.debugWeather = Weather.NONE; d.debugWave = (round + 2) / 3; d.debugRound = round;
-        d.debugItemCards = items.ToList(); d.debugEnemyCards = enemies.ToList(); d.debugTrashedCards.Clear();
+        d.debugWeather = weather; d.debugWave = (round + 2) / 3; d.debugRound = round;
+        d.debugItemCards = items.ToList(); d.debugEnemyCards = enemies.ToList(); d.debugTrashedCards = trashed.ToList();
         Play.Do("wait 3", "click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1");
-        UnityEngine.Purchasing.StoreStandIn.MarkPaid(ExpansionManager.GetByID(ExpansionID.ONSLAUGHT).unibillID);
-        Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1",
-            "select MenuCanvas/CreateGameDialog(Clone)/Layout/Difficulty " + difficulty,
+        foreach (ExpansionID e in expansions.Append(ExpansionID.ONSLAUGHT)) UnityEngine.Purchasing.StoreStandIn.MarkPaid(ExpansionManager.GetByID(e).unibillID);
+        Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1");
+        const string core = "MenuCanvas/CreateGameDialog(Clone)/Layout/CoreGame";
+        foreach (ExpansionID e in expansions)
+            Play.Do(ExpansionManager.GetByID(e).IsCore ? "select " + core + " " + Play.Find(core).GetComponent<UnityEngine.UI.Dropdown>().options.FindIndex(o => o.text.StartsWith(e + " "))
+                : "click " + ObjectPath.Of(UnityEngine.Object.FindObjectsOfType<ExpansionSelectionButton>().First(b => b.Expansion.id == e).gameObject));
+        Play.Do("select MenuCanvas/CreateGameDialog(Clone)/Layout/Difficulty " + difficulty,
             "click MenuCanvas/CreateGameDialog(Clone)/OK", "wait 1", "click MenuCanvas/SoloLobby/Slot1/Division/Select", "wait 1");
         GameObject button = UnityEngine.Object.FindObjectsOfType<DivisionSelectionButton>().First(b => b.buttonTitle.text == division).gameObject;
         Play.Do("click " + ObjectPath.Of(button), "click MenuCanvas/LobbyDivisionDialog(Clone)/Confirm", "wait 1", "click MenuCanvas/SoloLobby/StartGame");
+    }
+
+    /// <summary>Waits for the first acquire phase.</summary>
+    internal static void Started()
+    {
         for (int i = 0; i < 40 && !(Game.currentPhase == GamePhase.ACQUIRE && InGameUI.instance && InGameUI.instance.canvas.enabled); i++) Play.Do("wait 0.5");
         Assert.Equal(GamePhase.ACQUIRE, Game.currentPhase);
         Play.Do("wait 1");
@@ -73,7 +90,7 @@ public class AbilityTests
 
     internal static void Deploy(Card c, int slot) { Play.Do("drag " + PathOf(c) + " " + Slot(slot), "wait 0.3"); }
 
-    static void NoFaults() => Assert.Empty(Runtime.LogLines.Where(l => l.StartsWith("EXCEPTION") && !l.Contains(".sav'")));
+    internal static void NoFaults() => Assert.Empty(Runtime.LogLines.Where(l => l.StartsWith("EXCEPTION") && !l.Contains(".sav'")));
 
     [Fact]
     public void ATriggeredAbilityRunsOnItsNotification()

@@ -129,7 +129,7 @@ public class CardContainer : Photon.MonoBehaviour, IEnumerable<Card>
 		List<Card> fromTrash = order.Where(c => trash.Remove(c)).ToList();
 		cards.Clear();
 		cards.AddRange(order);
-		foreach (Card c in fromTrash) Added(c, false);
+		foreach (Card c in fromTrash) Added(c);
 		if (view) view.ArrangeCards();
 	}
 	#endregion
@@ -140,7 +140,7 @@ public class CardContainer : Photon.MonoBehaviour, IEnumerable<Card>
 		Leave(c);
 		cards.Insert(index < 0 || index > cards.Count ? cards.Count : index, c);
 		Enter(c);
-		Added(c, index >= 0);
+		Added(c);
 	}
 
 	void Leave(Card c)
@@ -156,10 +156,10 @@ public class CardContainer : Photon.MonoBehaviour, IEnumerable<Card>
 		if (owner) c.owner = owner;
 	}
 
-	void Added(Card c, bool inserted)
+	void Added(Card c)
 	{
 		Raise(c, ContainerOperation.ADD);
-		if (inserted) Raise(c, ContainerOperation.INSERTED);
+		Raise(c, ContainerOperation.INSERTED);
 		Raise(c, ContainerOperation.ADDED);
 	}
 

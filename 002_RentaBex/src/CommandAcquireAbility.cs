@@ -27,7 +27,6 @@ public class CommandAcquireAbility : TriggeredAbility
 
 	override protected bool OnTriggered (object data, Notification n)
 	{
-		base.OnTriggered(data, n);
 		return base.OnTriggered (data, n);
 	}
 

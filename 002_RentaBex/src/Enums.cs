@@ -27,7 +27,7 @@ public enum ContainerType
 	EXPLORE, ALIEN_DECK = EXPLORE, STORE = EXPLORE
 }
 
-/// <summary>ADD, INSERTED (InsertCardAt only) and ADDED follow each placement; REMOVE comes before a
+/// <summary>ADD, INSERTED and ADDED follow each placement (a Void Mine watches the first card of its slot on INSERTED); REMOVE comes before a
 /// card leaves, REMOVED after; TRASHED when it lands in the trash.</summary>
 public enum ContainerOperation { ADD, INSERTED, ADDED, REMOVE, REMOVED, TRASHED }
 

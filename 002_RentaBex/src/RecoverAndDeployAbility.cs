@@ -21,6 +21,9 @@ public class RecoverAndDeployAbility : TriggeredAbility {
 		base.Resolve (targets, optionalParameter);
 	}
 
+	// A one-shot trigger with no triggers of its own (its card waits in the hand): playable when queued, as triggered abilities are.
+	public override bool CanBePlayed { get { return true; } }
+
 	public override bool CanTarget (Card card)
 	{
 		if(!base.CanTarget (card)) return false;
