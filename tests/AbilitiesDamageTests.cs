@@ -117,6 +117,23 @@ public class AbilitiesDamageTests
     }
 
     [Fact]
+    public void ARevealedAmbushMantisHitsTheFirstTroopWhenItAdvances()
+    {
+        StartGame("RECON COMMAND", 4, 1, new[] { CardID.CONCUSSION_ROUND }, new[] { CardID.GATHERER, CardID.AMBUSH_MANTIS, CardID.GATHERER });
+        List<Card> bought = BuyAndDeploy(CardID.HUNTER_KILLER, CardID.CONCUSSION_ROUND);
+        Card hunter = bought[0];
+        Deploy(hunter, 0);
+        Fight(3);
+        Faced(Div.lane.hiveLane[0]);
+        Click(Div.lane.hiveLane[0]);
+        Throw(bought[1], Enemy(CardID.AMBUSH_MANTIS));   // revealed behind the first enemy, and pushed to the back
+        Until(() => Game.combatPhase == CombatPhase.ADVANCEMENT);
+        Play.Do("wait 0.5");
+        Assert.Equal(1 + 2, hunter.damage);             // Ambush Mantis, AmbushMantisAbility: the Gatherer's 1, then 2 as the Mantis advances
+        NoFaults();
+    }
+
+    [Fact]
     public void EnemiesHitTheBaseWhenTroopsDieAndAKillHitsTheNextTroop()
     {
         StartGame("SCOUT CORPS", 1, 1, new[] { CardID.MILITIA, CardID.RANGER }, new[] { CardID.BLIGHT_RAT, CardID.DEATHSPUR, CardID.GATHERER }, ExpansionID.DREADMIRE);
