@@ -10,8 +10,8 @@ using static AbilityTests;
 
 public class AbilitiesMovementCardsTests
 {
-    static void Fight(Func<bool> until) => AbilitiesSpawnWeatherTests.Fight(until);
-    static bool Revealed(CardID id) => Game.combatPhase == CombatPhase.REACTION && Div.lane.hiveLane[0] && Div.lane.hiveLane[0].id == id && Div.lane.hiveLane[0].revealed;
+    static void Fight(Func<bool> until) => SoloGameTests.Fight(until, 60);
+    static bool Revealed(CardID id) => AbilitiesSpawnWeatherTests.Revealed(id);
     static void Click(Card c) => Play.Do("click " + PathOf(c), "wait 0.5");
     static void UseDivisionAbility(int i)
     {

@@ -9,18 +9,9 @@ using static AbilityTests;
 
 public class AbilitiesSpawnWeatherTests
 {
-    /// <summary>Steps through combat (Space whenever it waits, a troop for what asks for one) until the condition holds.</summary>
-    internal static void Fight(Func<bool> until, float seconds = 60)
-    {
-        for (float t = 0; !until(); t += 0.2f)
-        {
-            Assert.True(t < seconds, "timed out in " + Game.currentPhase + " " + Game.combatPhase);
-            if (SoloGameTests.Target()) continue;
-            Play.Do(!Xenoshyft.Player.Ready && InGameUI.instance.doneButton.interactable ? "key Space" : "wait 0.1", "wait 0.1");
-        }
-    }
+    static void Fight(Func<bool> until) => SoloGameTests.Fight(until, 60);
 
-    static bool Revealed(CardID id) => Game.combatPhase == CombatPhase.REACTION && Div.lane.hiveLane[0] && Div.lane.hiveLane[0].id == id && Div.lane.hiveLane[0].revealed;
+    internal static bool Revealed(CardID id) => Game.combatPhase == CombatPhase.REACTION && Div.lane.hiveLane[0] && Div.lane.hiveLane[0].id == id && Div.lane.hiveLane[0].revealed;
 
     [Fact]
     public void RevealsHitTheBaseAndSpawnAndTheReclaimerTakesBackACard()

@@ -115,7 +115,7 @@ public class SoloGameTests
 
     /// <summary>Steps through combat with Space (Done) whenever it waits for the player, and answers what asks for a troop,
     /// until the condition holds.</summary>
-    static void Fight(Func<bool> until, float seconds = 120)
+    internal static void Fight(Func<bool> until, float seconds = 120)
     {
         Until(() =>
         {
