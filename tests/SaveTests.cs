@@ -11,6 +11,7 @@ public class SaveRun
     public readonly byte[] deploySave, combatSave, prefs;
     public readonly bool savedBeforeDeploy;
     public readonly Game.GameState combatState;
+    public readonly string combatDeckShown;
 
     public SaveRun()
     {
@@ -32,6 +33,14 @@ public class SaveRun
         Until(GamePhase.COMBAT);
         combatSave = System.IO.File.ReadAllBytes(File(data));
         combatState = Game.instance.currentPhaseState;
+        combatDeckShown = DeckShown();
+    }
+
+    /// <summary>What `show` prints of the active division's deck.</summary>
+    public static string DeckShown()
+    {
+        string deck = ObjectPath.Of(Division.activeDivision.deck.view.gameObject) + "/";
+        return string.Join("\n", Play.Do("show").Split('\n').Where(l => l.StartsWith(deck)));
     }
 
     public static string File(string data) => data + "/dreadmire.sav";
@@ -101,7 +110,8 @@ public class SaveTests : IClassFixture<SaveRun>
         Assert.Equal("CONTINUE", Play.Find("MenuCanvas/ConfirmDialog(Clone)/Button0/Text").GetComponent<UnityEngine.UI.Text>().text);
         Continue();
 
-        // The same game as saved (troops and dealt enemies in the lane), with no new setup dealt.
+        // The same game as saved (troops and dealt enemies in the lane, the deck face down), with no new setup dealt.
+        Assert.Equal(run.combatDeckShown, SaveRun.DeckShown());
         Assert.Equal(GamePhase.COMBAT, Game.currentPhase);
         Assert.True(run.combatState.Equals(new Game.GameState(Game.instance)));
         Assert.True(run.combatState.Equals(SaveRun.Saved(data)));

@@ -122,4 +122,17 @@ public class StoreTests
         Dropdown cores = Object.FindObjectOfType<CreateGameDialog>().coreGameDropdown;
         Assert.Equal(new[] { "ONSLAUGHT" }, cores.options.Select(o => o.text));
     }
+
+    [Fact]
+    public void WithNoCorePaidTheCreateDialogsOkCannotBePressedAndNoRoomIsMade()
+    {
+        Open("NewGame");
+        Play.Do("click MenuCanvas/NewGame/SoloPlay", "wait 1");
+        Assert.False(Play.Find("MenuCanvas/CreateGameDialog(Clone)/OK").GetComponent<Button>().interactable);
+        Play.Do("click MenuCanvas/CreateGameDialog(Clone)/OK", "wait 1");
+        Assert.Null(PhotonNetwork.room);
+        Play.Do("click MenuCanvas/CreateGameDialog(Clone)/Close", "wait 1");
+        Assert.Null(Play.Find("MenuCanvas/CreateGameDialog(Clone)"));
+        Assert.True(Play.Find("MenuCanvas/NewGame").activeSelf);
+    }
 }

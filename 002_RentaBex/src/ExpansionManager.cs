@@ -259,7 +259,7 @@ public class ExpansionManager : MonoBehaviour, IStoreListener
             StatusPanel.ShowMessage("Congratulations! You've unlocked the " + e.purchasedProduct.metadata.localizedTitle + " expansion!", StatusMessageType.NORMAL, 1);
         }
 
-        PlayerPrefs.SetString("receipt." + e.purchasedProduct.definition.id, "true");
+        PlayerPrefs.SetString("receipt." + e.purchasedProduct.definition.storeSpecificId, "true");
 
         if (OnPurchase != null)
         {

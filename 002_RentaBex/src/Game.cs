@@ -608,12 +608,12 @@ public class Game : Photon.MonoBehaviour, IEventListener {
         if (gameStartMode == GameStartMode.LOAD) {
             GameState state = stateToLoad;
 
-            currentPhase = state.currentPhase;
-            combatPhase =  state.combatPhase;
-
             for (int i = 0; i < divisions.Count; i++) {
                 divisions[i].LoadState(state.divisions[i]);
             }
+
+            currentPhase = state.currentPhase;
+            combatPhase =  state.combatPhase;
 
             NotificationCenter.Announce(Notification.GAME_START);
             if (currentPhase == GamePhase.DRAW) {

@@ -102,7 +102,7 @@ public class TriggeredAbility : Ability, IEventListener {
 		if(this.usesPerGame > 0 && usesThisGame >= usesPerGame) return false;
 
 		#if UNITY_EDITOR
-		if(Game.soloPlay) Debug.LogWarning(this + " " + card + " has triggered on " + this.procs[0]);
+		if(Game.isSP) Debug.LogWarning(this + " " + card + " has triggered on " + this.procs[0]);
 		#endif
 
 		if(card.type == CardType.HIVE) {
@@ -131,7 +131,7 @@ public class TriggeredAbility : Ability, IEventListener {
 		if(this.usesPerGame > 0 && usesThisGame >= usesPerGame) return false;
 
 		#if UNITY_EDITOR
-		if(Game.soloPlay) Debug.LogWarning(this + " " + card + " has triggered on " + n);
+		if(Game.isSP) Debug.LogWarning(this + " " + card + " has triggered on " + n);
 		#endif
 		if(card.type == CardType.HIVE) {
 			if(!(card is Enemy)) return false;
