@@ -2,7 +2,6 @@
 // menus), XenoShyftApp's save-file context menus, and DoubleTapTest.
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.Host;
@@ -11,12 +10,8 @@ using Xunit;
 
 public class DebugTests
 {
-    /// <summary>Runs the method a [ContextMenu] attribute marks with that item, as the editor's menu does.</summary>
-    static void ContextMenu(Object target, string item)
-    {
-        target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Single(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item).Invoke(target, null);
-    }
+    /// <summary>Runs the method a [ContextMenu] attribute marks with that item through the start's menu command, as the editor's menu does.</summary>
+    static void ContextMenu(string path, string item) { Assert.Equal("", Play.Do("menu " + path + " " + item)); }
 
     /// <summary>The path of a card's view; a view whose siblings share its name (copies in a pile) is named apart first.</summary>
     static string PathOf(Card c)
@@ -74,14 +69,14 @@ public class DebugTests
         XenoDebugger d = XenoDebugger.instance;
         Assert.True(d && Object.FindObjectOfType<MenuController>());   // the boot went on to the main menu
 
-        ContextMenu(d, "Test Items");
+        ContextMenu("XenoDebugger", "Test Items");
         Assert.Equal(Enumerable.Range(1000, 17).Cast<CardID>(), d.debugItemCards);   // MKII_SPARK_JUMPER... to ATLAS_ARMOR
-        ContextMenu(d, "Test Enemies");
+        ContextMenu("XenoDebugger", "Test Enemies");
         Assert.Equal(Enumerable.Range(3010, 7).Cast<CardID>(), d.debugEnemyCards);   // ACID_LASHER to DEATHRIPPER
 
         d.endItem = CardID.MED_PACK;
         d.startItem = CardID.MED_BOT;   // end before start: the list is emptied
-        ContextMenu(d, "Test Items");
+        ContextMenu("XenoDebugger", "Test Items");
         Assert.Empty(d.debugItemCards);
     }
 
@@ -95,18 +90,17 @@ public class DebugTests
         byte[] bytes = File.ReadAllBytes(file);
         Play.Start("AppController", data);
         Play.Do("wait 3", "click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1");
-        XenoShyftApp app = XenoShyftApp.instance;
 
-        ContextMenu(app, "Delete save file");
+        ContextMenu("XenoShyftApp", "Delete save file");
         Assert.False(File.Exists(file));
-        ContextMenu(app, "Save state to file");   // not a solo session yet: nothing is written
+        ContextMenu("XenoShyftApp", "Save state to file");   // not a solo session yet: nothing is written
         Assert.False(File.Exists(file));
 
         // Solo play still offers the save held in memory; START NEW makes this a solo session.
         Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1");
         Play.Do("click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1");
         Assert.True(Game.soloPlay);
-        ContextMenu(app, "Save state to file");
+        ContextMenu("XenoShyftApp", "Save state to file");
         Assert.Equal(bytes, File.ReadAllBytes(file));
     }
 

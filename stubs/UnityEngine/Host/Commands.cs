@@ -2,10 +2,12 @@
 // commands and this turns them into input; tests use the same calls.
 //   click <path> | click <x> <y>   drag <path> <path>   type <path> <text>   select <path> <index>
 //   key <name>   scroll <amount>   wait <seconds>       show                 quit
+//   menu <path> <item> (the editor's context menu of that object)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine.Host
@@ -115,6 +117,7 @@ namespace UnityEngine.Host
                     Runtime.Wait(s);
                     return "";
                 case "show": return Show();
+                case "menu": return words.Length < 3 ? "usage: menu <path> <item>" : Menu(words[1], words[2]);
                 case "quit": Application.Quit(); return "";
                 default:
                     foreach (var handler in Handlers)
@@ -169,6 +172,23 @@ namespace UnityEngine.Host
             if (go.GetComponent<Collider>() == null) return path + " has nothing to click";
             Press(Runtime.input.mousePosition, go);
             return "";
+        }
+
+        /// <summary>Runs the method of the object's behaviours whose [ContextMenu] text is the item, as the editor's menu does.</summary>
+        public static string Menu(string path, string item)
+        {
+            GameObject go = ObjectPath.Resolve(path);
+            if (go == null) return "no object " + path;
+            foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
+                for (Type t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (m.GetParameters().Length == 0 && m.GetCustomAttributes<ContextMenu>().Any(a => a.menuItem == item))
+                        {
+                            try { m.Invoke(b, null); }
+                            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                            return "";
+                        }
+            return path + " has no menu item " + item;
         }
 
         public static string Key(KeyCode key)
