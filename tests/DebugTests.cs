@@ -110,8 +110,8 @@ public class DebugTests
         Play.Start("XenoDebugger");
         Play.Do("wait 1");
         int n = Runtime.LogLines.Count;
-        Assert.Equal("", Play.Do("click XenoDebugger/DoubleTapTest", "click XenoDebugger/DoubleTapTest"));
-        Assert.Equal(new[] { "UnityEngine.EventSystems.PointerEventData", "1", "UnityEngine.EventSystems.PointerEventData", "1" },
-            Runtime.LogLines.Skip(n).Where(l => l == "1" || l.EndsWith("PointerEventData")));
+        Assert.Equal("", Play.Do("click XenoDebugger/DoubleTapTest", "wait 1", "click XenoDebugger/DoubleTapTest", "click XenoDebugger/DoubleTapTest"));
+        const string e = "UnityEngine.EventSystems.PointerEventData";
+        Assert.Equal(new[] { e, "1", e, "1", e, "2" }, Runtime.LogLines.Skip(n).Where(l => l == "1" || l == "2" || l == e));
     }
 }

@@ -82,6 +82,7 @@ namespace UnityEngine.EventSystems
             Commands.Handlers.Add(w => w[0] == "drag" ? Drag(w) : null);
             Commands.Handlers.Add(w => w[0] == "type" ? Type(w) : null);
             Commands.Handlers.Add(w => w[0] == "select" ? Select(w) : null);
+            Runtime.ResetHooks += () => lastClicked = null;
         }
 
         /// <summary>An exception in a handler is logged and the event goes on, as the event system does.</summary>
@@ -100,10 +101,22 @@ namespace UnityEngine.EventSystems
 
         static PointerEventData Data() { return new PointerEventData(EventSystem.current) { position = Runtime.input.mousePosition, clickCount = 1 }; }
 
-        /// <summary>Pointer down, up and click on the object's handlers; true if it has any.</summary>
+        /// <summary>The object clicked last, when, and its count of quick clicks in a row.</summary>
+        static GameObject lastClicked;
+        static float lastClickTime;
+        static int clicks;
+
+        /// <summary>
+        /// Pointer down, up and click on the object's handlers; true if it has any. A click on the object clicked
+        /// last within the double-click time (0.3 s, as the input module has it) counts one more.
+        /// </summary>
         internal static bool Click(GameObject go)
         {
+            clicks = go == lastClicked && Time.unscaledTime - lastClickTime < 0.3f ? clicks + 1 : 1;
+            lastClicked = go;
+            lastClickTime = Time.unscaledTime;
             PointerEventData data = Data();
+            data.clickCount = clicks;
             bool down = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             bool up = Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             return Send<IPointerClickHandler>(go, h => h.OnPointerClick(data)) | down | up;
