@@ -12,26 +12,16 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject?.transform; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public new string name { get { return m_GameObject != null ? m_GameObject.name : base.name; } set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
-        public bool CompareTag(string t) { return gameObject.tag == t; }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public void GetComponentsInChildren<T>(List<T> results) { gameObject.GetComponentsInChildren(results); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { gameObject.GetComponentsInChildren(includeInactive, results); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        { gameObject.SendMessage(methodName, value, options); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        { gameObject.BroadcastMessage(methodName, parameter, options); }
     }
 
     public class Behaviour : Component
@@ -56,7 +46,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool startCalled;
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -70,13 +59,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
         public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
         public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
-
-        public void Invoke(string methodName, float time) { StartCoroutine(Invoker(methodName, time)); }
-        IEnumerator Invoker(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Messages.Call(this, methodName, new object[0]);
-        }
 
         public static void print(object message) { Debug.Log(message); }
     }

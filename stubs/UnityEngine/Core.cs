@@ -15,20 +15,12 @@ namespace UnityEngine
         public static void LogWarning(object message) { Runtime.Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Runtime.Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogErrorFormat(Object context, string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Runtime.Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
-        public static bool isDebugBuild => true;
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -40,22 +32,15 @@ namespace UnityEngine
         public static float deltaTime => Runtime.inFixedUpdate ? Runtime.FixedStep : Runtime.FrameStep;
         public static float fixedDeltaTime { get { return Runtime.FixedStep; } set { } }
         public static float unscaledTime => Runtime.time;
-        public static float unscaledDeltaTime => Runtime.FrameStep;
         public static float realtimeSinceStartup => Runtime.time;
-        public static float timeSinceLevelLoad => Runtime.time - Runtime.levelLoadTime;
-        public static float fixedTime => Runtime.time;
         public static int frameCount => Runtime.frameCount;
-        public static float timeScale { get; set; } = 1f;
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi => 96f;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static bool fullScreen { get; set; }
-        public static int sleepTimeout { get; set; }
     }
 
     public struct Resolution
@@ -82,21 +67,10 @@ namespace UnityEngine
             set { dataPath = value; }
         }
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPathRoot => AppContext.BaseDirectory;
-        public static string temporaryCachePath => Path.GetTempPath();
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static string version => "1.0";
-        public static string productName => "Game";
-        public static string companyName => "";
-        public static string identifier => "game";
-        public static string unityVersion => "5.6.0";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
         public static void Quit() { Runtime.Quit(); }
     }
@@ -107,7 +81,6 @@ namespace UnityEngine
         LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
     }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Unknown = 42 }
 
     public enum KeyCode
     {
@@ -122,10 +95,7 @@ namespace UnityEngine
     {
         public Vector2 position { get; set; }
         public int tapCount { get; set; }
-        public int fingerId { get; set; }
-        public TouchPhase phase { get; set; }
     }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     /// <summary>Input from the start's typed commands (see UnityEngine.Host.Commands): one mouse, the keyboard, no touches.</summary>
     public static class Input
@@ -136,17 +106,8 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && Runtime.input.mouseUpFrame == Runtime.frameCount;
         public static bool GetKeyDown(KeyCode key) => Runtime.input.keyDown.Contains(key) && Runtime.input.keyDownFrame == Runtime.frameCount;
         public static bool GetKeyUp(KeyCode key) => Runtime.input.keyDown.Contains(key) && Runtime.input.keyUpFrame == Runtime.frameCount;
-        public static bool GetKey(KeyCode key) => Runtime.input.keyDown.Contains(key) && Runtime.input.keyUpFrame < Runtime.input.keyDownFrame;
-        public static bool GetKeyDown(string key) => GetKeyDown(Commands.ParseKey(key));
-        public static bool GetKeyUp(string key) => GetKeyUp(Commands.ParseKey(key));
-        public static bool GetButtonDown(string button) => false;
         public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" && Runtime.input.scrollFrame == Runtime.frameCount ? Runtime.input.scroll : 0f;
         public static Touch[] touches => new Touch[0];
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentOutOfRangeException(nameof(index));
-        public static bool anyKeyDown => Runtime.input.keyDownFrame == Runtime.frameCount || GetMouseButtonDown(0);
-        public static bool multiTouchEnabled { get; set; }
-        public static string inputString => "";
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -154,10 +115,7 @@ namespace UnityEngine
     public class PropertyAttribute : Attribute { }
     public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -167,9 +125,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
     public sealed class SelectionBaseAttribute : Attribute { }
-    public sealed class ExecuteInEditMode : Attribute { }
     public sealed class DisallowMultipleComponent : Attribute { }
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 }
 
 namespace UnityEngine.Serialization

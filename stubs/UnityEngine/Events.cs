@@ -81,7 +81,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void Invoke()
         {
             InvokePersistent(new object[0]);
@@ -93,7 +92,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });

@@ -16,34 +16,18 @@ namespace UnityEngine
 
     public sealed class GUISkin : ScriptableObject
     {
-        public Font font;
-        public GUIStyle box = new GUIStyle(), label = new GUIStyle(), textField = new GUIStyle(), textArea = new GUIStyle(),
-            button = new GUIStyle(), toggle = new GUIStyle(), window = new GUIStyle(),
+        public GUIStyle label = new GUIStyle(), button = new GUIStyle(),
             horizontalSlider = new GUIStyle(), horizontalSliderThumb = new GUIStyle(),
-            verticalSlider = new GUIStyle(), verticalSliderThumb = new GUIStyle(),
-            horizontalScrollbar = new GUIStyle(), horizontalScrollbarThumb = new GUIStyle(),
-            verticalScrollbar = new GUIStyle(), verticalScrollbarThumb = new GUIStyle(), scrollView = new GUIStyle();
+            verticalScrollbar = new GUIStyle(), verticalScrollbarThumb = new GUIStyle();
     }
 
     [Serializable]
     public class GUIStyle
     {
-        public string name = "";
         public int fontSize;
         public float fixedWidth, fixedHeight;
-        public bool wordWrap, richText = true, stretchWidth, stretchHeight;
-        public RectOffset padding = new RectOffset(), margin = new RectOffset(), border = new RectOffset();
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
+        public RectOffset padding = new RectOffset();
         public GUIStyle() { }
-        public GUIStyle(GUIStyle other)
-        {
-            if (other == null) return;
-            name = other.name; fontSize = other.fontSize; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
-            wordWrap = other.wordWrap; richText = other.richText; padding = other.padding; margin = other.margin; border = other.border;
-            fontStyle = other.fontStyle; alignment = other.alignment;
-        }
-        public static implicit operator GUIStyle(string name) { return new GUIStyle { name = name }; }
     }
 
     [Serializable]
@@ -52,20 +36,12 @@ namespace UnityEngine
         public int left, right, top, bottom;
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 
     public class GUIContent
     {
         public string text = "", tooltip = "";
-        public Texture image;
-        public GUIContent() { }
-        public GUIContent(string text) { this.text = text ?? ""; }
         public GUIContent(string text, string tooltip) { this.text = text ?? ""; this.tooltip = tooltip ?? ""; }
-        public GUIContent(Texture image) { this.image = image; }
-        public GUIContent(string text, Texture image, string tooltip) { this.text = text ?? ""; this.image = image; this.tooltip = tooltip ?? ""; }
-        public static GUIContent none => new GUIContent();
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -87,16 +63,10 @@ namespace UnityEngine
             set { current = value; }
         }
         public static string tooltip { get; set; } = "";
-        public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
-        public static bool changed { get; set; }
 
         internal static void BeginFrame() { Drawn.Clear(); Drawn.AddRange(drawing); drawing.Clear(); }
         internal static void BeginCall() { tooltip = ""; current = null; GUILayout.top = 0; }
-        internal static void EndFrameForShow() { }
 
         /// <summary>The pointer in GUI coordinates (from the top left).</summary>
         internal static Vector2 Pointer => new Vector2(Runtime.input.mousePosition.x, Screen.height - Runtime.input.mousePosition.y);
@@ -109,24 +79,11 @@ namespace UnityEngine
         internal static void Record(string kind, Rect r, string text) { drawing.Add("GUI " + kind + " " + Describe(r) + ": " + text); }
 
         public static void Label(Rect position, string text) { Record("label", position, text ?? ""); }
-        public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
-        public static void Label(Rect position, GUIContent content) { Label(position, content.text); }
-        public static void Box(Rect position, string text) { Record("box", position, text ?? ""); }
-        public static void DrawTexture(Rect position, Texture image) { }
-
-        public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text)); }
-        public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text)); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Button(position, content); }
         public static bool Button(Rect position, GUIContent content)
         {
             if (position.Contains(Pointer) && !string.IsNullOrEmpty(content.tooltip)) tooltip = content.tooltip;
             Record("button", position, content.text + (string.IsNullOrEmpty(content.tooltip) ? "" : " [" + content.tooltip + "]"));
             return Clicked(position);
-        }
-        public static bool Toggle(Rect position, bool value, string text)
-        {
-            Record("toggle", position, text + " " + value);
-            return Clicked(position) ? !value : value;
         }
     }
 

@@ -186,11 +186,7 @@ namespace UnityEngine
 
     public class AudioClip : Object { }
     public class AudioBehaviour : Behaviour { }
-    public sealed class AudioSource : AudioBehaviour
-    {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-    }
+    public sealed class AudioSource : AudioBehaviour { }
 
     /// <summary>Simulates no particles: the modules are live views of the values the system holds.</summary>
     public sealed class ParticleSystem : Component

@@ -97,9 +97,7 @@ namespace UnityEngine
         sealed class LocalUser : ILocalUser
         {
             public string id => "0";
-            public string userName => "";
             public bool authenticated => false;
-            public void Authenticate(Action<bool> callback) { callback(false); }
         }
         static readonly ILocalUser user = new LocalUser();
 
@@ -116,12 +114,10 @@ namespace UnityEngine.SocialPlatforms
     public interface IUserProfile
     {
         string id { get; }
-        string userName { get; }
     }
     public interface ILocalUser : IUserProfile
     {
         bool authenticated { get; }
-        void Authenticate(Action<bool> callback);
     }
     public interface IAchievement
     {

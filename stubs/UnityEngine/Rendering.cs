@@ -19,7 +19,6 @@ namespace UnityEngine
         }
         internal static string NameOf(int id) { return ids.FirstOrDefault(p => p.Value == id).Key; }
         public static void SetGlobalFloat(int id, float value) { globals[id] = value; }
-        public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = value; }
     }
 
     public class Texture : Object
@@ -57,12 +56,9 @@ namespace UnityEngine
             foreach (var p in source.textures) textures[p.Key] = p.Value;
         }
 
-        public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public int renderQueue { get; set; }
 
         public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
         public Vector2 GetTextureOffset(string name) { return offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero; }
@@ -72,12 +68,8 @@ namespace UnityEngine
         public void SetColor(int id, Color value) { SetColor(Shader.NameOf(id) ?? id.ToString(), value); }
         public Color GetColor(string name) { return colors.TryGetValue(name, out Color v) ? v : Color.white; }
         public Color GetColor(int id) { return GetColor(Shader.NameOf(id) ?? id.ToString()); }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public void SetFloat(int id, float value) { SetFloat(Shader.NameOf(id) ?? id.ToString(), value); }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
         public void SetTexture(string name, Texture value) { textures[name] = value; }
         public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture v) ? v : null; }
-        public bool HasProperty(string name) { return true; }
     }
 
     public class Renderer : Component
@@ -85,8 +77,6 @@ namespace UnityEngine
         public Material m_Material;
         [NonSerialized] bool instanced;
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         /// <summary>The renderer's own material: copied from the shared one on first use, as the engine does.</summary>
         public Material material
@@ -102,27 +92,18 @@ namespace UnityEngine
             }
             set { m_Material = value; instanced = true; }
         }
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; instanced = false; } }
-        public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
-        public Material[] sharedMaterials { get { return new[] { m_Material }; } set { sharedMaterial = value.FirstOrDefault(); } }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
     }
-    public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
-    public class MeshCollider : Collider { }
 
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
@@ -156,7 +137,6 @@ namespace UnityEngine
                 }
             return keys[keys.Length - 1].value;
         }
-        public int length => keys.Length;
     }
 
     public class Motion : Object { }
@@ -169,7 +149,6 @@ namespace UnityEngine
         public List<Curve> curves = new List<Curve>();
         public bool legacy { get; set; }
         public WrapMode wrapMode { get; set; }
-        public float frameRate { get; set; } = 60;
         public float length => m_Length;
 
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
@@ -183,11 +162,10 @@ namespace UnityEngine
     {
         public string name;
         public AnimationClip clip;
-        public float time, speed = 1, weight = 1;
+        public float time, speed = 1;
         public bool enabled;
         public WrapMode wrapMode;
         public float length => clip ? clip.length : 0;
-        public float normalizedTime { get { return length > 0 ? time / length : 1; } set { time = value * length; } }
     }
 
     /// <summary>The legacy animation component: plays named clips for their length, queues, stops.</summary>
@@ -203,8 +181,6 @@ namespace UnityEngine
 
         public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public bool isPlaying => playing != null;
-        public bool IsPlaying(string name) { return playing != null && playing.name == name; }
-        public int GetClipCount() { return m_Clips.Count; }
         /// <summary>The clip playing now, for tests and `show`.</summary>
         public string Current => playing?.name;
 
@@ -226,7 +202,6 @@ namespace UnityEngine
             m_Clips.RemoveAll(c => c && c.name == newName);
             m_Clips.Add(clip);
         }
-        public void RemoveClip(string name) { m_Clips.RemoveAll(c => c && c.name == name); }
 
         void Awake()
         {
@@ -239,8 +214,6 @@ namespace UnityEngine
         void OnDisable() { Stop(); }
 
         public bool Play() { return m_Clip ? Play(m_Clip.name) : false; }
-        public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string animation, PlayMode mode) { return Play(animation); }
         public bool Play(string animation)
         {
             AnimationClip c = GetClip(animation) ?? (m_Clip && m_Clip.name == animation ? m_Clip : null);
@@ -262,13 +235,8 @@ namespace UnityEngine
             this.queue.Add(animation);
             return this[animation];
         }
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void Stop() { playing = null; queue.Clear(); }
-        public void Stop(string name) { if (IsPlaying(name)) Stop(); }
         public void Rewind() { if (playing != null) { playing.time = 0; Apply(); } }
-        public void Rewind(string name) { if (IsPlaying(name)) Rewind(); }
-        public void Sample() { Apply(); }
 
         void Tick()
         {
@@ -311,7 +279,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
         public static int GetMask(params string[] layerNames)
         {
             int m = 0;

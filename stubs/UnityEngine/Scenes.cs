@@ -13,14 +13,8 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
-        public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.isLoaded;
         public int handle => data?.handle ?? 0;
-        public int rootCount => data?.roots.Count ?? 0;
-        public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects() { return data?.roots.Where(g => !g.destroyed).ToArray() ?? new GameObject[0]; }
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
         public override bool Equals(object o) => o is Scene s && s.data == data;
         public override int GetHashCode() => handle;
     }
@@ -33,10 +27,7 @@ namespace UnityEngine.SceneManagement
 
         static SceneManager() { Runtime.ResetHooks += () => { sceneLoaded = null; sceneUnloaded = null; }; }
 
-        public static int sceneCount => Runtime.scenes.Count(s => s != Runtime.ddolScene);
-        public static Scene GetActiveScene() { return new Scene(Runtime.activeScene); }
         public static Scene GetSceneByName(string name) { return new Scene(Runtime.scenes.FirstOrDefault(s => s.name == name)); }
-        public static Scene GetSceneAt(int index) { return new Scene(Runtime.scenes.Where(s => s != Runtime.ddolScene).ElementAt(index)); }
         public static bool SetActiveScene(Scene scene) { Runtime.SetActive(scene.data); return scene.isLoaded; }
         public static Scene CreateScene(string sceneName) { return new Scene(Runtime.CreateScene(sceneName)); }
 
@@ -45,15 +36,12 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Runtime.QueueLoad(sceneName, mode, null); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
             Runtime.QueueLoad(sceneName, mode, op);
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene)
@@ -67,7 +55,6 @@ namespace UnityEngine.SceneManagement
             op.Complete();
             return op;
         }
-        public static bool UnloadScene(string sceneName) { return UnloadSceneAsync(sceneName).isDone; }
 
         static string NameOf(int index) { return index >= 0 && index < Runtime.BuildScenes.Count ? Runtime.BuildScenes[index] : "#" + index; }
     }

@@ -27,8 +27,5 @@ namespace TMPro
     public class TMP_FontAsset : TMP_Asset { }
 
     [Serializable]
-    public struct VertexGradient
-    {
-        public Color topLeft, topRight, bottomLeft, bottomRight;
-    }
+    public struct VertexGradient { }
 }

@@ -258,7 +258,6 @@ namespace UnityEngine.UI
     {
         public Font m_Font;
         protected string m_Text = "";
-        protected readonly UIVertex[] m_TempVerts = new UIVertex[4];
         static Font builtin;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
@@ -441,14 +440,13 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable, IShowable
     {
-        [Serializable] public class OptionData { public string text = ""; public Sprite image; }
+        [Serializable] public class OptionData { public string text = ""; }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public List<OptionData> m_Options = new List<OptionData>();
         public DropdownEvent m_OnValueChanged = new DropdownEvent();
         public int m_Value;
 
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         /// <summary>Kept within the options; a change raises onValueChanged.</summary>
         public int value
         {

@@ -47,7 +47,6 @@ namespace UnityEngine.Host
 
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
-        public static float levelLoadTime { get; private set; }
         internal static bool inFixedUpdate;
         public static InputState input = new InputState();
 
@@ -79,7 +78,7 @@ namespace UnityEngine.Host
             scenes.Clear(); activeScene = loadingScene = ddolScene = null;
             SceneBuilders.Clear(); BuildScenes.Clear();
             LogLines.Clear(); QuitRequested = false;
-            time = 0; frameCount = 0; levelLoadTime = 0; input = new InputState();
+            time = 0; frameCount = 0; input = new InputState();
             ResetHooks?.Invoke();
         }
         /// <summary>Engine parts that keep static state (prefs, resources, GUI) clear it here.</summary>
@@ -319,7 +318,6 @@ namespace UnityEngine.Host
             try { builder(); }
             finally { loadingScene = previous; }
             EndBatch(true, true);
-            levelLoadTime = time;
             op?.Complete();
             SceneManager.RaiseSceneLoaded(new Scene(scene), mode);
         }
