@@ -1,6 +1,6 @@
 // Stand-in of Photon PUN (see README.md): the in-process cloud that online mode talks to, holding this process's
 // rooms and online players. Photon's servers are not rebuilt: no other client runs here, so the public calls
-// below, for tests, stand for the other clients and for the network.
+// below, for tests, stand for the other clients.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -12,16 +12,7 @@ public static class PhotonCloud
     internal static readonly List<Room> rooms = new List<Room>();
     internal static readonly List<PhotonPlayer> online = new List<PhotonPlayer>();
 
-    /// <summary>For tests: while false, connecting fails (OnFailedToConnectToPhoton, then OnDisconnectedFromPhoton).</summary>
-    public static bool Reachable = true;
-
-    /// <summary>For tests: the rooms now in the cloud, hidden ones included.</summary>
-    public static IList<Room> Rooms { get { return rooms.AsReadOnly(); } }
-
-    /// <summary>For tests: the players in a room, in the order they joined.</summary>
-    public static IList<PhotonPlayer> PlayersIn(Room room) { return room.players.AsReadOnly(); }
-
-    internal static void Clear() { rooms.Clear(); online.Clear(); Reachable = true; }
+    internal static void Clear() { rooms.Clear(); online.Clear(); }
 
     internal static Room Find(string name) { return rooms.FirstOrDefault(r => r.name == name); }
 
@@ -54,16 +45,13 @@ public static class PhotonCloud
         return PhotonNetwork.DoInstantiate(prefabName, Vector3.zero, Quaternion.identity, data, owner.ID);
     }
 
-    /// <summary>For tests: that client goes offline; leaving this client's room sends OnPhotonPlayerDisconnected, and
-    /// OnMasterClientSwitched if it was the master client.</summary>
-    public static void RemovePlayer(PhotonPlayer player)
+    /// <summary>That client goes offline (kicked by this master client); leaving this client's room sends
+    /// OnPhotonPlayerDisconnected, and OnMasterClientSwitched if it was the master client.</summary>
+    internal static void RemovePlayer(PhotonPlayer player)
     {
         online.Remove(player);
         Leave(player);
     }
-
-    /// <summary>For tests: this client's connection drops (OnConnectionFail, then OnDisconnectedFromPhoton).</summary>
-    public static void DropConnection(DisconnectCause cause) { PhotonNetwork.Drop(cause); }
 
     internal static void Leave(PhotonPlayer player)
     {

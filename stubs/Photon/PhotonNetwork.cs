@@ -132,13 +132,6 @@ public static class PhotonNetwork
         Later(() =>
         {
             if (state != ClientState.ConnectingToMasterserver) return;
-            if (!PhotonCloud.Reachable)
-            {
-                state = ClientState.Disconnected;
-                Runtime.SendToAll("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
-                Runtime.SendToAll("OnDisconnectedFromPhoton");
-                return;
-            }
             player.userId = AuthValues != null ? AuthValues.UserId : null;
             PhotonCloud.online.Add(player);
             state = ClientState.ConnectedToMaster;
@@ -181,16 +174,6 @@ public static class PhotonNetwork
             state = ClientState.Disconnected;
             Runtime.SendToAll("OnDisconnectedFromPhoton");
         });
-    }
-
-    /// <summary>The connection drops (a test's call through PhotonCloud.DropConnection).</summary>
-    internal static void Drop(DisconnectCause cause)
-    {
-        if (offline || !connected) return;
-        LeaveCloud();
-        state = ClientState.Disconnected;
-        Runtime.SendToAll("OnConnectionFail", cause);
-        Runtime.SendToAll("OnDisconnectedFromPhoton");
     }
 
     static void LeaveCloud()

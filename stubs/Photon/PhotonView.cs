@@ -175,7 +175,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get { return write; } }
-    public object[] ToArray() { return data.ToArray(); }
 
     public void Serialize(ref int value) { Serialize<int>(ref value); }
     public void Serialize(ref bool value) { Serialize<bool>(ref value); }

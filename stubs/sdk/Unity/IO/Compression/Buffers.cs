@@ -29,9 +29,6 @@ namespace Unity.IO.Compression
             byteBuffer = output;
         }
 
-        /// <summary>The bytes written so far.</summary>
-        internal int BytesWritten { get { return pos; } }
-
         internal int FreeBytes { get { return byteBuffer.Length - pos; } }
 
         /// <summary>The bytes the pending bits will take once flushed.</summary>
