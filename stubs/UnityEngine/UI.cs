@@ -82,6 +82,7 @@ namespace UnityEngine.EventSystems
             Commands.Handlers.Add(w => w[0] == "drag" ? Drag(w) : null);
             Commands.Handlers.Add(w => w[0] == "type" ? Type(w) : null);
             Commands.Handlers.Add(w => w[0] == "select" ? Select(w) : null);
+            Runtime.ResetHooks += () => lastClicked = null;
         }
 
         /// <summary>An exception in a handler is logged and the event goes on, as the event system does.</summary>
@@ -100,10 +101,22 @@ namespace UnityEngine.EventSystems
 
         static PointerEventData Data() { return new PointerEventData(EventSystem.current) { position = Runtime.input.mousePosition, clickCount = 1 }; }
 
-        /// <summary>Pointer down, up and click on the object's handlers; true if it has any.</summary>
+        /// <summary>The object clicked last, when, and its count of quick clicks in a row.</summary>
+        static GameObject lastClicked;
+        static float lastClickTime;
+        static int clicks;
+
+        /// <summary>
+        /// Pointer down, up and click on the object's handlers; true if it has any. A click on the object clicked
+        /// last within the double-click time (0.3 s, as the input module has it) counts one more.
+        /// </summary>
         internal static bool Click(GameObject go)
         {
+            clicks = go == lastClicked && Time.unscaledTime - lastClickTime < 0.3f ? clicks + 1 : 1;
+            lastClicked = go;
+            lastClickTime = Time.unscaledTime;
             PointerEventData data = Data();
+            data.clickCount = clicks;
             bool down = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             bool up = Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             return Send<IPointerClickHandler>(go, h => h.OnPointerClick(data)) | down | up;
@@ -245,7 +258,6 @@ namespace UnityEngine.UI
     {
         public Font m_Font;
         protected string m_Text = "";
-        protected readonly UIVertex[] m_TempVerts = new UIVertex[4];
         static Font builtin;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
@@ -428,14 +440,13 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable, IShowable
     {
-        [Serializable] public class OptionData { public string text = ""; public Sprite image; }
+        [Serializable] public class OptionData { public string text = ""; }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public List<OptionData> m_Options = new List<OptionData>();
         public DropdownEvent m_OnValueChanged = new DropdownEvent();
         public int m_Value;
 
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         /// <summary>Kept within the options; a change raises onValueChanged.</summary>
         public int value
         {
