@@ -36,7 +36,8 @@ public class AbilityTests
 
     /// <summary>The solo game as far as its start: the debug scene starts it at that round in that weather, seeds the first
     /// item decks, puts the enemies on top of the round's hive deck and the trashed cards in the discard pile; the
-    /// expansions are paid (by the test's own MarkPaid) and chosen in the create dialog.</summary>
+    /// expansions chosen in the create dialog, the core and every expansion holding a seeded card are paid (by the test's
+    /// own MarkPaid).</summary>
     internal static void Open(string division, int round, int difficulty, CardID[] items, CardID[] enemies, CardID[] trashed, Weather weather, ExpansionID[] expansions)
     {
         typeof(ExpansionManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
@@ -45,12 +46,20 @@ public class AbilityTests
         d.debugWeather = weather; d.debugWave = (round + 2) / 3; d.debugRound = round;
         d.debugItemCards = items.ToList(); d.debugEnemyCards = enemies.ToList(); d.debugTrashedCards = trashed.ToList();
         Play.Do("wait 3", "click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1");
-        foreach (ExpansionID e in expansions.Append(ExpansionID.ONSLAUGHT)) UnityEngine.Purchasing.StoreStandIn.MarkPaid(ExpansionManager.GetByID(e).unibillID);
+        CardID[] seeded = items.Concat(enemies).Concat(trashed).ToArray();
+        foreach (Expansion e in ExpansionManager.AllExpansions())
+        {
+            var ids = new List<CardID>();
+            e.GetAllCardIDs(ids);
+            if (e.id == ExpansionID.ONSLAUGHT || expansions.Contains(e.id) || ids.Intersect(seeded).Any()) UnityEngine.Purchasing.StoreStandIn.MarkPaid(e.unibillID);
+        }
         Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1");
+        // The core chosen, else ONSLAUGHT (the dialog shows DREADMIRE once that is paid).
         const string core = "MenuCanvas/CreateGameDialog(Clone)/Layout/CoreGame";
-        foreach (ExpansionID e in expansions)
-            Play.Do(ExpansionManager.GetByID(e).IsCore ? "select " + core + " " + Play.Find(core).GetComponent<UnityEngine.UI.Dropdown>().options.FindIndex(o => o.text.StartsWith(e + " "))
-                : "click " + ObjectPath.Of(UnityEngine.Object.FindObjectsOfType<ExpansionSelectionButton>().First(b => b.Expansion.id == e).gameObject));
+        ExpansionID box = expansions.Where(e => ExpansionManager.GetByID(e).IsCore).DefaultIfEmpty(ExpansionID.ONSLAUGHT).First();
+        Play.Do("select " + core + " " + Play.Find(core).GetComponent<UnityEngine.UI.Dropdown>().options.FindIndex(o => o.text.Split(' ')[0] == box.ToString()));
+        foreach (ExpansionID e in expansions.Where(e => !ExpansionManager.GetByID(e).IsCore))
+            Play.Do("click " + ObjectPath.Of(UnityEngine.Object.FindObjectsOfType<ExpansionSelectionButton>().First(b => b.Expansion.id == e).gameObject));
         Play.Do("select MenuCanvas/CreateGameDialog(Clone)/Layout/Difficulty " + difficulty,
             "click MenuCanvas/CreateGameDialog(Clone)/OK", "wait 1", "click MenuCanvas/SoloLobby/Slot1/Division/Select", "wait 1");
         GameObject button = UnityEngine.Object.FindObjectsOfType<DivisionSelectionButton>().First(b => b.buttonTitle.text == division).gameObject;

@@ -248,6 +248,7 @@ public class OnlineTests
     {
         AddRoom("Bob's Game", "1");
         AnnInTheLobby();
+        StoreStandIn.MarkPaid(ExpansionManager.GetByID(ExpansionID.DREADMIRE).unibillID);
         Room cid = AddRoom("Cid's Game", "2");
         Play.Do("click " + Lobby + "JoinGameMenu", "wait 1");
         Assert.Contains("CID'S GAME", Play.Do("show"));
@@ -258,7 +259,7 @@ public class OnlineTests
         Assert.Contains("MenuCanvas/JoinGameMenu/Games/Content/GamePanel(Clone)/Name: CID'S GAME", shown);
         Assert.DoesNotContain("BOB'S GAME", shown);
         Play.Do("click MenuCanvas/JoinGameMenu/Games/Content/GamePanel(Clone)", "click MenuCanvas/JoinGameMenu/JoinGame", "wait 1");
-        Assert.Equal(cid.name, PhotonNetwork.room.name);   // this list joins without the unlock check
+        Assert.Equal(cid.name, PhotonNetwork.room.name);
     }
 
     // ---------------------------------------------------------------- game lobby (J13)

@@ -83,6 +83,7 @@ public class SaveTests : IClassFixture<SaveRun>
             EasySerializer.SerializeObjectToFile(state, SaveRun.File(data));
         }
         SaveRun.Boot(data);
+        UnityEngine.Purchasing.StoreStandIn.MarkPaid("expansion.onslaught");
         Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1");
         return data;
     }
