@@ -119,8 +119,11 @@ public class AbilitiesBuffTests
         Until(() => Game.combatPhase == CombatPhase.FIGHT, false);
         Until(() => Game.combatPhase != CombatPhase.FIGHT, false);
         Assert.Equal(7 + 1 + 1, hk.power);                                  // the fight over: Templar (TemplarBuff, with a weapon) +1, Hunter Killer (HunterKillerBuff, the Tyrant died) +1
+        Until(() => Div.lane.hiveLane[0] == swarmer, false);
+        Assert.False(swarmer.revealed);
+        var before = (havoc.power, havoc.hp);                               // the Tyrant's buff went with it
         Faced(swarmer);
-        Assert.Equal((2, 2), (havoc.power, havoc.hp));                      // Swarmer, BuffNextAbility: the enemy behind +1/+1 (the Tyrant's buff went with it)
+        Assert.Equal((before.power + 1, before.hp + 1), (havoc.power, havoc.hp)); // Swarmer, BuffNextAbility: the enemy behind +1/+1 at its reveal
         Faced(havoc);
         Assert.Equal((3, 2), (havoc.power, havoc.hp));                      // Havoc, HavocAbility hands out a BuffAbility: every enemy of its lane +1 power
         NoFaults();
@@ -176,7 +179,7 @@ public class AbilitiesBuffTests
         Done();
         // Round 2: a Ranger, the Brigadier General and a Ranger; a Demolition Charge reveals the Juggernaut and kills the two enemies before it.
         List<Card> b = BuyAndDeploy(CardID.DEMOLITION_CHARGE, CardID.RANGER, CardID.RANGER);
-        Card ranger = b[2];
+        Card ranger = b[2], shot = null;
         Deploy(b[1], 0); Deploy(hero, 1); Deploy(ranger, 2);
         Done();
         Until(() => Div.lane.hiveLane.Count == 4, false);
@@ -189,12 +192,12 @@ public class AbilitiesBuffTests
         for (int i = 0; i < 100 && ranger.power == 2; i++)
         {
             Ability aim = GameController.targetingAbility;
-            if (aim is BrigadierGeneralAbility) Play.Do("click " + PathOf(Div.lane.hiveLane.cards.Last(aim.CanTarget)), "wait 0.5");
+            if (aim is BrigadierGeneralAbility) Play.Do("click " + PathOf(shot = Div.lane.hiveLane.cards.Last(aim.CanTarget)), "wait 0.5");
             else if (!Xenoshyft.Player.Ready && InGameUI.instance.doneButton.interactable) Play.Do("key Space");
             Play.Do("wait 0.1");
         }
         Assert.Equal((3, 3), (ranger.power, ranger.hp));                    // Brigadier General, BrigadierGeneralAbility: she attacks, the other troops +1/+1
-        Assert.True(Div.lane.hiveLane.cards.Last().damage > 0);             // and the enemy she aimed at takes her power in damage
+        Assert.Equal((CardID.GATHERER, true), (shot.id, shot.IsDead));      // and the enemy she aimed at, at the back of the lane, is killed by her shot
         NoFaults();
     }
 }

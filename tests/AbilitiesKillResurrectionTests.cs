@@ -81,9 +81,9 @@ public class AbilitiesKillResurrectionTests
         Until(() => Reaction);
         Cast(stasis, devourer);
         Assert.Equal((true, devourer), (devourer.revealCanceled, Div.lane.hiveLane.cards.Last()));
-        // The Venom Spitter (KillOnDamageAbility) kills the Ranger that survived its hit of 1.
+        // The Venom Spitter (KillOnDamageAbility) kills the Ranger that survived its hit of 1, before the Puppeteer fights.
         Until(() => ranger.IsDead || ranger.IsInTrash);
-        Assert.Equal((1, ranger.hp), (spitter.power, ranger.damage));
+        Assert.Equal((1, ranger.hp, 0), (spitter.power, ranger.damage, puppeteer.combatsThisRound));
         // The Grim Reaper (GrimReaperAbility) and the Militia leave their slots: 1 damage to an enemy of the lane for each.
         Reap(devourer, puppeteer);
         Assert.Equal((1, 1), (devourer.damage, puppeteer.damage));

@@ -201,11 +201,13 @@ public class AbilitiesMovementCardsTests
     {
         Begin("ARMORY", 1, new[] { CardID.ARACHNE }, new[] { CardID.DEVOURER, CardID.DEVOURER, CardID.DEVOURER }, new CardID[0], ExpansionID.DREADMIRE);
         foreach (Card r in Div.hand.cards.Where(c => c.type == CardType.RESOURCE).ToList()) Play.Do("drag " + PathOf(r) + " " + Table, "wait 0.2");
-        // The Armory's first ability (DiscountedPurchaseAbility) buys the Arachne (armor) for 1 less: it joins the hand.
+        // The Armory's first ability (DiscountedPurchaseAbility) buys the Arachne (armor) for 1 less: it joins the hand, its
+        // cost lowered by 1 for the round.
         Card arachne = Game.itemDecks.First(k => k.TopCard && k.TopCard.id == CardID.ARACHNE).TopCard;
+        int cost = arachne.cost;
         UseDivisionAbility(0);
         Click(arachne);
-        Assert.Same(Div.hand, arachne.container);
+        Assert.Equal((Div.hand, cost - 1), (arachne.container, arachne.cost));
         Done();
         Card militia = InHand(CardID.SWAMP_MILITIA);
         Deploy(militia, 0); Deploy(arachne, 0);
