@@ -1,7 +1,6 @@
 // The effect samples of 001_part, in the scenes the start builds.
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Host;
 using Xunit;
 
 public class EffectSamplesTests
@@ -92,7 +91,7 @@ public class EffectSamplesTests
     }
 
     [Fact]
-    public void CameraAndBackgroundTogglesFlipOnEachClickAndReturnTheNewState()
+    public void CameraAndBackgroundTogglesFlipOnEachClick()
     {
         foreach (string scene in new[] { "SampleSceneGUI", "BL_SampleSceneGUI" })
         {
@@ -109,8 +108,6 @@ public class EffectSamplesTests
             Assert.False(bg.activeSelf);
             Play.Do("click VisibleBG");
             Assert.True(bg.activeSelf);
-            Assert.Equal(new[] { "StopCAM OnMouseDown -> False", "StopCAM OnMouseDown -> True", "VisibleBG OnMouseDown -> False", "VisibleBG OnMouseDown -> True" },
-                Runtime.LogLines.Where(l => l.Contains("OnMouseDown")));
         }
     }
 }

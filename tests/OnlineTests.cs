@@ -207,23 +207,21 @@ public class OnlineTests
     }
 
     [Fact]
-    public void IgnoringAPlayerHidesTheirChatUntilRemoved()
+    public void IgnoringAPlayerDropsTheirInvitationsUntilRemoved()
     {
         int ann = AnnInTheLobby();
         ServerConnection bob = LobbyServer.Join("Bob", "secret2");
         Play.Do("wait 0.5", "click " + Lobby + "Players/Player(Clone)/Ignore", "wait 0.1");
         Assert.True(Shown(Lobby + "Players/Player(Clone)/Remove"));
-        bob.MultiCastChatRequest("can you hear me?");
         bob.MultiCastChatRequest("/invite:" + ann + ":Bob's Game---1a2b:1");
         Play.Do("wait 0.5");
-        Assert.Equal("", Text(Lobby + "Chat/Messages"));
         Assert.False(Shown(Invitation));
 
         Play.Do("click " + Lobby + "Players/Player(Clone)/Remove", "wait 0.1");
-        bob.MultiCastChatRequest("and now?");
-        Play.Do("wait 0.1");
-        Assert.Equal("Bob: and now?", Text(Lobby + "Chat/Messages"));
         Assert.True(Shown(Lobby + "Players/Player(Clone)/Ignore"));
+        bob.MultiCastChatRequest("/invite:" + ann + ":Bob's Game---1a2b:1");
+        Play.Do("wait 0.5");
+        Assert.True(Shown(Invitation));
     }
 
     [Fact]

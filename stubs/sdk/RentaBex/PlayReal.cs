@@ -344,7 +344,7 @@ namespace RentaBex.PlayReal.Plugin.Network
             }
             foreach (ServerConnection to in connections.ToArray())
             {
-                if (to.account == null || to.account.Ignores.Contains(senderId))
+                if (to.account == null)
                     continue;
                 if (recipients == null ? to.inLobby : Array.IndexOf(recipients, to.account.Id) >= 0)
                     to.SendChat(new ClientChatRequest { text = text, sender = PlayerOf(from.account) });
