@@ -15,6 +15,7 @@ public class AbilityTests
     internal static Division Div => Division.activeDivision;
     internal static string Hand => ObjectPath.Of(Div.hand.view.gameObject);
     internal static string Slot(int i) => ObjectPath.Of(Div.lane.nortecSlots[i].gameObject);
+    /// <summary>The path of a card's view; a view whose siblings share its name (copies in a pile) is named apart first.</summary>
     internal static string PathOf(Card c)
     {
         GameObject v = c.view.gameObject;

@@ -18,13 +18,7 @@ public class DebugTests
             .Single(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item).Invoke(target, null);
     }
 
-    /// <summary>The path of a card's view; a view whose siblings share its name (copies in a pile) is named apart first.</summary>
-    static string PathOf(Card c)
-    {
-        GameObject v = c.view.gameObject;
-        if (v.transform.parent.Cast<Transform>().Count(t => t.name == v.name) > 1) v.name += "#" + c.photonView.viewID;
-        return ObjectPath.Of(v);
-    }
+    static string PathOf(Card c) => AbilityTests.PathOf(c);
 
     static string Text(string path) => Play.Find(path).GetComponent<UnityEngine.UI.Text>().text;
 

@@ -57,12 +57,7 @@ public class SaveRun
         Assert.Equal(phase, Game.currentPhase);
     }
 
-    public static string PathOf(Card c)
-    {
-        GameObject v = c.view.gameObject;
-        if (v.transform.parent.Cast<Transform>().Count(t => t.name == v.name) > 1) v.name += "#" + c.photonView.viewID;
-        return ObjectPath.Of(v);
-    }
+    public static string PathOf(Card c) => AbilityTests.PathOf(c);
 }
 
 public class SaveTests : IClassFixture<SaveRun>

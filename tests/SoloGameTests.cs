@@ -14,7 +14,7 @@ public class SoloGameTests
 
     static Division Div => Division.activeDivision;
     static string PathOf(Component c) => ObjectPath.Of(c.gameObject);
-    static string PathOf(Card c) => ObjectPath.Of(c.view.gameObject);
+    static string PathOf(Card c) => AbilityTests.PathOf(c);
     /// <summary>A text of the HUD as the next frame shows it (it is redrawn every fixed step).</summary>
     static string Label(string name)
     {

@@ -16,13 +16,7 @@ public class TutorialTests
     static Division Div => Division.activeDivision;
     static Division Ally => Game.instance.divisions.First(d => d != Div);
 
-    /// <summary>The path of a card's view; a view whose siblings share its name (copies in a pile) is named apart first.</summary>
-    static string PathOf(Card c)
-    {
-        GameObject v = c.view.gameObject;
-        if (v.transform.parent.Cast<Transform>().Count(t => t.name == v.name) > 1) v.name += "#" + c.photonView.viewID;
-        return ObjectPath.Of(v);
-    }
+    static string PathOf(Card c) => AbilityTests.PathOf(c);
 
     static string Slot(Division d, int i) => ObjectPath.Of(d.lane.nortecSlots[i].gameObject);
     static string Hand => ObjectPath.Of(Div.hand.view.gameObject);
