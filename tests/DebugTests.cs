@@ -13,13 +13,7 @@ public class DebugTests
     /// <summary>Runs the method a [ContextMenu] attribute marks with that item through the start's menu command, as the editor's menu does.</summary>
     static void ContextMenu(string path, string item) { Assert.Equal("", Play.Do("menu " + path + " " + item)); }
 
-    /// <summary>The path of a card's view; a view whose siblings share its name (copies in a pile) is named apart first.</summary>
-    static string PathOf(Card c)
-    {
-        GameObject v = c.view.gameObject;
-        if (v.transform.parent.Cast<Transform>().Count(t => t.name == v.name) > 1) v.name += "#" + c.photonView.viewID;
-        return ObjectPath.Of(v);
-    }
+    static string PathOf(Card c) => AbilityTests.PathOf(c);
 
     static string Text(string path) => Play.Find(path).GetComponent<UnityEngine.UI.Text>().text;
 

@@ -66,12 +66,7 @@ public class SaveRun
         Assert.Equal(phase, Game.currentPhase);
     }
 
-    public static string PathOf(Card c)
-    {
-        GameObject v = c.view.gameObject;
-        if (v.transform.parent.Cast<Transform>().Count(t => t.name == v.name) > 1) v.name += "#" + c.photonView.viewID;
-        return ObjectPath.Of(v);
-    }
+    public static string PathOf(Card c) => AbilityTests.PathOf(c);
 }
 
 public class SaveTests : IClassFixture<SaveRun>
@@ -92,6 +87,7 @@ public class SaveTests : IClassFixture<SaveRun>
             EasySerializer.SerializeObjectToFile(state, SaveRun.File(data));
         }
         SaveRun.Boot(data);
+        UnityEngine.Purchasing.StoreStandIn.MarkPaid("expansion.onslaught");
         Play.Do("click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/SoloPlay", "wait 1");
         return data;
     }
