@@ -13,7 +13,6 @@ public class DebugTests
     /// <summary>Runs the method a [ContextMenu] attribute marks with that item through the start's menu command, as the editor's menu does.</summary>
     static void ContextMenu(string path, string item) { Assert.Equal("", Play.Do("menu " + path + " " + item)); }
 
-    static string PathOf(Card c) => AbilityTests.PathOf(c);
 
     static string Text(string path) => Play.Find(path).GetComponent<UnityEngine.UI.Text>().text;
 
@@ -44,7 +43,7 @@ public class DebugTests
         Card armor = Game.itemDecks[at].TopCard;
         Assert.True(armor.cost > d.Xenosathem && armor.wave > Game.wave);
         int pool = d.Xenosathem;
-        Play.Do("drag " + PathOf(armor) + " GameController/HandHolder0/HandView(Clone)");
+        Play.Do("drag " + AbilityTests.PathOf(armor) + " GameController/HandHolder0/HandView(Clone)");
         Assert.Same(d.hand, armor.container);
         Assert.Equal(pool, d.Xenosathem);
 

@@ -29,7 +29,7 @@ public class SaveRun
         deploySave = System.IO.File.ReadAllBytes(File(data));
         Division d = Division.activeDivision;
         for (int i = 0; i < 2 && d.hand.cards.Any(c => c.type == CardType.TROOP); i++)
-            Play.Do("drag " + PathOf(d.hand.cards.First(c => c.type == CardType.TROOP)) + " GameController/CombatHolder0/DivisionLane(Clone)/Slot" + i);
+            Play.Do("drag " + AbilityTests.PathOf(d.hand.cards.First(c => c.type == CardType.TROOP)) + " GameController/CombatHolder0/DivisionLane(Clone)/Slot" + i);
         Until(GamePhase.COMBAT);
         combatSave = System.IO.File.ReadAllBytes(File(data));
         combatState = Game.instance.currentPhaseState;
@@ -66,7 +66,6 @@ public class SaveRun
         Assert.Equal(phase, Game.currentPhase);
     }
 
-    public static string PathOf(Card c) => AbilityTests.PathOf(c);
 }
 
 public class SaveTests : IClassFixture<SaveRun>

@@ -16,24 +16,23 @@ public class TutorialTests
     static Division Div => Division.activeDivision;
     static Division Ally => Game.instance.divisions.First(d => d != Div);
 
-    static string PathOf(Card c) => AbilityTests.PathOf(c);
 
     static string Slot(Division d, int i) => ObjectPath.Of(d.lane.nortecSlots[i].gameObject);
     static string Hand => ObjectPath.Of(Div.hand.view.gameObject);
     static Card InHand(CardID id) => Div.hand.cards.First(c => c.id == id);
-    static string DoubleClick(Card c) { string p = PathOf(c); return Play.Do("click " + p, "click " + p, "wait 0.3"); }
+    static string DoubleClick(Card c) { string p = AbilityTests.PathOf(c); return Play.Do("click " + p, "click " + p, "wait 0.3"); }
 
     /// <summary>Plays a resource first, else buys the dashboard card.</summary>
     static void Buy(Card card)
     {
         Card resource = Div.hand.cards.FirstOrDefault(c => c.type == CardType.RESOURCE);
-        Play.Do("drag " + PathOf(resource ?? card) + " " + (resource ? Table : Hand), "wait 0.2");
+        Play.Do("drag " + AbilityTests.PathOf(resource ?? card) + " " + (resource ? Table : Hand), "wait 0.2");
     }
 
     /// <summary>A Med Pack from the hand onto the table, then the troop to heal (a click first ends the combat view).</summary>
     static void Heal(Card troop)
     {
-        Play.Do("click " + PathOf(Game.instance.CurrentDivision.lane.hiveLane[0]), "drag " + PathOf(InHand(CardID.MED_PACK)) + " " + Table, "click " + PathOf(troop), "wait 0.5");
+        Play.Do("click " + AbilityTests.PathOf(Game.instance.CurrentDivision.lane.hiveLane[0]), "drag " + AbilityTests.PathOf(InHand(CardID.MED_PACK)) + " " + Table, "click " + AbilityTests.PathOf(troop), "wait 0.5");
     }
 
     /// <summary>What the shown step asks of the player: NEXT on an explanation, DONE (and YES to a warning) when the game must go on.</summary>
@@ -44,22 +43,22 @@ public class TutorialTests
         bool acquire = Game.currentPhase == GamePhase.ACQUIRE;
         switch (step)
         {
-            case 9: Play.Do("drag " + PathOf(Div.hand.cards.First(c => c.type == CardType.RESOURCE)) + " " + Table); return;
+            case 9: Play.Do("drag " + AbilityTests.PathOf(Div.hand.cards.First(c => c.type == CardType.RESOURCE)) + " " + Table); return;
             case 12: Play.Do("scroll 2", "click " + Icon, "click " + Icon); return;
             case 13: Buy(Game.itemDecks[0].TopCard); return;
             case 14: Buy(Game.troopDecks[3].TopCard); return;
             case 15: Buy(Game.itemDecks[1].TopCard); return;
-            case 17: Play.Do("drag " + PathOf(InHand(CardID.RANGER)) + " " + Slot(Div, 0)); return;
-            case 18: Play.Do("drag " + PathOf(InHand(CardID.MKIII_PLASMA_ARC_SHOTGUN)) + " " + Slot(Div, 0)); return;
-            case 19: Play.Do("drag " + PathOf(InHand(CardID.MILITIA)) + " " + Slot(Div, Div.lane.nortecSlots[1].Count == 0 ? 1 : 2)); return;
+            case 17: Play.Do("drag " + AbilityTests.PathOf(InHand(CardID.RANGER)) + " " + Slot(Div, 0)); return;
+            case 18: Play.Do("drag " + AbilityTests.PathOf(InHand(CardID.MKIII_PLASMA_ARC_SHOTGUN)) + " " + Slot(Div, 0)); return;
+            case 19: Play.Do("drag " + AbilityTests.PathOf(InHand(CardID.MILITIA)) + " " + Slot(Div, Div.lane.nortecSlots[1].Count == 0 ? 1 : 2)); return;
             case 25: if (Game.combatPhase == CombatPhase.REACTION) { Heal(Div.lane.nortecSlots[0][0]); return; } break;
             case 31: DoubleClick(Div.lane.nortecSlots[0][0].equipment[0]); return;
             case 43: Buy(Game.itemDecks[3].TopCard); return;
-            case 45: if (!acquire) { Play.Do("drag " + PathOf(InHand(CardID.MILITIA)) + " " + Slot(Div, Div.lane.nortecSlots[0].Count == 0 ? 0 : 1)); return; } break;
-            case 47: Play.Do("drag " + PathOf(InHand(CardID.TSP_LIFEGUARD_ARMOR)) + " " + Slot(Ally, 0)); return;
+            case 45: if (!acquire) { Play.Do("drag " + AbilityTests.PathOf(InHand(CardID.MILITIA)) + " " + Slot(Div, Div.lane.nortecSlots[0].Count == 0 ? 0 : 1)); return; } break;
+            case 47: Play.Do("drag " + AbilityTests.PathOf(InHand(CardID.TSP_LIFEGUARD_ARMOR)) + " " + Slot(Ally, 0)); return;
             case 49: Heal(Ally.lane.nortecSlots[0][0]); return;
             case 53: Buy(Game.itemDecks[4].TopCard); return;
-            case 55: if (!acquire) { Play.Do("drag " + PathOf(InHand(Div.lane.nortecSlots[0].Count == 0 ? CardID.MILITIA : CardID.ATN_CAMO_SKIN)) + " " + Slot(Div, 0)); return; } break;
+            case 55: if (!acquire) { Play.Do("drag " + AbilityTests.PathOf(InHand(Div.lane.nortecSlots[0].Count == 0 ? CardID.MILITIA : CardID.ATN_CAMO_SKIN)) + " " + Slot(Div, 0)); return; } break;
             case 57: DoubleClick(Div.lane.nortecSlots[0][0].equipment[0]); Play.Do("click " + UI + "ActionButton", "wait 0.3"); return;
         }
         if (GameController.instance.inGameUI.doneButton.gameObject.activeInHierarchy && !Xenoshyft.Player.Ready) Play.Do("click " + UI + "ButtonRow/DoneButton");
@@ -97,7 +96,7 @@ public class TutorialTests
         // A card is locked until its step: the Med Pack on the dashboard cannot be bought while the Xenosathem are played.
         PlayUntil(10);
         Card medPack = Game.itemDecks[0].TopCard;
-        Play.Do("drag " + PathOf(medPack) + " " + Hand);
+        Play.Do("drag " + AbilityTests.PathOf(medPack) + " " + Hand);
         Assert.Equal((5, ContainerType.EXPLORE), (Div.Xenosathem, medPack.container.type));
         PlayUntil(14);
         Assert.Equal(Div.hand, medPack.container);
