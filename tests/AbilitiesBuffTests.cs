@@ -164,6 +164,33 @@ public class AbilitiesBuffTests
     }
 
     [Fact]
+    public void ABlowbackPulsarShieldCastTwiceEndsWithTheRound()
+    {
+        // Round 1: the shield cast on the Hunter Killer's lane, taken back by the Reclaimer (hit) and cast again.
+        StartGame("MED BAY", 1, 1, new[] { CardID.BLOWBACK_PULSAR_SHIELD, CardID.RECLAIMER },
+            new[] { CardID.GATHERER, CardID.GATHERER, CardID.GATHERER, CardID.CORPSE_HOUND, CardID.GATHERER, CardID.GATHERER, CardID.GATHERER });
+        List<Card> b = BuyAndDeploy(CardID.BLOWBACK_PULSAR_SHIELD, CardID.RECLAIMER, CardID.HUNTER_KILLER);
+        Card shield = b[0], hk = b[2];
+        Deploy(b[1], 0); Deploy(hk, 1);
+        Cast(shield, hk);
+        Done();
+        Until(() => GameController.targetingAbility is ReclaimerAbility, false);
+        Play.Do("click " + PathOf(Div.deck.trash.First(c => c.view.interactable)), "wait 0.5");   // the trash opens
+        Play.Do("click " + PathOf(shield), "wait 0.5", "click " + PathOf(shield), "wait 0.5");
+        Until(() => Game.combatPhase == CombatPhase.REACTION && Div.lane.nortecSlots[0][0] == hk && !Xenoshyft.Player.Ready, false);
+        AbilitiesPreventionHealingTests.Cast(shield, hk);   // again if a click only ended the combat view
+        Assert.True(shield.IsInTrash);
+        // Round 2: the Corpse Hound's reveal hits the Hunter Killer (1) and takes no damage back, both shields over.
+        Until(() => Game.currentPhase != GamePhase.COMBAT, false, 120);
+        for (int i = 0; i < 10 && Game.currentPhase != GamePhase.COMBAT; i++) { Done(); Play.Do("wait 0.5"); }
+        Card hound = Enemy(CardID.CORPSE_HOUND);
+        int hurt = hk.damage;
+        Until(() => hk.damage > hurt, false);
+        Assert.Equal((0, hurt + 1), (hound.damage, hk.damage));
+        NoFaults();
+    }
+
+    [Fact]
     public void TheBrigadierGeneralAndTheJuggernaut()
     {
         // Round 1: a Berserker (shielded by the Med Bay) fights and is swapped for its hero at the wrap-up.

@@ -165,6 +165,30 @@ public class AbilitiesKillResurrectionTests
     }
 
     [Fact]
+    public void LazarusCastAgainLeavesTheTroopItRevivesAlone()
+    {
+        StartGame("MED BAY", 1, 1, new[] { CardID.LAZARUS, CardID.RECLAIMER }, new[] { CardID.GATHERER, CardID.GATHERER, CardID.GATHERER });
+        List<Card> b = BuyAndDeploy(CardID.LAZARUS, CardID.RECLAIMER, CardID.RANGER, CardID.RANGER);
+        Card lazarus = b[0], first = b[2], second = b[3];
+        Deploy(b[1], 0); Deploy(first, 1); Deploy(second, 2);
+        Cast(lazarus, first);
+        Done();
+        // The Reclaimer, hit, takes the Lazarus back from the discard pile; cast again on the second Ranger, it leaves the
+        // first one (unhurt, its buff waiting) as it was.
+        Until(() => GameController.targetingAbility is ReclaimerAbility);
+        Play.Do("click " + PathOf(Div.deck.trash.First(c => c.view.interactable)), "wait 0.5");   // the trash opens
+        Click(lazarus); Click(lazarus);
+        Until(() => Reaction);
+        Assert.Equal((Div.hand, 0), (lazarus.container, first.damage));
+        Cast(lazarus, second);
+        Assert.Equal((true, 0), (lazarus.IsInTrash, first.damage));
+        // Killed in its fights, the first Ranger still comes back with its own buff.
+        Until(() => Game.currentPhase != GamePhase.COMBAT);
+        Assert.True(first.IsAlive && first.container is LaneSlot);
+        NoFaults();
+    }
+
+    [Fact]
     public void BroodHitsSpreadAndSlow()
     {
         StartGame("MED BAY", 1, 1, new[] { CardID.FRAG_GRENADE, CardID.SWAMP_PLATE }, new[] { CardID.MEDUSA, CardID.SWAMP_GORGON, CardID.REGENERATOR });

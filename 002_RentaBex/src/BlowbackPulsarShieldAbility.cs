@@ -35,14 +35,19 @@ public class BlowbackPulsarShieldAbility : BuffAbility
 	{
 		base.Buff(c);
 
-		c.OnTakeDamage += OnTakeDamage;
+		// Only a card the buff recorded is un-buffed later, so only that one gets the handler.
+		if (buffedCards.Contains(c))
+			c.OnTakeDamage += OnTakeDamage;
 	}
 
 	protected override void RemoveBuff(Card c)
 	{
+		// The base strips every copy of a card buffed twice, so each copy's handler goes too.
+		int copies = buffedCards.FindAll(b => b == c).Count;
 		base.RemoveBuff(c);
 
-		c.OnTakeDamage -= OnTakeDamage;
+		for (int i = 0; i < copies; i++)
+			c.OnTakeDamage -= OnTakeDamage;
 	}
 
 	bool OnTakeDamage(ProcCtx ctx)

@@ -202,6 +202,14 @@ public class BuffAbility : TriggeredAbility, IEventListener
 				continue;
 			}
 			
+			// As in Buff, an item's equipee carries the change of the item's stats.
+			ItemCard itemCard = c as ItemCard;
+			if ( itemCard != null && itemCard.equipee != null) {
+				itemCard.equipee.power -= GetBuff(powerBonus);
+				itemCard.equipee.hp -= GetBuff(hpBonus);
+				itemCard.equipee.armorValue -= GetBuff(armorBonus);
+			}
+
 			// GetBuff reads the current wave, so a wave-based bonus removed after the wave changes
 			// takes off a different amount than it added.
 			c.power -= GetBuff(powerBonus);

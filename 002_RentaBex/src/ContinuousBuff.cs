@@ -21,6 +21,17 @@ public class ContinuousBuff : BuffAbility
 		}
 	}
 
+	// The lanes hooked in Awake are released when this ability goes.
+	override protected void OnDestroy() {
+		base.OnDestroy();
+		foreach (var dl in GameObject.FindObjectsOfType<DivisionLane>()) {
+			foreach (var ls in dl.nortecSlots) {
+				ls.OnChange -= ContainerChangeHandler;
+			}
+			dl.hiveLane.OnChange -= ContainerChangeHandler;
+		}
+	}
+
 	protected override void Start() {
 		base.Start();
 		// The effect starts when the card reveals, as well as on an added change while it is

@@ -25,6 +25,6 @@ public class NanoSurgeBuff : BuffAbility {
 
         damageAbility.FinalizeAbility();
         c.triggeredAbilities.Remove(damageAbility);
-        Destroy(damageAbility);
+        Destroy(damageAbility.gameObject);
     }
 }

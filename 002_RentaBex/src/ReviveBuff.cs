@@ -12,15 +12,15 @@ public class ReviveBuff : BuffAbility {
 
 	public override void Resolve (Card[] targets, int optionalParameter)
 	{
-		// The first call applies the buff; later calls, made through the death proc, do the
-		// revive.
-		if(this.buffedCards == null || this.buffedCards.Count == 0) {
+		// A call on a living card applies the buff; calls made through the death proc, with the
+		// dying card, do the revive.
+		if(this.buffedCards == null || this.buffedCards.Count == 0 || !targets[0].IsDead) {
 			base.Resolve (targets, optionalParameter);
 			return;
 		}
 
 		if(PhotonNetwork.isMasterClient) {
-			foreach(Card card in this.buffedCards) {
+			foreach(Card card in targets) {
 				card.Ressurect();
 
 				if(discardEquip && card.type == CardType.TROOP) {
@@ -42,8 +42,8 @@ public class ReviveBuff : BuffAbility {
 
 		if(fx) fx.Play(targets[0], null);
 
-		// The revive happens only once, because the buff is cleared afterwards.
-		ClearBuff();
+		// The revive happens only once for the card, because its buff is removed afterwards.
+		RemoveBuff(targets[0]);
 	}
 
 	protected override bool ProcHandler (ProcCtx ctx)

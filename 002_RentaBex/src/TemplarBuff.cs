@@ -55,7 +55,7 @@ public class TemplarBuff : TriggeredAbility {
 		}
 		
 		if(op == ContainerOperation.ADDED) {
-			if(card == this) Debug.LogWarning("Weird behaviour for TemplarBuff");
+			if(card == this.card) Debug.LogWarning("Weird behaviour for TemplarBuff");
 			else if(ShouldApply()){
 				Apply();
 			}
