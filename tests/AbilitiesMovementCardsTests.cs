@@ -127,7 +127,7 @@ public class AbilitiesMovementCardsTests
     [Fact]
     public void DashboardCardsGetCheaperAndWingsSwapATroopInFromTheHand()
     {
-        StartGame("ENGINEERING CORPS", 1, 1, new[] { CardID.DROP_POD, CardID.REQUISITION_ORDER, CardID.HARPY_BIO_MECH_WINGS }, new CardID[0]);
+        StartGame("ENGINEERING CORPS", 1, 1, new[] { CardID.DROP_POD, CardID.REQUISITION_ORDER, CardID.HARPY_BIO_MECH_WINGS, CardID.ARACHNE }, new CardID[0]);
         Card Top(CardID id) => Game.itemDecks.Concat(Game.troopDecks).First(k => k.TopCard && k.TopCard.id == id).TopCard;
         Card pod = Top(CardID.DROP_POD), ranger = Top(CardID.RANGER), para = Top(CardID.PARATROOPER), order = Top(CardID.REQUISITION_ORDER);
         // Engineering Corps' first ability (TraitCostReduction): the Drop Pod, a Technology card, costs 1 less.
@@ -143,17 +143,21 @@ public class AbilitiesMovementCardsTests
         Play.Do("click " + UI + "ActionButton", "wait 0.2");
         Click(para);
         Assert.Equal((1, true), (para.cost, order.isBurned));
-        var b = BuyAndDeploy(CardID.RANGER, CardID.HARPY_BIO_MECH_WINGS);
+        var b = BuyAndDeploy(CardID.RANGER, CardID.HARPY_BIO_MECH_WINGS, CardID.ARACHNE);
         Deploy(b[0], 0);
         Done();
-        // The Harpy Wings (HarpyWingsAbility), an instant played in combat onto an empty slot, swap a Militia in from the hand.
+        // The Harpy Wings (HarpyWingsAbility), an instant played in combat onto an empty slot, swap a Militia in from the hand
+        // with the Arachne; the resources left in the hand are checked as targets with both chosen.
         Fight(() => Game.combatPhase == CombatPhase.REACTION && !Xenoshyft.Player.Ready);
         Click(Div.lane.hiveLane[0]);   // ends the combat view
         Play.Do("drag " + PathOf(b[1]) + " " + Slot(1), "wait 0.3");
         Card militia = InHand(CardID.MILITIA);
         Click(militia);
+        Click(b[2]);
+        Assert.Contains(Div.hand.cards, c => c.type == CardType.RESOURCE);
         Play.Do("key Space", "wait 0.5");
-        Assert.Equal(new[] { militia, b[1] }, Div.lane.nortecSlots[1].cards);
+        Assert.Equal(new[] { militia, b[2], b[1] }, Div.lane.nortecSlots[1].cards);
+        Assert.Same(militia, ((ItemCard)b[2]).equipee);
         NoFaults();
     }
 
@@ -208,9 +212,11 @@ public class AbilitiesMovementCardsTests
         UseDivisionAbility(0);
         Click(arachne);
         Assert.Equal((Div.hand, cost - 1), (arachne.container, arachne.cost));
+        Card arachne2 = Game.itemDecks.First(k => k.TopCard && k.TopCard.id == CardID.ARACHNE).TopCard;
+        Play.Do("drag " + PathOf(arachne2) + " " + Hand, "wait 0.3");
         Done();
-        Card militia = InHand(CardID.SWAMP_MILITIA);
-        Deploy(militia, 0); Deploy(arachne, 0);
+        Card militia = InHand(CardID.SWAMP_MILITIA), militia2 = Div.hand.cards.Last(c => c.id == CardID.SWAMP_MILITIA);
+        Deploy(militia, 0); Deploy(arachne, 0); Deploy(militia2, 1); Deploy(arachne2, 1);
         Done();
         // Its trigger (ReturnToHandOnTrigger): the Swamp Militia killed, its Arachne is chosen from the discard pile and,
         // answered RETURN, goes back to the hand.
@@ -218,6 +224,12 @@ public class AbilitiesMovementCardsTests
         PickFromTrash(arachne);
         Play.Do("click " + ObjectPath.Of(InGameUI.instance.optionalPanel) + "/Answer1", "wait 0.5");
         Assert.Equal((true, Div.hand), (militia.IsInTrash, arachne.container));
+        // The second Swamp Militia killed, its Arachne chosen and answered NO: it stays in the discard pile, and the
+        // trigger still resolves (its second use).
+        Fight(() => GameController.targetingAbility is ReturnToHandOnTrigger);
+        PickFromTrash(arachne2);
+        Play.Do("click " + ObjectPath.Of(InGameUI.instance.optionalPanel) + "/Answer0", "wait 0.5");
+        Assert.Equal((true, true, 2), (militia2.IsInTrash, arachne2.IsInTrash, Div.triggeredAbilities.OfType<ReturnToHandOnTrigger>().Single().usesThisGame));
         NoFaults();
     }
 
@@ -241,6 +253,7 @@ public class AbilitiesMovementCardsTests
         Card troop = Div.lane.NextTroop();
         SoloGameTests.Target();
         Assert.Same(troop, ((ItemCard)arachne).equipee);
+        Assert.DoesNotContain(arachne.triggeredAbilities, a => a is RecoverAndDeployAbility);   // the one-shot trigger is gone
         NoFaults();
     }
 

@@ -593,7 +593,8 @@ public class Card : Photon.MonoBehaviour, System.IComparable<Card> {
 			ctx.nortecCard.combatsThisRound++;
 			dmgDealt = ctx.nortecCard.Attack(ctx.hiveCard);
 			if(ctx.nortecCard.trampler && dmgDealt > 0 && ctx.lane.hiveLane.Count > 1) {
-				ctx.lane.hiveLane[ctx.lane.hiveLane.IndexOf(ctx.hiveCard) + 1].TakeDamage(ctx.nortecCard, dmgDealt);
+				Card next = ctx.lane.hiveLane[ctx.lane.hiveLane.IndexOf(ctx.hiveCard) + 1];
+				if(next) next.TakeDamage(ctx.nortecCard, dmgDealt);
 			}
 		}
 

@@ -143,7 +143,7 @@ public class HarpyWingsAbility : TriggeredAbility
 				foreach(Card c in targets)
 				{
 					ItemCard ic2 = c as ItemCard;
-					if(ic2)
+					if(ic && ic2)
 					{
 						// Two chosen items may not share a colliding trait.
 						if(ic.traits.Intersect(ic2.traits.Intersect(Card.collidingTraits)).Count() > 0)

@@ -2,15 +2,16 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Each target, on its next damage, deals damage back to the source while this card is a living
-/// troop.
+/// Each target, on its next damage while this card is a living troop, takes this ability's damage
+/// once more.
 /// </summary>
 public class HyperionAbility : Ability {
     public int damage = 4;
 
     public override void Resolve(Card[] targets, int optionalParameter) {
-        foreach (Card c in targets)
-            c.OnTakeDamage += OnTakeDamage;
+        if (targets != null)
+            foreach (Card c in targets)
+                c.OnTakeDamage += OnTakeDamage;
 
         if (targets != null)
             this.targets = new List<Card>(targets);

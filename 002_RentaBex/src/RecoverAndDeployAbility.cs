@@ -12,11 +12,11 @@ public class RecoverAndDeployAbility : TriggeredAbility {
 
 		if(PhotonNetwork.isMasterClient) {
 			this.card.Play(card.container);
-			card.Owner = this.card.Owner;
+			this.card.Owner = card.Owner;
 		}
 
 		// Runs on every client so the trigger fires only once everywhere.
-		card.triggeredAbilities.Remove(this);
+		this.card.triggeredAbilities.Remove(this);
 
 		base.Resolve (targets, optionalParameter);
 	}

@@ -24,9 +24,9 @@ public class ReturnToHandOnTrigger : TriggeredAbility {
 			foreach(Card card in targets) {
 				this.card.owner.hand.AddCard(card);
 			}
-
-			base.Resolve (targets, optionalParameter);
 		}
+
+		base.Resolve (targets, optionalParameter);
 	}
 
 	protected override bool OnTriggered (object data, Notification n)
