@@ -23,8 +23,9 @@ public class CleaveAbility : TriggeredAbility, IEventListener
 		Card card = targets[1];
 		DivisionLane lane = ((HiveContainer)base.card.container).lane;
 		List<Card> list = new List<Card>();
-		// A zero damage setting falls back to the card's power, and that value is written back
-		// into the field, so later triggers reuse the first power seen.
+		// A zero damage setting falls back to the card's current power on each trigger; the field
+		// itself is left as set.
+		int damage = this.damage;
 		if (damage == 0)
 		{
 			damage = base.card.power;

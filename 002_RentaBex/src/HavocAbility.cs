@@ -10,11 +10,11 @@ public class HavocAbility : TriggeredAbility
 		// When the card is in limbo, the slot it came from is used instead.
 		CardContainer cardContainer = ((card.container.type != ContainerType.LIMBO) ? card.container : card.previousContainer);
 		List<Card> list = new List<Card>(cardContainer.cards);
-		// Replaces the field with a clone on every resolve, so the next resolve clones that clone.
-		buff = Object.Instantiate(buff);
-		buff.autoDestroy = true;
-		buff.card = card;
-		buff.Resolve(list.ToArray(), optionalParameter);
+		// A fresh clone of the buff on every resolve; the field keeps the buff it was given.
+		BuffAbility buffAbility = Object.Instantiate(buff);
+		buffAbility.autoDestroy = true;
+		buffAbility.card = card;
+		buffAbility.Resolve(list.ToArray(), optionalParameter);
 		base.Resolve(list.ToArray(), optionalParameter);
 	}
 }

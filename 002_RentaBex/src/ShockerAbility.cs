@@ -27,8 +27,9 @@ public class ShockerAbility : TriggeredDamageAbility
 			}
 		}
 		List<ItemCard> list2 = new List<ItemCard>(obj.equipment);
-		// Scales the damage field by item count and keeps the result, so it carries over to later
-		// resolves.
+		// Scales the damage field by item count for this resolve only; the set value is restored
+		// once the damage has been dealt.
+		int baseDamage = damage;
 		damage *= obj.equipment.Count;
 		if (damage > 0)
 		{
@@ -36,6 +37,7 @@ public class ShockerAbility : TriggeredDamageAbility
 		}
 		this.targets = list;
 		base.Resolve(this.targets.ToArray(), optionalParameter);
+		damage = baseDamage;
 		// Items are disposed of only after the damage has been resolved.
 		while (list2.Count > 0)
 		{

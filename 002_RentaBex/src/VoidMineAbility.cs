@@ -23,6 +23,15 @@ public class VoidMineAbility : TriggeredAbility
         }
     }
 
+    /// <summary>Stops watching the lanes' slots once the mine is gone.</summary>
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        foreach (var lane in FindObjectsOfType<DivisionLane>())
+            foreach (var slot in lane.nortecSlots)
+                slot.OnChange -= ContainerChangeHandler;
+    }
+
     /// <summary>
     /// Keeps a single OnTakeDamage subscription on the first card of this mine's slot, moving it as
     /// cards enter and leave.
@@ -99,7 +108,7 @@ public class VoidMineAbility : TriggeredAbility
     bool OnTakeDamage(ProcCtx ctx)
     {
         // Damage from another void mine is ignored, so mines cannot set each other off in a loop.
-        if (ctx.source.id == CardID.VOID_MINE)
+        if (ctx.source && ctx.source.id == CardID.VOID_MINE)
         {
             return false;
         }
