@@ -343,6 +343,43 @@ public class SoloGameTests
     }
 
     [Fact]
+    public void ABrowsedEmptyDeckIsPassedByAShiftLeavesAFreeSlotsDeployableAndAMandatoryAimHidesDone()
+    {
+        // The debug scene seeds a deck of five Med Bots (buying is free there) and the Eater of Hope on top of the hive.
+        AbilityTests.Open("MED BAY", 1, 1, new[] { CardID.MED_BOT }, new[] { CardID.EATER_OF_HOPE }, new CardID[0], Weather.NONE, new ExpansionID[0]);
+        AbilityTests.Started();
+        DashboardDeck bots = Game.itemDecks.First(d => d.card_id == CardID.MED_BOT), next = Game.itemDecks[Game.itemDecks.IndexOf(bots) + 1];
+        var b = AbilityTests.BuyAndDeploy(CardID.MED_BOT, CardID.MED_BOT, CardID.MED_BOT, CardID.MED_BOT, CardID.MED_BOT, CardID.RANGER, CardID.RANGER, CardID.RANGER);
+        Card bot = b[0], r0 = b[5], r1 = b[6], r2 = b[7];
+
+        // Browsing the dashboard back from the next item deck onto the emptied one keeps the zoomed card.
+        Assert.Equal(0, bots.Count);
+        Act("wait 0.6", "click " + PathOf(next.TopCard), "click " + PathOf(next.TopCard), "wait 0.5");
+        Assert.Same(next.TopCard.view, GameController.fullyZoomedCard);
+        Act("click " + UI + "PrevButton", "wait 0.5");
+        Assert.Same(next.TopCard.view, GameController.fullyZoomedCard);
+        Act("click " + PathOf(next.TopCard), "wait 0.5");
+
+        // A troop dropped on an occupied slot pushes its troop into the free slot holding the Med Bot, ahead of it;
+        // the troop behind the Med Bot stays.
+        AbilityTests.Deploy(r0, 0); AbilityTests.Deploy(bot, 1); AbilityTests.Deploy(r1, 2);
+        AbilityTests.Deploy(r2, 0);
+        Assert.Equal(new[] { new[] { r2 }, new[] { r0, bot }, new[] { r1 } }, Div.lane.nortecSlots.Take(3).Select(s => s.cards.ToArray()));
+
+        // The Eater of Hope's reveal must be aimed at a troop: no Done while it is.
+        AbilityTests.Done();
+        AbilitiesPreventionHealingTests.AtReveal(CardID.EATER_OF_HOPE);
+        Play.Do("key Space", "wait 0.5");
+        Assert.IsType<EaterOfHopeAbility>(GameController.targetingAbility);
+        Play.Do("wait 0.1");
+        Assert.False(InGameUI.instance.doneButton.gameObject.activeSelf);
+        AbilitiesPreventionHealingTests.Click(r1);
+        Play.Do("wait 0.1");
+        Assert.True(r1.isBurned && InGameUI.instance.doneButton.gameObject.activeSelf);
+        AbilityTests.NoFaults();
+    }
+
+    [Fact]
     public void AnAbilityIsUsedFromTheZoomedCardOnItsTargetOnceARound()
     {
         StartSoloGame(1, 0);   // MED_BAY: prevent 2 damage to a troop, once a round

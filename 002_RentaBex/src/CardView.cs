@@ -639,7 +639,12 @@ public class CardView : MonoBehaviour
     public void Highlight(float seconds = 1f)
     {
         GameController.instance.EndCombatView();
-        WillCast();
+        // A repeat call while the first still waits only extends the wait (see WaitBeforeMove),
+        // so the view is listed once for the one removal in DoWaitBeforeMove.
+        if (waitBeforeMoveCoroutine == null)
+        {
+            WillCast();
+        }
         WaitBeforeMove(seconds);
     }
 	
@@ -1407,8 +1412,8 @@ public class CardView : MonoBehaviour
             // keep the faded alpha from their last use.
             txt.CrossFadeAlpha(1, 0, true);
             // The sign is inverted for display: damage (dmg >= 0) shows "-5", and a negative
-            // value, read as healing, shows "+" followed by the raw number, e.g. "+-3".
-            txt.text = (dmg >= 0 ? "-" : "+") + dmg;
+            // value, read as healing, shows "+" followed by its size, e.g. "+3".
+            txt.text = (dmg >= 0 ? "-" : "+") + Mathf.Abs(dmg);
             txt.CrossFadeAlpha(0, 2, false);
 
             int dmgIndex = ++damageCounter;

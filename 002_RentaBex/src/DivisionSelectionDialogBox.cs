@@ -35,8 +35,8 @@ public class DivisionSelectionDialogBox : DialogBox
     }
 
     /// <summary>
-    /// Buttons are rebuilt each time the box is enabled. The selectedButtons list is not cleared
-    /// here.
+    /// Buttons are rebuilt each time the box is enabled. ClearButtons also clears the
+    /// selectedButtons list, so no destroyed button stays selected.
     /// </summary>
     protected virtual void RefreshDivisions()
     {
@@ -65,6 +65,7 @@ public class DivisionSelectionDialogBox : DialogBox
             GameObject.Destroy(divisionButtons[0].gameObject);
             divisionButtons.RemoveAt(0);
         }
+        selectedButtons.Clear();
     }
 
     protected void DidSelectDivision(DivisionSelectionButton button)

@@ -377,7 +377,8 @@ public class InGameUI : MonoBehaviour, IEventListener
         else
         {
             viewButtonText.text = "SWITCH VIEWS";
-            doneButton.gameObject.SetActive(!doneButtonHidden);
+            // Kept hidden while a mandatory targeting ability is up, as set above.
+            doneButton.gameObject.SetActive(!doneButtonHidden && !(GameController.targetingAbility && GameController.targetingAbility.mandatory));
         }
 
         PositionRuleExplanationPopup();
@@ -791,8 +792,11 @@ public class InGameUI : MonoBehaviour, IEventListener
                     if (idx < 3) idx = Game.troopDecks.Count - 1;
                     hd = Game.troopDecks[idx];
                 }
-                // Unlike DidClickNext, TopCard is not checked here before its view is used.
-                GameController.FullZoom(hd.TopCard.view);
+                // As in DidClickNext, an empty deck has no top card to zoom.
+                if (hd.TopCard)
+                {
+                    GameController.FullZoom(hd.TopCard.view);
+                }
             }
             else if (c.container.type != ContainerType.DECK)
             {

@@ -108,19 +108,20 @@ public class LaneSlot : CardContainer
 
 	public void ShiftTo( LaneSlot otherSlot )
 	{
-		// Moves every card, in order, to otherSlot, bypassing this class's AddCard so no more
-		// shifting or equipping happens.
-		while( cards.Count > 0 )
+		// Moves every card, in order, to the front of otherSlot (ahead of a void mine or deployable
+		// a free slot may hold), bypassing this class's AddCard so no more shifting or equipping
+		// happens.
+		for( int at = 0; cards.Count > 0; at++ )
 		{
 			Card c = cards[0];
 			base.RemoveCard( c );
-			otherSlot.ShiftCard( c );
+			otherSlot.ShiftCard( c, at );
 		}
 	}
 
-	protected void ShiftCard( Card c )
+	protected void ShiftCard( Card c, int index )
 	{
-		base.AddCard( c );
+		InsertCardAt( c, index );
 	}
 
 	public void ShiftRight( int index = int.MaxValue )
@@ -166,13 +167,13 @@ public class LaneSlot : CardContainer
 		{
 			if( otherContainer == this ) return; // no shifting needed
 			// The moving troop leaves its old slot first, making that slot the gap the others
-			// shift toward.
+			// shift toward; the shift starts at the gap's neighbour, and the gap keeps what it holds.
 			otherContainer.RemoveCard( c );
 			
 			if( myIndex < lane.nortecSlots.IndexOf( otherContainer ) )
-				ShiftRight( lane.nortecSlots.IndexOf( otherContainer ) );
+				ShiftRight( lane.nortecSlots.IndexOf( otherContainer ) - 1 );
 			else
-				ShiftLeft( lane.nortecSlots.IndexOf( otherContainer ) );
+				ShiftLeft( lane.nortecSlots.IndexOf( otherContainer ) + 1 );
 		}
 		else
 		{
@@ -196,9 +197,9 @@ public class LaneSlot : CardContainer
 			}
 
 			if( lane.nortecSlots.IndexOf( otherContainer ) < myIndex )
-				ShiftLeft( lane.nortecSlots.IndexOf( otherContainer ) );
+				ShiftLeft( lane.nortecSlots.IndexOf( otherContainer ) + 1 );
 			else
-				ShiftRight( lane.nortecSlots.IndexOf( otherContainer ) );
+				ShiftRight( lane.nortecSlots.IndexOf( otherContainer ) - 1 );
 		}
 	}
 
