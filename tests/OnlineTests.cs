@@ -323,6 +323,21 @@ public class OnlineTests
         Assert.True(Shown("MenuCanvas/NordadexLobby"));
     }
 
+    [Fact]
+    public void AJoinerAfterAClosedSlotGetsTheDivisionItPicks()
+    {
+        AnnInTheLobby(coreUnlocked: true);
+        Play.Do("click " + Lobby + "CreateGame", "wait 1", "click MenuCanvas/CreateGameDialog(Clone)/OK", "wait 2",
+            "click " + GL + "Slot2/Slot", "wait 0.5");
+        PhotonPlayer bob = PhotonCloud.AddPlayer(PhotonNetwork.room, "Bob", "2");
+        Xenoshyft.Player bobs = RemotePlayer(bob, 2);   // the slot after the closed one
+        Play.Do("wait 0.5");
+        Assert.Equal("Bob", Text(GL + "Slot3/Name"));
+        Game.SelectDivision(CardID.MED_BAY, bob);
+        Play.Do("wait 0.5");
+        Assert.Same(bobs, Game.instance.divisions.Single(d => d.id == CardID.MED_BAY).controller);
+    }
+
     // ---------------------------------------------------------------- invitations (J14)
     [Fact]
     public void AnInvitationToTheAccountOffersAcceptOrRejectWhereTheMenuAllowsAndAcceptJoins()

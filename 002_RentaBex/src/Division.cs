@@ -90,10 +90,9 @@ public class Division : Card
                 Debug.LogError("triggeredAbilities " + this.id);
                 return false;
             }
-            // A null activeAbility on this side skips the check, so it matches whatever the other
-            // side holds.
-            if (this.activeAbility != null &&
-                !this.activeAbility.Equals(other.activeAbility))
+            // A null activeAbility matches only a null one on the other side.
+            if (this.activeAbility != null ? !this.activeAbility.Equals(other.activeAbility) :
+                other.activeAbility != null)
             {
                 Debug.LogError("activeAbility");
                 return false;

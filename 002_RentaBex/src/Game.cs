@@ -71,7 +71,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
 
             heroicDeck = new CardContainer.State(heroicTroopsDeck);
             weatherDeck = new CardContainer.State(Game.weatherDeck);
-            itemsBag = game.itemsBag;
+            itemsBag = new List<CardID>(game.itemsBag);
         }
 
         public List<ExpansionID> allowedExpansions;
@@ -123,7 +123,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
                 return false;
             }
 
-            for (int i = 0; i < divisions.Count; i++) {
+            for (int i = 0; i < divisions.Count && i < other.divisions.Count; i++) {
                 if (!divisions[i].Equals(other.divisions[i])) {
                     Debug.LogError("divisions " + i);
                     return false;
@@ -150,7 +150,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
                 Debug.LogError("itemDecks");
                 return false;
             }
-            for (int i = 0; i < troopDecks.Count; i++) {
+            for (int i = 0; i < troopDecks.Count && i < other.troopDecks.Count; i++) {
                 if (!troopDecks[i].Equals(other.troopDecks[i])) {
                     Debug.LogError("troopDecks " + i);
                     return false;
@@ -661,7 +661,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
     protected virtual IEnumerator SetupItemDecks() {
         if (gameStartMode == GameStartMode.LOAD) {
             var state = stateToLoad;
-            itemsBag = state.itemsBag;
+            itemsBag = new List<CardID>(state.itemsBag);
             for (int i = 0; i < itemDecks.Count; i++) {
                 var deck = itemDecks[i];
                 deck.LoadState(state.itemDecks[i]);
@@ -1636,9 +1636,9 @@ public class Game : Photon.MonoBehaviour, IEventListener {
         //Game doesnt actually check for death/disconnects until Wrap-Up before combat
         //when we remove a mid-combat disconnection, we need to make sure we handle first divisions correctly:
         if (PhotonNetwork.isMasterClient && Game.currentPhase != GamePhase.PRE_GAME) {
-            if (instance.firstDivision == instance.divisions.IndexOf(d)) {
-                instance.firstDivision++;
-                instance.firstDivision = (instance.firstDivision >= instance.divisions.Count) ? 0 : instance.firstDivision;
+            //The divisions after the removed one move down a place: the first division keeps its turn, and the one after a removed first division takes it
+            if (instance.divisions.Contains(d) && instance.divisions.IndexOf(d) < instance.firstDivision) {
+                instance.firstDivision--;
             }
             instance.divisions.Remove(d);
             instance.firstDivision = instance.firstDivision >= instance.divisions.Count ? 0 : instance.firstDivision;
@@ -1770,7 +1770,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
 
         int nextSlot = 0;
         for (nextSlot = 0; nextSlot < MAX_PLAYERS; nextSlot++) {
-            if (instance.players[nextSlot].photonPlayer == p) {
+            if (instance.players[nextSlot] && instance.players[nextSlot].photonPlayer == p) {
                 break;
             }
         }

@@ -1924,9 +1924,9 @@ public class GameController : MonoBehaviour, IEventListener
             // does not destroy them, then reparented to a new holder at the lane's position.
             if (combatHolders[i])
             {
-                for (int j = 0; j < combatHolders[i].childCount; j++)
+                while (combatHolders[i].childCount > 0)
                 {
-                    Transform t = combatHolders[i].GetChild(j);
+                    Transform t = combatHolders[i].GetChild(0);
                     t.parent = null;
                     cards.Add(t);
                 }
