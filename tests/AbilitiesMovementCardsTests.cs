@@ -46,9 +46,13 @@ public class AbilitiesMovementCardsTests
         Click(dropped);
         Assert.True(Div.lane.nortecSlots[3][0] == dropped && pod.isBurned);
         // Telekinesis (SlotSwitcher): the Sniper and the Defender swap slots.
+        LightningEffect warp = Resources.Load<LightningEffect>("Cards/Effects/Lightning");
+        warp.Oscillate = true;   // its warp beam set to jitter: Points per 10 units along its full length
         Play.Do("drag " + PathOf(b[4]) + " " + Table, "wait 0.2");
         Click(sniper); Click(defender);
         Assert.Equal(new[] { defender, ranger, sniper }, Div.lane.nortecSlots.Take(3).Select(s => s[0]));
+        Vector3[] beam = UnityEngine.Object.FindObjectOfType<LightningEffect>().GetComponent<LineRenderer>().m_Positions;
+        Assert.Equal(((int)(warp.MaxBeamLength / 10 * warp.Points), warp.MaxBeamLength), (beam.Length, beam.Last().z));
         // Recon Command's second ability (AdvanceTroopAbility): the Ranger moves to the front with +1 power.
         UseDivisionAbility(1);
         Click(ranger);

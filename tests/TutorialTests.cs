@@ -120,8 +120,39 @@ public class TutorialTests
         string dialog = Play.Do("show");
         Assert.Contains("You have completed the tutorial.", dialog);
         Assert.Contains("EXIT TUTORIAL", dialog);
+
+        // Closed, the game plays on past the last step (DONE by the space key) until the base falls: the game over reaches the finished tutorial.
+        Play.Do("click " + UI + "VictoryDialog(Clone)/Close");
+        for (int i = 0; i < 300 && Game.currentPhase != GamePhase.GAME_OVER; i++)
+            Play.Do(DialogBox.dialogBoxes.Any(d => d.name.StartsWith("ConfirmDialog")) ? "click " + UI + "ConfirmDialog(Clone)/Button1" : "key Space", "wait 1");
+        Assert.Equal(GamePhase.GAME_OVER, Game.currentPhase);
+        Assert.DoesNotContain(Runtime.LogLines, l => l.StartsWith("EXCEPTION") && l.Contains("TutorialController"));
+        Assert.Contains("DEFEAT", Play.Do("show"));
         Play.Do("click " + ObjectPath.Of(Object.FindObjectOfType<VictoryDialog>().buttons[0].gameObject), "wait 5");
         Assert.True(Play.Find("MenuCanvas/MainMenu").activeInHierarchy);
         Assert.False(PhotonNetwork.inRoom);
+    }
+
+    [Fact]
+    public void ATutorialQuitPartwayLeavesTheNextSoloGamesHandPlayable()
+    {
+        const string Menu = "MenuCanvas/";
+        Play.Start("AppController");
+        Play.Do("wait 3", "click " + Menu + "ConfirmDialog(Clone)/Button1", "wait 1", "click " + Menu + "MainMenu/NewGame", "wait 1", "click " + Menu + "NewGame/Tutorial");
+        for (int i = 0; i < 40 && (!Tut || Step < 0); i++) Play.Do("wait 0.5");
+        while (Step < 9) Play.Do("click " + UI + "TutorialPanel(Clone)/Next", "wait 0.2");   // step 9 waits for a card played
+        Play.Do("click " + UI + "MenuButton", "wait 0.5", "click " + UI + "InGameOptions/OptionsScreen(Clone)/Quit", "wait 0.5", "click " + UI + "ConfirmDialog(Clone)/Button1", "wait 5");
+        Assert.True(Play.Find(Menu + "MainMenu").activeInHierarchy);
+
+        UnityEngine.Purchasing.StoreStandIn.MarkPaid(ExpansionManager.GetByID(ExpansionID.ONSLAUGHT).unibillID);
+        Play.Do("click " + Menu + "MainMenu/NewGame", "wait 1", "click " + Menu + "NewGame/SoloPlay", "wait 1", "click " + Menu + "CreateGameDialog(Clone)/OK", "wait 2",
+            "click " + Menu + "SoloLobby/Slot1/Division/Select", "wait 0.5", "click " + Menu + "LobbyDivisionDialog(Clone)/Divisions/DivisionSelectionButton(Clone)[1]",
+            "click " + Menu + "LobbyDivisionDialog(Clone)/Confirm", "wait 1", "click " + Menu + "SoloLobby/StartGame");
+        for (int i = 0; i < 300 && !(Game.currentPhase == GamePhase.ACQUIRE && InGameUI.instance && InGameUI.instance.canvas.enabled); i++) Play.Do("wait 0.1");
+        Assert.IsNotType<TutorialGame>(Game.instance);
+        Assert.All(Div.hand.cards, c => Assert.True(c.view.interactable && c.view.enabled));
+        Play.Do("drag " + AbilityTests.PathOf(Div.hand.cards.First(c => c.type == CardType.RESOURCE)) + " " + Table, "wait 0.5");
+        Assert.Equal(1, Div.Xenosathem);
+        AbilityTests.NoFaults();
     }
 }

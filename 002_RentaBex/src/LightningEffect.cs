@@ -52,6 +52,8 @@ public class LightningEffect : MonoBehaviour
 		// Frame animation needs at least two frames.
 		if (BeamFrames.Length > 1)
 			Animate();
+		// The beam runs its full length along z.
+		beamLength = MaxBeamLength;
 		// Oscillation needs a per-10-units point density above zero.
 		if (Oscillate && Points > 0)
 			OscillateTimerID = F3DTime.time.AddTimer(OscillateTime, new System.Action(OnOscillate));

@@ -279,6 +279,7 @@ public class TextBox : Text
         currentSize = fontSize;
         currentColor = color;
         currentStyle = fontStyle;
+        iterations = 0;
 
         StringBuilder textBuilder = new StringBuilder(text);
         Rect inputRect = rectTransform.rect;
@@ -304,8 +305,9 @@ public class TextBox : Text
         }
         for (int i = 0; i < textBuilder.Length; i++)
         {
-            // Steps from every restart count against the cap. The default of 10 allows 1000 steps,
-            // or 10 with debug on. At the cap, the text is cut at the current index.
+            // Each pass from the first character has its own cap of steps. The default of 10
+            // allows 1000 steps, or 10 with debug on. At the cap, the text is cut at the current
+            // index.
             if (++iterations > maxIterations * (debug ? 1 : 100))
             {
                 modifiedText = textBuilder.ToString(0, i);
@@ -410,6 +412,7 @@ public class TextBox : Text
                     m = maxLines;
                     maxLines++;
                     i = -1;
+                    iterations = 0;
                     start = 0;
                     tags.Clear();
                     colors.Clear();
@@ -440,6 +443,7 @@ public class TextBox : Text
                             textBuilder[si] = '\n';
                             start = 0;
                             i = start - 1;
+                            iterations = 0;
                             m = maxLines - 1;
                             tags.Clear();
                             colors.Clear();
@@ -578,7 +582,7 @@ public class TextBox : Text
                 else if (tag.Equals("size", StringComparison.InvariantCultureIgnoreCase))
                 {
                     sizes.Push(currentSize);
-                    currentSize = int.Parse(match.Groups[2].Value);
+                    currentSize = GetSize(match.Groups[2].Value, currentSize);
                 }
 
                 // Skip the tags so that we don't get the tags drawn or get an index out of range error.

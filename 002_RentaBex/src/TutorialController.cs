@@ -195,8 +195,8 @@ public class TutorialController : MonoBehaviour, IEventListener
                 }
             }        
         // This runs after GAME_START handling, so a step whose trigger is GAME_START or
-        // PHASE_STARTED counts the same notification.
-        if (n == CurrentStep.completionTrigger)
+        // PHASE_STARTED counts the same notification. Past the last step there is none.
+        if (currentStep < steps.Count && n == CurrentStep.completionTrigger)
             {
             currentTriggerCount++;
             if (currentTriggerCount >= CurrentStep.triggerCountToComplete)
@@ -796,11 +796,15 @@ public class TutorialController : MonoBehaviour, IEventListener
         }
 
     /// <summary>
-    /// gameController is only set on GAME_START; if the object is destroyed first, this throws.
+    /// The notifications stop here, so they never reach this tutorial from a later game.
+    /// gameController is only set on GAME_START, so there is nothing to unsubscribe if the object
+    /// is destroyed first.
     /// </summary>
     void OnDestroy()
         {
-        gameController.OnQuit -= OnQuit;
+        NotificationCenter.RemoveListener(this);
+        if (gameController)
+            gameController.OnQuit -= OnQuit;
         }
 
     void OnQuit()
