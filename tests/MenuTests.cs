@@ -42,6 +42,7 @@ public class MenuTests
         Assert.Contains("MenuCanvas/MainMenu/NewGame: [button] PLAY", shown);
         Assert.Contains("MenuCanvas/Version: V" + Scenes.Version, shown);
         Assert.Contains(Dialog + "Title: Privacy Options", shown);
+        Assert.Contains(Runtime.LogLines, l => l.StartsWith("[AnalyticsManager] APP_BOOT Event") && l.Contains("\"environment\":\"prod\""));   // a player's build
         Play.Do("click " + Dialog + "Button0", "wait 1");   // NO: opted out
         Assert.Equal(1, PlayerPrefs.GetInt("amplitudeOptOut", -1));
         Assert.DoesNotContain("Privacy Options", Play.Do("show"));

@@ -26,6 +26,7 @@ public class StoreTests
     static string Text(string path) => Play.Find(path).GetComponent<Text>().text;
     static Card Shown() => Play.Find(Lib + "Card").GetComponentInChildren<CardView>().Card;
     static string Status() { Play.Do("wait 3"); return Text("MenuCanvas/StatusPanel/Status"); }
+    static void Pick(string category) => Play.Do("click " + ObjectPath.Of(Play.Find(Lib + "Categories").GetComponentsInChildren<Text>().First(t => t.text == category).transform.parent.gameObject));
 
     /// <summary>Selects an expansion in the store (its buttons share one name) and returns the detail's unlock text.</summary>
     static string Select(ExpansionID id)
@@ -76,6 +77,23 @@ public class StoreTests
         Play.Do("click " + Lib + "Breadcrumbs/Crumb");   // the root crumb clears the filter and keeps the card on show
         Assert.Equal(all.Split('/')[1], Text(Lib + "Index").Split('/')[1]);
         Assert.Equal(titles[0], Shown().title);
+
+        // A trait that leaves no card: stepping shows none and fails nothing. Back through the side
+        // or the expansion crumb, the items are listed again without the trait chosen before.
+        foreach (string crumb in new[] { "Crumb(Clone)[1]", "Crumb(Clone)" })
+        {
+            Play.Do("click " + Lib + "Breadcrumbs/Crumb");
+            Pick("GRAFTING"); Pick("NORTEC"); Pick("ITEM");
+            string items = Text(Lib + "Index").Split('/')[1];
+            Pick("ARMOR");
+            Play.Do("click " + Lib + "Prev", "click " + Lib + "Prev", "click " + Lib + "Next");
+            Assert.Equal("0/0 ", Text(Lib + "Index"));
+            AbilityTests.NoFaults();
+            Play.Do("click " + Lib + "Breadcrumbs/" + crumb);
+            if (crumb == "Crumb(Clone)") Pick("NORTEC");
+            Pick("ITEM");
+            Assert.Equal(items, Text(Lib + "Index").Split('/')[1]);
+        }
     }
 
     [Fact]

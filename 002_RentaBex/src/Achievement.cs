@@ -33,6 +33,9 @@ public class Achievement : MonoBehaviour, IEventListener
         get { return completed; }
         set
         {
+            // A completed achievement that is reset listens again, as it did from Awake.
+            if (completed && !value)
+                Awake();
             completed = value;
             // On completion the achievement stops listening and progress is pinned to full.
             if (completed)

@@ -159,8 +159,11 @@ public class AchievementManager : MonoBehaviour
                 var a = instance.achievements.Find(_a => GetAchievementID(_a) == ia.id);
                 if (!a) continue;
 
-                // The platform gives 0 to 100; local progress is 0 to 1.
+                // The platform gives 0 to 100; local progress is 0 to 1. One the platform holds
+                // complete is completed here too, so it is not awarded again.
                 a.progressPercent = ia.percentCompleted / 100.0;
+                if (ia.percentCompleted >= 100)
+                    a.Completed = true;
                 Debug.LogFormat("{0} is {1:P1}", a.id, a.progressPercent);
             }
         });

@@ -120,7 +120,8 @@ public class AppController : MonoBehaviour
 
     static void QualityAdjustment()
     {
-        // The nullable option converts to false when unset, so the first run uses 60 fps.
+        // The nullable option converts to false when unset, so the first run uses 60 fps unless
+        // the hardware check below chooses low quality.
         Application.targetFrameRate = Options.lowQuality ? 30 : 60;
 
         // Hardware is checked only when the player has not chosen a setting.
@@ -136,7 +137,10 @@ public class AppController : MonoBehaviour
         // Under 1000 MB system memory or 256 MB video memory switches to low quality, and that
         // choice is saved.
         if (sram < 1000 || vram < 256)
+        {
             SetLowQuality(true);
+            Application.targetFrameRate = 30;
+        }
     }
 
     public static void SetLowQuality(bool lowQuality, bool applyExpensiveChanges = true)

@@ -98,6 +98,10 @@ public class CardLibraryMenu : Menu
 			{
 				clickedCard = hit.transform.GetComponent<CardView>();
 			}
+			else
+			{
+				clickedCard = null;
+			}
 		}
 		if (Input.GetMouseButtonUp(0))
 		{
@@ -193,6 +197,7 @@ public class CardLibraryMenu : Menu
 			selectedNoertecOrEnemy = NortecOrEnemy.NONE;
 			selectedWave = null;
 			selectedItemOrTroop = ItemOrTroop.NONE;
+			selectedTrait = ItemTrait.NONE;
 			Refresh();
 		});
 
@@ -203,6 +208,7 @@ public class CardLibraryMenu : Menu
 		{
 			selectedWave = null;
 			selectedItemOrTroop = ItemOrTroop.NONE;
+			selectedTrait = ItemTrait.NONE;
 			Refresh();
 		});
 
@@ -404,7 +410,7 @@ public class CardLibraryMenu : Menu
 	void OnCardChanged()
 	{
 		if (currentIndex < 0)
-			currentIndex = cardsToShow.Count - 1;
+			currentIndex = Mathf.Max(cardsToShow.Count - 1, 0);
 		else if (currentIndex >= cardsToShow.Count)
 			currentIndex = 0;
 

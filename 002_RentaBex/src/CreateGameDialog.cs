@@ -61,14 +61,13 @@ public class CreateGameDialog : DialogBox
         {
             multiplayerElements.SetActive(false);
             layoutGroup.spacing = 100;
-            // The solo name is built here but the check below replaces it whenever a local player
-            // name is set. It survives only when that name is empty.
+            // The solo name is built here; only the other modes take the name from the checks
+            // below.
             gameName = "Solo Game for " + Xenoshyft.Player.LocalPlayerName + "---" +
                               ExtensionMethods.Extensions.Md5Sum(Time.realtimeSinceStartup.ToString());
             layoutGroup.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 570);
         }
-
-        if (!string.IsNullOrEmpty(Xenoshyft.Player.LocalPlayerName))
+        else if (!string.IsNullOrEmpty(Xenoshyft.Player.LocalPlayerName))
         {
             // Possessive form: a name ending in 's' gets "' Game", so "Chris" becomes "Chris'
             // Game" and "Sam" becomes "Sam's Game".
@@ -204,9 +203,9 @@ public class CreateGameDialog : DialogBox
             {
                 if (expansion.requiredExpansions.Contains(e.id))
                 {
-                    // This check looks at the toggled expansion, not at the dependent one being
-                    // added.
-                    if (!e.IsCore && e.enemyType != EnemyType.NONE && e.enemyType != enemyType) continue;
+                    // This check looks at the dependent expansion being added, as FilterExpansions
+                    // does.
+                    if (!expansion.IsCore && expansion.enemyType != EnemyType.NONE && expansion.enemyType != enemyType) continue;
 
                     ExpansionSelectionButton expansionButton =
                         GameObject.Instantiate<ExpansionSelectionButton>(expansionButtonPrefab);

@@ -123,7 +123,7 @@ namespace RentaBex.CrossPromo.Plugin.Domain
 				foreach (var division in game.divisions)
 				{
 					// Online, each division writes divisions_p{gameIndex+1}. A later division with
-					// the same controller overwrites the earlier one.
+					// the same controller is added after the earlier one.
 					SetDivision(division.id, division.controller.gameIndex);
 				}
 			}
@@ -224,8 +224,9 @@ namespace RentaBex.CrossPromo.Plugin.Domain
 	    public void SetDivision(CardID division, int slot)
 	    {
 		    // The slot is 0-based, so slot 1 writes "divisions_p2". Nothing limits it to the four
-		    // DivisionsP properties.
-		    Headers["divisions_p"+(slot+1)] = division.ToString();
+		    // DivisionsP properties. A slot already written gets this division after a comma.
+		    object prior;
+		    Headers["divisions_p"+(slot+1)] = Headers.TryGetValue("divisions_p"+(slot+1), out prior) ? prior + "," + division : division.ToString();
 	    }
 
 		public void SetDivisions(IList<CardID> divisionIDs, int slot = 0)

@@ -133,7 +133,7 @@ namespace RentaBex.CrossPromo.Plugin.Manager
             }
             else
             {
-                SetEnvironnement(Environments.test);
+                SetEnvironnement(Environments.prod);
             }
             if (platform == RuntimePlatform.IPhonePlayer)
             {
