@@ -204,6 +204,13 @@ public class OnlineTests
         Assert.Equal("Bob", NordadexManager.instance.buddies.Single().name);
         Assert.False(Shown(Lobby + "Players/Player(Clone)/Buddy"));
         Assert.True(Shown(Lobby + "Players/Player(Clone)/Remove"));
+
+        // A room whose panel can't be filled (made without a difficulty) is retried once a refresh, not over and over.
+        var options = new RoomOptions { maxPlayers = 4, isOpen = true, customRoomPropertiesForLobby = new[] { "expansions" } };
+        PhotonCloud.AddRoom("Old Game---1a2b", "Bob", options, new Hashtable { { "expansions", "1" } });
+        int logged = Runtime.LogLines.Count;
+        Play.Do("wait 10");
+        Assert.InRange(Runtime.LogLines.Skip(logged).Count(l => l.StartsWith("EXCEPTION")), 1, 4);
     }
 
     [Fact]
@@ -244,8 +251,8 @@ public class OnlineTests
     [Fact]
     public void BrowseGamesFiltersTheRoomsByNameAndJoins()
     {
-        AddRoom("Bob's Game", "1");
         AnnInTheLobby();
+        AddRoom("Bob's Game", "1");
         StoreStandIn.MarkPaid(ExpansionManager.GetByID(ExpansionID.DREADMIRE).unibillID);
         Room cid = AddRoom("Cid's Game", "2");
         Play.Do("click " + Lobby + "JoinGameMenu", "wait 1");
@@ -256,6 +263,10 @@ public class OnlineTests
         string shown = Play.Do("show");
         Assert.Contains("MenuCanvas/JoinGameMenu/Games/Content/GamePanel(Clone)/Name: CID'S GAME", shown);
         Assert.DoesNotContain("BOB'S GAME", shown);
+        Play.Do("click MenuCanvas/JoinGameMenu/Back", "wait 1", "click " + Lobby + "JoinGameMenu", "wait 1");
+        Assert.Contains("BOB'S GAME", Play.Do("show"));   // reopened with the filter cleared
+
+        Play.Do("type MenuCanvas/JoinGameMenu/Filter cid", "wait 1.5");
         Play.Do("click MenuCanvas/JoinGameMenu/Games/Content/GamePanel(Clone)", "click MenuCanvas/JoinGameMenu/JoinGame", "wait 1");
         Assert.Equal(cid.name, PhotonNetwork.room.name);
     }
@@ -299,6 +310,8 @@ public class OnlineTests
     {
         int ann = AnnInTheLobby(coreUnlocked: true);
         ServerConnection bob = LobbyServer.Join("Bob", "secret2");
+        AccountServer.AddAccount("Cid", "secret3", "cid@example.com");
+        LobbyServer.Join("Cid", "secret3");
         List<string> heard = Heard(bob);
         Play.Do("wait 0.5", "click " + Lobby + "CreateGame", "wait 1", "click MenuCanvas/CreateGameDialog(Clone)/OK", "wait 2",
             "click " + GL + "Slot2/Invite", "wait 0.1");
@@ -312,6 +325,14 @@ public class OnlineTests
         Assert.False(Shown(GL + "InvitePanel"));
         Room room = PhotonNetwork.room;
         Assert.Contains("Ann: /invite:" + (ann + 1) + ":" + room.name + ":1", heard);   // to Bob
+
+        // Bob, ticked in the first row, leaves the lobby; after the list is read again Cid holds that row, unticked, and no one is invited.
+        Play.Do("click " + GL + "Slot2/Invite", "click " + GL + "InvitePanel/Players/Player(Clone)");
+        bob.ExitLobbyRequest();
+        Play.Do("wait 0.5", "click " + GL + "InvitePanel/FriendsOnly", "click " + GL + "InvitePanel/FriendsOnly");
+        Assert.Contains(GL + "InvitePanel/Players/Player(Clone): [toggle off] Cid", Play.Do("show"));
+        Assert.False(Interactable(GL + "InvitePanel/Invite"));
+        Play.Do("click " + GL + "InvitePanel/Close");
 
         RemotePlayer(PhotonCloud.AddPlayer(room, "Cid", "3"), 1);
         Play.Do("wait 0.5", "click " + GL + "Slot2/Kick", "wait 0.5");

@@ -29,14 +29,15 @@ public class InvitePanel : MonoBehaviour {
         public SmallPlayer player {
             get { return _player; }
             set {
+                // Assigning a player (or null) first resets the toggle, which fires its listener
+                // while the row still holds its previous player and takes that one out of the
+                // invite list.
+                toggleInvite.isOn = false;
                 _player = value;
 
                 // A null player hides the row so it can be reused later instead of destroyed.
                 if (value != null) {
                     playerName.text = _player.name;
-                    // Assigning a player resets the toggle, which fires its listener and takes the
-                    // row's previous player out of the invite list.
-                    toggleInvite.isOn = false;
                     root.SetActive(true);
                 }
                 else {

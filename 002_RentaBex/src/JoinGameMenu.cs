@@ -15,8 +15,8 @@ public class JoinGameMenu : Menu
 
 	private void OnEnable()
 	{
-		RefreshView();
 		filterString = filterField.text = string.Empty;
+		RefreshView();
 		lastFilterChange = 0;
 	}
 
@@ -116,7 +116,7 @@ public class JoinGameMenu : Menu
 
 		// Height is sized so the content ends half a spacing below the last panel; with no matches
 		// ySpacing stays 0.
-		float requiredSpace = Mathf.Abs(firstYPos + ySpacing * gamePanels.Count);
+		float requiredSpace = Mathf.Abs(firstYPos - ySpacing * gamePanels.Count);
 		requiredSpace = requiredSpace - scrollAmount + ySpacing / 2;
 
 		contentPanel.sizeDelta = new Vector2(0, requiredSpace);

@@ -25,6 +25,7 @@ public class NordadexLobby : Menu
 	GamePanel selectedPanel;
 	List<PlayerEntry> playerEntries = new List<PlayerEntry>();
 	float updateTimer;
+	bool retryQueued;
 	DialogBox createGameDialog = null;
 	DialogBox dialogBox = null;
     ServerConnection ServerConnection;
@@ -223,6 +224,7 @@ public class NordadexLobby : Menu
 		if (selectedPanel != null)
 		{
 			selRoomName = selectedPanel.roomInfo.name;
+			selectedPanel.selected = false;
 		}
 		// The selection is cleared first and restored only if the same room name shows up again,
 		// so Join stays disabled when the selected room has gone or closed.
@@ -267,9 +269,14 @@ public class NordadexLobby : Menu
             catch (Exception exception)
             {
                 Debug.LogException(exception);
-                // When assigning the room fails, the whole list is rebuilt one delayed action
-                // later instead of leaving this panel half-filled.
-                AppController.QueueDelayedAction(() => RefreshView(), 1);
+                // When assigning the room fails, the whole list is rebuilt once, one delayed action
+                // later, instead of leaving this panel half-filled; a retry that fails again queues
+                // nothing more and waits for the periodic refresh.
+                if (!retryQueued)
+                {
+                    retryQueued = true;
+                    AppController.QueueDelayedAction(() => { RefreshView(); retryQueued = false; }, 1);
+                }
             }
 
             if (selRoomName == room.name)

@@ -68,7 +68,8 @@ public class NordadexLogin : MonoBehaviour
     {
         RemoveListeners();
 
-        instance = null;
+        if(instance == this)
+            instance = null;
     }
 
     /// <summary>
@@ -322,14 +323,18 @@ public class NordadexLogin : MonoBehaviour
     {
         yield return new WaitForSeconds(0.7f);
 
-        // Unused; the endpoint reads the field again, so it sends the text as it is once the wait
-        // ends.
+        // The name as sent; a reply that arrives after the field has changed is dropped, since
+        // it answers for a name no longer shown.
         string input = ui.ChooseALoginNamePopup.uiPopupChooseALogin.Login.text;
 
         try
         {
             var endPoint = new SearchByLoginEndpoint(OAuthGate, NetworkParameters, new string[] { ui.ChooseALoginNamePopup.uiPopupChooseALogin.Login.text }, Extras.None, -1, -1);
-            endPoint.Execute(OnLoginFoundComplete);
+            endPoint.Execute((result, webError) =>
+            {
+                if(input == ui.ChooseALoginNamePopup.uiPopupChooseALogin.Login.text)
+                    OnLoginFoundComplete(result, webError);
+            });
         }
         catch(System.Exception e)         
         {
@@ -455,7 +460,13 @@ public class NordadexLogin : MonoBehaviour
         }
         else
         {
+            ApiResponseError responseError = webError as ApiResponseError;
+            string error = responseError == null ? "No Response" : responseError.error_description;
 
+            if(state == State.SearchLoginOrEmail)
+                ui.LoginPopup.ShowError(error);
+            else if(state == State.ChooseLoginName)
+                ResetChooseLogin(error);
         }
     }
 
@@ -498,7 +509,16 @@ public class NordadexLogin : MonoBehaviour
         }
         else
         {
+            ApiResponseError responseError = webError as ApiResponseError;
+            string error = responseError == null ? "No Response" : responseError.error_description;
 
+            if(state == State.SearchLoginOrEmail)
+                ui.LoginPopup.ShowError(error);
+            else if(state == State.AccountCreation)
+            {
+                ui.WelcomePopup.uiPopupWelcome.ErrorMessage.text = error;
+                ui.WelcomePopup.uiPopupWelcome.ErrorMessage.gameObject.SetActive(true);
+            }
         }
     }
 
@@ -549,7 +569,7 @@ public class NordadexLogin : MonoBehaviour
     {
         if(webError == null)
         {
-            ui.ChooseALoginNamePopup.Hide();
+            ui.EnterPasswordPopup.Hide();
 
             ui.PopupMessage.Show("RESET PASSWORD", "We sent you an e-mail. Please follow the instructions to retrieve your password",
                 () =>

@@ -316,12 +316,13 @@ public class NordadexManager : MonoBehaviour
 
             // A sender has at most one pending invitation; a repeat invite from the same sender
             // overwrites the room and expansions of the earlier one instead of adding a second
-            // entry.
+            // entry, and that listed entry is the one shown.
             int previousIndex = pendingInvitations.FindIndex(i => i.senderId == senderId);
             if (previousIndex >= 0)
             {
                 pendingInvitations[previousIndex].roomName = invitation.roomName;
                 pendingInvitations[previousIndex].expansions = invitation.expansions;
+                invitation = pendingInvitations[previousIndex];
             }
             else
             {
