@@ -126,7 +126,7 @@ public class TutorialTests
         for (int i = 0; i < 300 && Game.currentPhase != GamePhase.GAME_OVER; i++)
             Play.Do(DialogBox.dialogBoxes.Any(d => d.name.StartsWith("ConfirmDialog")) ? "click " + UI + "ConfirmDialog(Clone)/Button1" : "key Space", "wait 1");
         Assert.Equal(GamePhase.GAME_OVER, Game.currentPhase);
-        Assert.DoesNotContain(Runtime.LogLines, l => l.StartsWith("EXCEPTION") && l.Contains("TutorialController"));
+        AbilityTests.NoFaults();   // neither the finished tutorial nor a third round without its bosses throws
         Assert.Contains("DEFEAT", Play.Do("show"));
         Play.Do("click " + ObjectPath.Of(Object.FindObjectOfType<VictoryDialog>().buttons[0].gameObject), "wait 5");
         Assert.True(Play.Find("MenuCanvas/MainMenu").activeInHierarchy);

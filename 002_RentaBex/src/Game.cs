@@ -1033,6 +1033,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
         if (gameStartMode == GameStartMode.TUTORIAL) {
             Debug.Log("Tutorial mode, spawning 4 enemies.");
             numEnemies = 4;
+            numBosses = 0;
             numHiveTotal = numEnemies * orderedDivisions.Count;
         }
 
