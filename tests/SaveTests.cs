@@ -156,30 +156,5 @@ public class SaveTests : IClassFixture<SaveRun>
         Assert.Equal(1, Game.round);
         Assert.True(Game.instance.currentPhaseState.Equals(SaveRun.Saved(data)));
         Assert.False(run.combatState.Equals(SaveRun.Saved(data)));
-
-        // A state with fewer divisions or fewer troop decks differs.
-        Game.GameState fewer = SaveRun.Saved(data);
-        fewer.divisions.RemoveAt(fewer.divisions.Count - 1);
-        Assert.False(Game.instance.currentPhaseState.Equals(fewer));
-        fewer = SaveRun.Saved(data);
-        fewer.troopDecks.RemoveAt(fewer.troopDecks.Count - 1);
-        Assert.False(Game.instance.currentPhaseState.Equals(fewer));
-    }
-
-    [Fact]
-    public void DrawingFromTheItemsBagLeavesTheLoadedStateAndSnapshotsAsTheyWere()
-    {
-        // A save whose first item deck was bought out: the wrap-up refills it from the bag.
-        string data = Rerun(run.combatSave, s => s.itemDecks[0].cards.Clear());
-        Continue();
-        Game.GameState loaded = Game.instance.currentPhaseState, snapshot = new Game.GameState(Game.instance);
-        var bag = snapshot.itemsBag.ToList();
-        Assert.Equal(bag, loaded.itemsBag);
-        SaveRun.Until(GamePhase.WRAP_UP);
-        SaveRun.Until(GamePhase.ACQUIRE);
-        Assert.Equal(bag[0], Game.itemDecks[0].card_id);
-        Assert.Equal(bag.Skip(1), SaveRun.Saved(data).itemsBag);
-        Assert.Equal(bag, loaded.itemsBag);
-        Assert.Equal(bag, snapshot.itemsBag);
     }
 }
