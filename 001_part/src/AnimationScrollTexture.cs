@@ -8,7 +8,7 @@ public class AnimationScrollTexture : MonoBehaviour
     public void FixedUpdate()
     {
         // Time-based, not accumulated: Speed 0.25 scrolls one full texture height every 4 seconds.
-        float oset = Time.time * -Speed;
-        GetComponent<Renderer>().material.mainTextureOffset = new Vector2(0, oset);
+        float offset = Time.time * -Speed;
+        GetComponent<Renderer>().material.mainTextureOffset = new Vector2(0, offset);
     }
 }

@@ -17,14 +17,14 @@ public class StopCAM : MonoBehaviour {
         {
             camAnim.GetComponent<Animation>().Stop();
             myCheck = false;
-            return myCheck; ;
+            return myCheck;
         }
 
         if (myCheck == false)
         {
             camAnim.GetComponent<Animation>().Play();
             myCheck = true;
-            return myCheck; ;
+            return myCheck;
         }
 
         return false;
