@@ -22,7 +22,7 @@ public class CleaveAbility : TriggeredAbility, IEventListener
 		// targets[1] is the card this cleave starts from; index 0 is not used here.
 		Card card = targets[1];
 		DivisionLane lane = ((HiveContainer)base.card.container).lane;
-		List<Card> list = new List<Card>();
+		List<Card> hitCards = new List<Card>();
 		// A zero damage setting falls back to the card's current power on each trigger; the field
 		// itself is left as set.
 		int damage = this.damage;
@@ -32,7 +32,7 @@ public class CleaveAbility : TriggeredAbility, IEventListener
 		}
 		if (hitsFirstTarget)
 		{
-			list.Add(card);
+			hitCards.Add(card);
 		}
 		for (int i = 0; i < extraTargets; i++)
 		{
@@ -43,16 +43,16 @@ public class CleaveAbility : TriggeredAbility, IEventListener
 			}
 			// Every card in each next slot is hit, not just the troop, so items sharing a slot
 			// take damage too.
-			list.AddRange(card.container.cards);
+			hitCards.AddRange(card.container.cards);
 		}
 		// Set before damage is dealt, so procs raised while these hits land cannot trigger a
 		// second cleave in the same fight.
 		alreadyTriggered = true;
-		foreach (Card item in list)
+		foreach (Card hitCard in hitCards)
 		{
-			item.TakeDamage(base.card, damage, true, true);
+			hitCard.TakeDamage(base.card, damage, true, true);
 		}
-		base.Resolve(list.ToArray(), optionalParameter);
+		base.Resolve(hitCards.ToArray(), optionalParameter);
 	}
 
 	protected override bool ProcHandler(ProcCtx ctx)

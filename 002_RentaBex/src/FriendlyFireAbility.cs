@@ -19,16 +19,16 @@ public class FriendlyFireAbility : TriggeredAbility
 			return;
 		}
 		// The front troop strikes the troop behind it using its own power.
-		Card card = hiveContainer.lane.NextTroop();
-		if (!card)
+		Card frontTroop = hiveContainer.lane.NextTroop();
+		if (!frontTroop)
 		{
 			return;
 		}
-		Card card2 = hiveContainer.lane.NextTroop(card);
-		if ((bool)card2)
+		Card nextTroop = hiveContainer.lane.NextTroop(frontTroop);
+		if (nextTroop)
 		{
-			card2.TakeDamage(card, card.power);
-			card.view.StartCoroutine(card.view.AnimateAttack(card2.view));
+			nextTroop.TakeDamage(frontTroop, frontTroop.power);
+			frontTroop.view.StartCoroutine(frontTroop.view.AnimateAttack(nextTroop.view));
 		}
 		else
 		{
@@ -36,13 +36,13 @@ public class FriendlyFireAbility : TriggeredAbility
 			// depending on the flags.
 			if (canDamageBase)
 			{
-				Game.DealBaseDamage(card.power);
-				card.view.StartCoroutine(card.view.AnimateAttack(null));
+				Game.DealBaseDamage(frontTroop.power);
+				frontTroop.view.StartCoroutine(frontTroop.view.AnimateAttack(null));
 			}
 			if (selfAttack)
 			{
-				card.TakeDamage(card, card.power);
-				card.view.StartCoroutine(card.view.AnimateAttack(null));
+				frontTroop.TakeDamage(frontTroop, frontTroop.power);
+				frontTroop.view.StartCoroutine(frontTroop.view.AnimateAttack(null));
 			}
 		}
 	}

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class MindBlastAbility : DirectDamage {
     public override int UpdateNumericResolution(int value) {
-        Card c = (card as ItemCard).equipee;
+        Card equipee = (card as ItemCard).equipee;
 
         // The chosen value is clamped to 0..equipee current HP, e.g. 7 with 5 HP gives 5.
-        damage = Mathf.Clamp(value, 0, c.currentHP);
+        damage = Mathf.Clamp(value, 0, equipee.currentHP);
 
         return damage;
     }
@@ -18,10 +18,10 @@ public class MindBlastAbility : DirectDamage {
         // optionalParameter carries the chosen damage from UpdateNumericResolution.
         this.damage = optionalParameter;
 
-        Card other = (card as ItemCard).equipee;
+        Card equipee = (card as ItemCard).equipee;
 
         if (PhotonNetwork.isMasterClient)
-            other.TakeDamage(card, damage);
+            equipee.TakeDamage(card, damage);
         
         base.Resolve(targets, optionalParameter);
     }

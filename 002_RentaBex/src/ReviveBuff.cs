@@ -26,8 +26,8 @@ public class ReviveBuff : BuffAbility {
 				if(discardEquip && card.type == CardType.TROOP) {
 					// The equipment list is copied before trashing, so trashing an item does not
 					// change the list being looped over.
-					List<ItemCard> cards = new List<ItemCard>(card.equipment);
-					foreach(ItemCard equip in cards) equip.Trash();
+					List<ItemCard> equipment = new List<ItemCard>(card.equipment);
+					foreach(ItemCard equip in equipment) equip.Trash();
 				}
 
 				// Leaves exactly 1 HP.

@@ -13,12 +13,12 @@ public class ShiftAbility : TriggeredAbility {
 
 		base.Resolve (cards.ToArray(), optionalParameter);
 
-		LaneSlot s = this.card.container as LaneSlot;
-		if(s) {
+		LaneSlot slot = this.card.container as LaneSlot;
+		if(slot) {
 			LaneSlot other = null;
-			foreach(LaneSlot lane in s.lane.nortecSlots) {
+			foreach(LaneSlot candidate in slot.lane.nortecSlots) {
 				// Picks the last slot in the list that is not the current one.
-				if(lane != s) other = lane; 
+				if(candidate != slot) other = candidate; 
 			}
 
 			other.AddCard(card);
