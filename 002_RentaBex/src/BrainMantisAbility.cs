@@ -48,7 +48,7 @@ public class BrainMantisAbility : TriggeredAbility
 				{
 					// The buff is a new instance that destroys itself, so the shared template
 					// stays unchanged.
-					buff = (BuffAbility)GameObject.Instantiate(mantisBuff);
+					buff = GameObject.Instantiate(mantisBuff);
 					buff.card = card;
 					buff.autoDestroy = true;
 					buff.Resolve(targets, optionalParameter);

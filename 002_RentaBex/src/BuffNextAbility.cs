@@ -13,7 +13,7 @@ public class BuffNextAbility : BuffAbility
 		if(noNextEnemyAbility) 
 		{
 			// A copy is added as a trigger of the card to be used when nothing stands behind it.
-			noNextEnemyAbility = (Ability)GameObject.Instantiate(noNextEnemyAbility);
+			noNextEnemyAbility = GameObject.Instantiate(noNextEnemyAbility);
 			noNextEnemyAbility.transform.SetParent(card.transform);
 			noNextEnemyAbility.card = card;
 			card.triggeredAbilities.Add(noNextEnemyAbility);

@@ -7,7 +7,7 @@ public class WeatherCard : Card
     public override void InitView()
     {
         if (!view)
-            view = Instantiate(WeatherView.CardViewPrefab) as CardView;
+            view = Instantiate(WeatherView.CardViewPrefab);
 
         base.InitView();
     }
