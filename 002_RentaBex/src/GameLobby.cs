@@ -181,12 +181,12 @@ public class GameLobby : Menu
 			if (e.id == ExpansionID.NONE)
 				continue;
 
-			Image exp = Instantiate<Image>(expIconPrefab);
-			exp.sprite = e.coverArt;
-			exp.transform.SetParent(expansionsContainer);
-			exp.transform.localPosition = Vector3.zero;
-			exp.transform.localScale = Vector3.one;
-			expImgs.Add(exp);
+			Image icon = Instantiate<Image>(expIconPrefab);
+			icon.sprite = e.coverArt;
+			icon.transform.SetParent(expansionsContainer);
+			icon.transform.localPosition = Vector3.zero;
+			icon.transform.localScale = Vector3.one;
+			expImgs.Add(icon);
 		}
 	}
 

@@ -49,13 +49,13 @@ public class GamePanel : XenoButton {
 
             // Only the part of the room name before the first "---" is shown; a name without "---"
             // is shown whole.
-            var n = _roomInfo.name.Split(new[] { "---" }, System.StringSplitOptions.None)[0];
+            var shownName = _roomInfo.name.Split(new[] { "---" }, System.StringSplitOptions.None)[0];
 
-            nameLabel.text = n.ToUpper();
+            nameLabel.text = shownName.ToUpper();
             playersLabel.text = _roomInfo.playerCount + "/" + _roomInfo.maxPlayers + " PLAYERS";
 
-            var diff = (int) _roomInfo.customProperties["difficulty"];
-            difficultyLabel.text = ((GameDifficulty)diff).ToString();
+            var difficulty = (int) _roomInfo.customProperties["difficulty"];
+            difficultyLabel.text = ((GameDifficulty)difficulty).ToString();
 
             if (!bg) {
                 bg = expansionsHolder.GetComponent<Image>();
@@ -64,15 +64,15 @@ public class GamePanel : XenoButton {
             // The room must carry "difficulty" as an int and "expansions" as a comma-separated
             // list of integer ids, or the cast or int.Parse throws.
             var expList = _roomInfo.customProperties["expansions"] as string;
-            var cardIDs = expList.Split(',');
+            var expansionIDs = expList.Split(',');
 
             // Existing icons are reused in order and the holder's own background Image is dropped
             // from the list, so only child icons count.
             expansionsHolder.GetComponentsInChildren(xpIcons);
             xpIcons.Remove(bg);
 
-            for (int i = 0; i < cardIDs.Length; ++i) {
-                var xpId = int.Parse(cardIDs[i]);
+            for (int i = 0; i < expansionIDs.Length; ++i) {
+                var xpId = int.Parse(expansionIDs[i]);
 
                 Image icon = null;
 
@@ -88,7 +88,7 @@ public class GamePanel : XenoButton {
 
             // Icons beyond the new expansion count are destroyed, e.g. 3 existing icons and 2 ids
             // destroys one.
-            for (int i = cardIDs.Length; i < xpIcons.Count; ++i) {
+            for (int i = expansionIDs.Length; i < xpIcons.Count; ++i) {
                 Destroy(xpIcons[i].gameObject);
             }
         }

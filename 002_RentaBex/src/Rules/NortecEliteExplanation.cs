@@ -9,12 +9,12 @@ namespace Rules
 		public override bool ShouldShow()
 		{
 			// Assumes the notification data is a GamePhase; anything else throws.
-			GamePhase ph = (GamePhase)currentNotificationData;
-			if( ph != GamePhase.GAME_START ) return false;
+			GamePhase phase = (GamePhase)currentNotificationData;
+			if( phase != GamePhase.GAME_START ) return false;
 
-			foreach( var exp in Game.instance.Expansions )
+			foreach( var expansion in Game.instance.Expansions )
 			{
-				if( exp.id == ExpansionID.NORTEC_ELITE )
+				if( expansion.id == ExpansionID.NORTEC_ELITE )
 					return true;
 			}
 			return false;
