@@ -46,11 +46,11 @@ public class MainMenu : Menu
 			return;
 
 		exitBox = DialogBox.ShowDialog(new string[] { "CANCEL", "CONFIRM" }, "WARNING",
-		(d, b) =>
+		(dialog, button) =>
 		{
-			d.Dismiss();
+			dialog.Dismiss();
 			// Button index 1 is "CONFIRM".
-			if (d.buttons.IndexOf(b) == 1)
+			if (dialog.buttons.IndexOf(button) == 1)
 			{
 				Application.Quit();
 			}

@@ -340,10 +340,10 @@ public class MenuController : MonoBehaviour {
 		DialogBox.ShowDialog(
 			new string[]{"CANCEL", "OK"}, 
 			"CONFIRM", 
-			delegate(DialogBox d, Button b){
-				d.Dismiss();
+			delegate(DialogBox dialog, Button button){
+				dialog.Dismiss();
 				// Index 1 is OK; CANCEL only closes the dialog.
-				if(d.buttons.IndexOf(b) == 1){
+				if(dialog.buttons.IndexOf(button) == 1){
 					Debug.Log("Application Quitting");
 					Application.Quit();
 				}
@@ -397,9 +397,9 @@ public class MenuController : MonoBehaviour {
 			case GameStartMode.LOAD:
 				// A loaded game reselects every saved division for the local player before
 				// starting.
-				foreach (Division.DivisionState dst in Game.stateToLoad.divisions)
+				foreach (Division.DivisionState divisionState in Game.stateToLoad.divisions)
 				{
-					Game.SelectDivision(dst.id, PhotonNetwork.player);
+					Game.SelectDivision(divisionState.id, PhotonNetwork.player);
 				}
 				Game.StartGame();
 				break;
