@@ -40,27 +40,27 @@ public class GraveTitanTarantulaAbility : BuffAbility
 		{
 			return;
 		}
-		int num = 0;
+		int amount = 0;
 		switch (troopParameter)
 		{
 		case TroopParameter.Cost:
-			num = troop.cost;
+			amount = troop.cost;
 			break;
 		case TroopParameter.Power:
-			num = troop.power;
+			amount = troop.power;
 			break;
 		case TroopParameter.HP:
-			num = troop.hp;
+			amount = troop.hp;
 			break;
 		}
 		if (gainPower)
 		{
 			// These assignments replace any earlier bonus value rather than adding to it.
-			powerBonus = num;
+			powerBonus = amount;
 		}
 		if (gainHP)
 		{
-			hpBonus = num;
+			hpBonus = amount;
 		}
 		if (dealDamage)
 		{
@@ -70,7 +70,7 @@ public class GraveTitanTarantulaAbility : BuffAbility
 			{
 				if (triggeredAbility is TriggeredDamageAbility)
 				{
-					(triggeredAbility as TriggeredDamageAbility).damage = num;
+					(triggeredAbility as TriggeredDamageAbility).damage = amount;
 				}
 			}
 		}

@@ -6,8 +6,8 @@ public class RessurectionAbility : TriggeredAbility
 
 	public override void Resolve(Card[] targets, int optionalParameter)
 	{
-		Card[] array = new Card[1];
-		array[0] = base.card;
+		Card[] selfTarget = new Card[1];
+		selfTarget[0] = base.card;
 		base.card.Ressurect();
 		if (ressurectionHP > 0)
 		{
@@ -26,6 +26,6 @@ public class RessurectionAbility : TriggeredAbility
 			container.RemoveCard(base.card);
 			container.AddCard(base.card);
 		}
-		base.Resolve(array, optionalParameter);
+		base.Resolve(selfTarget, optionalParameter);
 	}
 }

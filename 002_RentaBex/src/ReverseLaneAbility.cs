@@ -14,26 +14,26 @@ public class ReverseLaneAbility : TriggeredDamageAbility
 			}
 			DivisionLane lane = hiveContainer.lane;
 			// All four slots are emptied before any are refilled, so cards are not moved twice.
-			List<Card> cardsAndRemove = GetCardsAndRemove(lane.nortecSlots[0]);
-			List<Card> cardsAndRemove2 = GetCardsAndRemove(lane.nortecSlots[1]);
-			List<Card> cardsAndRemove3 = GetCardsAndRemove(lane.nortecSlots[2]);
-			List<Card> cardsAndRemove4 = GetCardsAndRemove(lane.nortecSlots[3]);
+			List<Card> slot0Cards = GetCardsAndRemove(lane.nortecSlots[0]);
+			List<Card> slot1Cards = GetCardsAndRemove(lane.nortecSlots[1]);
+			List<Card> slot2Cards = GetCardsAndRemove(lane.nortecSlots[2]);
+			List<Card> slot3Cards = GetCardsAndRemove(lane.nortecSlots[3]);
 			// Slot contents are mirrored: 0 and 3 swap, and 1 and 2 swap.
-			AddCards(lane.nortecSlots[0], cardsAndRemove4);
-			AddCards(lane.nortecSlots[1], cardsAndRemove3);
-			AddCards(lane.nortecSlots[2], cardsAndRemove2);
-			AddCards(lane.nortecSlots[3], cardsAndRemove);
-			Card card = lane.NextTroop();
-			Card card2 = lane.NextTroop(card);
+			AddCards(lane.nortecSlots[0], slot3Cards);
+			AddCards(lane.nortecSlots[1], slot2Cards);
+			AddCards(lane.nortecSlots[2], slot1Cards);
+			AddCards(lane.nortecSlots[3], slot0Cards);
+			Card frontTroop = lane.NextTroop();
+			Card nextTroop = lane.NextTroop(frontTroop);
 			// After the swap, the two new front troops become the damage targets.
 			this.targets.Clear();
-			if ((bool)card)
+			if (frontTroop)
 			{
-				this.targets.Add(card);
+				this.targets.Add(frontTroop);
 			}
-			if ((bool)card2)
+			if (nextTroop)
 			{
-				this.targets.Add(card2);
+				this.targets.Add(nextTroop);
 			}
 		}
 		base.Resolve(targets, optionalParameter);
@@ -41,12 +41,12 @@ public class ReverseLaneAbility : TriggeredDamageAbility
 
 	private static List<Card> GetCardsAndRemove(LaneSlot laneSlot)
 	{
-		List<Card> list = new List<Card>(laneSlot.cards);
+		List<Card> removed = new List<Card>(laneSlot.cards);
 		while (laneSlot.Count > 0)
 		{
 			laneSlot.RemoveCard(laneSlot[0]);
 		}
-		return list;
+		return removed;
 	}
 
 	private static void AddCards(LaneSlot laneSlot, List<Card> cards)
@@ -54,7 +54,7 @@ public class ReverseLaneAbility : TriggeredDamageAbility
 		foreach (Card card in cards)
 		{
 			// Items are dropped during the swap, except void mines.
-			if ((bool)card && (card.type != CardType.ITEM || card.id == CardID.VOID_MINE))
+			if (card && (card.type != CardType.ITEM || card.id == CardID.VOID_MINE))
 			{
 				laneSlot.AddCard(card);
 			}

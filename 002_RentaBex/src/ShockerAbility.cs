@@ -11,45 +11,45 @@ public class ShockerAbility : TriggeredDamageAbility
 		{
 			return;
 		}
-		Troop obj = this.targets[0] as Troop;
-		List<Card> list = new List<Card>();
+		Troop troop = this.targets[0] as Troop;
+		List<Card> shockTargets = new List<Card>();
 		// A troop with no equipment is left alone entirely.
-		if (!(obj && obj.equipment.Count > 0))
+		if (!(troop && troop.equipment.Count > 0))
 		{
 			return;
 		}
-		using (List<ItemCard>.Enumerator enumerator = obj.equipment.GetEnumerator())
+		using (List<ItemCard>.Enumerator enumerator = troop.equipment.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				Card item = enumerator.Current;
-				list.Add(item);
+				shockTargets.Add(item);
 			}
 		}
-		List<ItemCard> list2 = new List<ItemCard>(obj.equipment);
+		List<ItemCard> equipment = new List<ItemCard>(troop.equipment);
 		// Scales the damage field by item count for this resolve only; the set value is restored
 		// once the damage has been dealt.
 		int baseDamage = damage;
-		damage *= obj.equipment.Count;
+		damage *= troop.equipment.Count;
 		if (damage > 0)
 		{
-			list.Add(obj);
+			shockTargets.Add(troop);
 		}
-		this.targets = list;
+		this.targets = shockTargets;
 		base.Resolve(this.targets.ToArray(), optionalParameter);
 		damage = baseDamage;
 		// Items are disposed of only after the damage has been resolved.
-		while (list2.Count > 0)
+		while (equipment.Count > 0)
 		{
 			if (burn)
 			{
-				list2[0].Burn();
+				equipment[0].Burn();
 			}
 			else
 			{
-				list2[0].Trash();
+				equipment[0].Trash();
 			}
-			list2.RemoveAt(0);
+			equipment.RemoveAt(0);
 		}
 	}
 }
