@@ -34,12 +34,12 @@ public class BurnBuyAndDeploy : TriggeredAbility {
 	public override void Resolve(Card[] targets, int optionalParameter)
 	{
         if (PhotonNetwork.isMasterClient) {
-            CardContainer c = card.container;
+            CardContainer container = card.container;
             // Each target is given to this card's owner and played into this card's container, and
             // then this card burns.
-            foreach (Card t in targets) {
-                t.Owner = card.owner;
-                t.Play(c);
+            foreach (Card target in targets) {
+                target.Owner = card.owner;
+                target.Play(container);
             }
             card.Burn();
         }

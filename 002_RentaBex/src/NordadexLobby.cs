@@ -374,13 +374,13 @@ public class NordadexLobby : Menu
         }
     }
 
-    public void Chat_OnEndEdit(string m)
+    public void Chat_OnEndEdit(string message)
     {
         // Blank or whitespace-only input is dropped before it reaches the server.
-        m = m.Trim();
-        if (String.IsNullOrEmpty(m))
+        message = message.Trim();
+        if (String.IsNullOrEmpty(message))
             return;
-        ServerConnection.MultiCastChatRequest(m);
+        ServerConnection.MultiCastChatRequest(message);
     }
 
     // Lobby events
@@ -389,7 +389,7 @@ public class NordadexLobby : Menu
         Debug.LogWarning("Entered Lobby!");
     }
 
-    private void ServerConnection_LobbyExitedEvent(LobbyExitedRequest obj)
+    private void ServerConnection_LobbyExitedEvent(LobbyExitedRequest lobbyExitedRequest)
     {
         Debug.LogFormat("Exited Lobby");
     }

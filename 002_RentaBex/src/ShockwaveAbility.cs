@@ -10,17 +10,17 @@ public class ShockwaveAbility : ShiftDamageAbility {
 	{
 		LaneSlot mySlot = card.container as LaneSlot;
 		// Expects this card to be in a lane slot.
-		CardContainer deck = mySlot.lane.hiveLane;
+		CardContainer hiveLane = mySlot.lane.hiveLane;
 
-		Card c = null;
-		foreach(Card enemy in deck) {
+		Card target = null;
+		foreach(Card enemy in hiveLane) {
 			if(enemy) {
-				c = enemy;
+				target = enemy;
 				break;
 			}
 		}
 
-		if(c) base.Resolve(new Card[]{ c }, optionalParameter);
+		if(target) base.Resolve(new Card[]{ target }, optionalParameter);
 		else Debug.LogError("No enemy to deal damage");
 	}
 

@@ -16,10 +16,10 @@ namespace Rules
 			// Shown only for cards the local player controls.
 			if( !card.Owner.controller.IsMe ) return null;
 
-			int tabi = (int)values[1];
-			if( tabi < 0 || tabi >= card.triggeredAbilities.Count ) return null;
+			int abilityIndex = (int)values[1];
+			if( abilityIndex < 0 || abilityIndex >= card.triggeredAbilities.Count ) return null;
 			// Null when the ability at that index is not a HeroicTroopSwap.
-			HeroicTroopSwap heroicAbility = card.triggeredAbilities[tabi] as HeroicTroopSwap;
+			HeroicTroopSwap heroicAbility = card.triggeredAbilities[abilityIndex] as HeroicTroopSwap;
 			return heroicAbility;
 		}
 		#endregion
