@@ -700,9 +700,9 @@ public class Game : Photon.MonoBehaviour, IEventListener {
                 }
                 randomStack.Clear();
 
-                foreach (ItemCard i in itemCards) {
-                    if (i.traits.Contains(d.startingTrait) && i.cost <= 3) {
-                        randomStack.Add(i.id);
+                foreach (ItemCard item in itemCards) {
+                    if (item.traits.Contains(d.startingTrait) && item.cost <= 3) {
+                        randomStack.Add(item.id);
                     }
                 }
 
@@ -753,8 +753,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
 
             foreach (CardID id in XenoDebugger.instance.debugTrashedCards) {
                 foreach (Division d in divisions) {
-                    CardID suchard = id;
-                    GameObject go = PhotonNetwork.InstantiateSceneObject(Card.PathForID(suchard), Vector3.zero, Quaternion.identity, 0, null);
+                    GameObject go = PhotonNetwork.InstantiateSceneObject(Card.PathForID(id), Vector3.zero, Quaternion.identity, 0, null);
                     Card c = go.GetComponent<Card>();
                     d.deck.Trash(c);
                 }
@@ -972,10 +971,10 @@ public class Game : Photon.MonoBehaviour, IEventListener {
         } else if (currentPhase == GamePhase.ACQUIRE) {
             DashboardDeck deck = troopDecks[wave - 1];
             foreach (Division d in divisions) {
-                Card dehCard = deck.TopCard;
-                if (dehCard) {
-                    deck.RemoveCard(dehCard);
-                    d.hand.AddCard(dehCard);
+                Card troopCard = deck.TopCard;
+                if (troopCard) {
+                    deck.RemoveCard(troopCard);
+                    d.hand.AddCard(troopCard);
                 }
             }
         } else if (currentPhase == GamePhase.DEPLOY) {
@@ -1208,16 +1207,16 @@ public class Game : Photon.MonoBehaviour, IEventListener {
                 return cardsInCombat;
             }
 
-            Card e = instance.CurrentDivision.lane.hiveLane[0];
-            Card t = instance.CurrentDivision.lane.NextTroop();
-            if (e) {
-                cardsInCombat.Add(e);
-                if (e.fightsBackwards || e.fightsLowestHP) {
-                    t = instance.CurrentDivision.lane.NextTroop(null, e.fightsBackwards, e.fightsLowestHP);
+            Card enemy = instance.CurrentDivision.lane.hiveLane[0];
+            Card troop = instance.CurrentDivision.lane.NextTroop();
+            if (enemy) {
+                cardsInCombat.Add(enemy);
+                if (enemy.fightsBackwards || enemy.fightsLowestHP) {
+                    troop = instance.CurrentDivision.lane.NextTroop(null, enemy.fightsBackwards, enemy.fightsLowestHP);
                 }
             }
-            if (t) {
-                cardsInCombat.Add(t);
+            if (troop) {
+                cardsInCombat.Add(troop);
             }
 
             return cardsInCombat;
@@ -1698,7 +1697,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
     }
 
     [PunRPC]
-    protected void RPC_AcquireCardRequest(int cardViewID, int divisionViewID, bool canUdo) {
+    protected void RPC_AcquireCardRequest(int cardViewID, int divisionViewID, bool canUndo) {
         NortecCard card = PhotonView.Find(cardViewID).GetComponent<NortecCard>();
         Division div = PhotonView.Find(divisionViewID).GetComponent<Division>();
 
@@ -1720,7 +1719,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
         if (!Game.instance.DEBUG_MODE) {
             div.Xenosathem -= Mathf.Max(card.cost, 0);
         }
-        photonView.photonView.RPC("RPC_AcquireCard", div.controller.photonPlayer, cardViewID, divisionViewID, canUdo);
+        photonView.photonView.RPC("RPC_AcquireCard", div.controller.photonPlayer, cardViewID, divisionViewID, canUndo);
     }
 
     [PunRPC]
@@ -1764,7 +1763,7 @@ public class Game : Photon.MonoBehaviour, IEventListener {
             return;
         }
 
-        if (divisionID == 9999) {
+        if (divisionID == (int)CardID.NONE) {
             //Random Division chosen
             return;
         }
@@ -1798,8 +1797,8 @@ public class Game : Photon.MonoBehaviour, IEventListener {
         //Update max player count:
         if (PhotonNetwork.isMasterClient) {
             int numClosed = 0;
-            foreach (bool b in closedSlots) {
-                if (b) {
+            foreach (bool closed in closedSlots) {
+                if (closed) {
                     numClosed++;
                 }
             }
