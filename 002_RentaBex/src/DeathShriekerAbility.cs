@@ -10,7 +10,7 @@ public class DeathShriekerAbility : DmgOnTrigger
 	{
 		// cardToDamage is set in OnTriggered; Resolve with no stored card does nothing but clear
 		// it.
-		if ((bool)cardToDamage)
+		if (cardToDamage)
 		{
 			base.Resolve(new Card[1] { cardToDamage }, optionalParameter);
 		}
@@ -29,32 +29,32 @@ public class DeathShriekerAbility : DmgOnTrigger
 		}
 		// The data is expected as [PhotonView of the acting card, ability index]; only index -1,
 		// the active ability, passes.
-		object[] array = (object[])data;
-		Card component = (array[0] as PhotonView).GetComponent<Card>();
-		int num = (int)array[1];
-		if (num != -1)
+		object[] payload = (object[])data;
+		Card actingCard = (payload[0] as PhotonView).GetComponent<Card>();
+		int abilityIndex = (int)payload[1];
+		if (abilityIndex != -1)
 		{
 			UnityEngine.Debug.Log("Not a active ability");
 			return false;
 		}
-		if (component.activeAbility is PulsarEnemyReplace)
+		if (actingCard.activeAbility is PulsarEnemyReplace)
 		{
 			UnityEngine.Debug.Log("DeathShrieker: It's a Pulsar replacement!");
 			// A Pulsar replacement that targets this card itself does not trigger the shriek.
-			if (component.activeAbility.targets.Contains(base.card))
+			if (actingCard.activeAbility.targets.Contains(base.card))
 			{
 				return false;
 			}
 		}
-		if (triggerOnTroopAbility && component.type == CardType.TROOP)
+		if (triggerOnTroopAbility && actingCard.type == CardType.TROOP)
 		{
-			cardToDamage = component;
+			cardToDamage = actingCard;
 			base.OnTriggered(data, n);
 		}
-		else if (triggerOnItemAbility && component.type == CardType.ITEM)
+		else if (triggerOnItemAbility && actingCard.type == CardType.ITEM)
 		{
 			// For items, the damage goes to the troop that carries the item.
-			cardToDamage = (component as ItemCard).equipee;
+			cardToDamage = (actingCard as ItemCard).equipee;
 			base.OnTriggered(data, n);
 		}
 		// Always false, because triggering is started by the base OnTriggered calls above.

@@ -8,23 +8,23 @@ public class ScytheBeetleAbility : TriggeredDamageAbility
 			UnityEngine.Debug.LogError("Cant find container");
 			return;
 		}
-		Card card = null;
-		foreach (Card card2 in hiveContainer.lane.Division.deck.trash)
+		Card troop = null;
+		foreach (Card trashed in hiveContainer.lane.Division.deck.trash)
 		{
-			if (card2.type == CardType.TROOP)
+			if (trashed.type == CardType.TROOP)
 			{
-				card = card2;
+				troop = trashed;
 			}
 		}
-		if (!card)
+		if (!troop)
 		{
 			return;
 		}
 		// Damage equals the cost of the last troop in the trash, which is then burned.
-		damage = card.cost;
+		damage = troop.cost;
 		GameController.instance.EndCombatView();
-		card.Burn();
-		Log("[C_FULL]'s ability burned [T_FULL] from discard pile", new Card[1] { card });
-		base.Resolve(targets, optionalParameter, new Card[1] { card });
+		troop.Burn();
+		Log("[C_FULL]'s ability burned [T_FULL] from discard pile", new Card[1] { troop });
+		base.Resolve(targets, optionalParameter, new Card[1] { troop });
 	}
 }

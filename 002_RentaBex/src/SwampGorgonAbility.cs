@@ -10,16 +10,16 @@ public class SwampGorgonAbility : BuffAbility
 		// Detached so the buff outlives this card.
 		base.transform.SetParent(null);
 		// The second target is the one buffed, so callers must pass at least two.
-		Card card = targets[1];
+		Card target = targets[1];
 
-		if (buffedCards.Contains(card))
+		if (buffedCards.Contains(target))
 		{
 			return;
 		}
 
-		card.OnAttack += SwampGorgonAbility_OnAttack;
+		target.OnAttack += SwampGorgonAbility_OnAttack;
 		
-		base.Resolve(new Card[] { card }, optionalParameter);	
+		base.Resolve(new Card[] { target }, optionalParameter);	
 	}
 
 	private bool SwampGorgonAbility_OnAttack(ProcCtx ctx)
