@@ -205,9 +205,9 @@ public class AchievementManager : MonoBehaviour
         }
 
         // Local progress is scaled to the 0 to 100 range the platform expects.
-        Social.ReportProgress(GetAchievementID(a), a.progressPercent * 100, b =>
+        Social.ReportProgress(GetAchievementID(a), a.progressPercent * 100, success =>
         {
-            if (!b)
+            if (!success)
             {
                 Debug.LogWarning("Failed to report progress from " + a, a);
             }

@@ -80,7 +80,7 @@ public class NordadexLogin : MonoBehaviour
     {
         if(!OAuthGate.HasPublicToken)
         {
-            DialogBox.ShowDialog(new string[] { "OK" }, "ERROR", delegate (DialogBox box, Button buttom)
+            DialogBox.ShowDialog(new string[] { "OK" }, "ERROR", delegate (DialogBox box, Button button)
             {
                 box.Dismiss();
                 NordadexManager.instance.Init();

@@ -29,7 +29,7 @@ public class StaticViewTargeting
     private void ShowCards()
     {
         Vector3 scale = new Vector3(0.33333334f, 0.33333334f, 0.33333334f);
-        var browsingView = GameController.instance.gameCamera.transform;
+        var cameraTransform = GameController.instance.gameCamera.transform;
         var cardRotation = Quaternion.Euler(-90, 0, 0);
 
         List<Division> targetDivisions = new List<Division>();
@@ -62,8 +62,8 @@ public class StaticViewTargeting
         
 
         // Centres the row: with 3 divisions step is 1, so x offsets are -33.3, 0 and 33.3.
-        float dI = targetDivisions.Count -1;
-        float step = dI * 0.5f;
+        float lastIndex = targetDivisions.Count -1;
+        float step = lastIndex * 0.5f;
         for(int i = 0; i<targetDivisions.Count; i++)
         {
             Division d = targetDivisions[i];
@@ -75,7 +75,7 @@ public class StaticViewTargeting
             }
 
             CardView.EndCastingAnimations(d.view);
-            GameController.instance.StartCoroutine(d.view.containerView.DoMoveTransform(0.5f, pos, cardRotation, browsingView, scale));
+            GameController.instance.StartCoroutine(d.view.containerView.DoMoveTransform(0.5f, pos, cardRotation, cameraTransform, scale));
             if (!isDivision)
             {
                 // Discard cards sit 25 units below their division, each 0.1 closer to the camera
@@ -89,7 +89,7 @@ public class StaticViewTargeting
                     }
 
                     pos.z -= 0.1f;
-                    card.view.MoveTo(0.5f, pos, cardRotation, browsingView, scale);
+                    card.view.MoveTo(0.5f, pos, cardRotation, cameraTransform, scale);
                 }
             }
         }

@@ -16,7 +16,7 @@ public abstract class UITemplateBase {
 			{
 				return path;
 			}
-			if ((bool)node)
+			if (node)
 			{
 				path = ((i == 0) ? node.name : (node.name + "/" + path));
 				node = node.parent;
