@@ -487,7 +487,7 @@ public class CardView : MonoBehaviour
         if (card.attackPrefab)
         {
             // The muzzle mirrors to the side facing the target.
-            muzzleTransform.localPosition = new Vector3(fromTheLeft ? muzzleTransformXOffset : -23, 10f, 0);
+            muzzleTransform.localPosition = new Vector3(fromTheLeft ? muzzleTransformXOffset : -muzzleTransformXOffset, 10f, 0);
             if (target)
             {
                 card.attackPrefab.Attack(muzzleTransform, target.transform);
@@ -1219,7 +1219,7 @@ public class CardView : MonoBehaviour
 	private string FormattedText(bool includeFlavor = true)
 	{
 		string cardTextStr = string.Empty;
-		string defaultSpriteStr = defaultTextColor;
+		string defaultColorStr = defaultTextColor;
         string realTextColor = nortecTextColor;
 
         if (card.type == CardType.ITEM || card.type == CardType.NORTEC)
@@ -1232,7 +1232,7 @@ public class CardView : MonoBehaviour
 		if (card.text != string.Empty)
 		{
 			// Substring(1, 8) strips the leading '#' so only the RRGGBBAA digits reach HexToColor.
-			cardTextLabel.color = defaultSpriteStr.Substring(1, 8).HexToColor(); 
+			cardTextLabel.color = defaultColorStr.Substring(1, 8).HexToColor(); 
 			cardTextStr += card.text;
 		}
 

@@ -42,7 +42,7 @@ public class TutorialGame : Game
 		RectTransform inGameUI = GameController.instance.transform.Find( "InGameUI" ) as RectTransform;
 		// Instantiate and parent tutorial panel
 		var tutorialPanel = Resources.Load<TutorialController>( "Game/TutorialPanel" );
-		tutorialPanel = GameObject.Instantiate( tutorialPanel ) as TutorialController;
+		tutorialPanel = GameObject.Instantiate( tutorialPanel );
 		tutorialPanel.transform.SetParent( inGameUI );
 		tutorialPanel.transform.SetAsLastSibling();
 		// Fixed layout offsets inside InGameUI.
@@ -52,7 +52,7 @@ public class TutorialGame : Game
 		tutorialPanel.gameObject.SetActive( true );
 		// Instantiate and parent tutorial button
 		var tutorialButton = Resources.Load<RectTransform>( "Game/TutorialButton" );
-		tutorialButton = GameObject.Instantiate( tutorialButton ) as RectTransform;
+		tutorialButton = GameObject.Instantiate( tutorialButton );
 		tutorialButton.SetParent( inGameUI );
 		tutorialButton.anchoredPosition3D = new Vector3( -37.0f, -77.0f, 0.0f );
 		tutorialButton.localRotation = Quaternion.identity;
