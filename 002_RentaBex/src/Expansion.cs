@@ -91,9 +91,8 @@ public class Expansion : MonoBehaviour
 
 	public virtual int InitializeItems(List<CardID> itemsBag)
 	{
-		CardID[] array = itemCards;
 		// Upgraded items stay out of the pool; they enter play through AddUpgradedItemToDeck.
-		foreach (CardID cardID in array)
+		foreach (CardID cardID in itemCards)
 		{
 			if (!cardID.IsUpgradedItem())
 			{
@@ -115,12 +114,12 @@ public class Expansion : MonoBehaviour
 		// Only adds the upgrade if this expansion lists it.
 		if (Contains(upgradedItem))
 		{
-			GameObject gameObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(upgradedItem), Vector3.zero, Quaternion.identity, 0, null);
-			Card component = gameObject.GetComponent<Card>();
+			GameObject upgradedObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(upgradedItem), Vector3.zero, Quaternion.identity, 0, null);
+			Card upgradedCard = upgradedObject.GetComponent<Card>();
 			// Upper bound is exclusive, so the card can land anywhere from top to bottom; with 5
 			// cards the index is 0 to 5.
-			deck.InsertCardAt(component, Random.Range(0, deck.Count + 1));
-			if ((bool)deck.view)
+			deck.InsertCardAt(upgradedCard, Random.Range(0, deck.Count + 1));
+			if (deck.view)
 			{
 				deck.view.ArrangeCards();
 			}
@@ -130,74 +129,65 @@ public class Expansion : MonoBehaviour
 	public bool Contains(CardID card)
 	{
 		// Militia is not checked here, though GetAllCardIDs includes it.
-		Division[] array = divisions;
-		foreach (Division division in array)
+		foreach (Division division in divisions)
 		{
 			if (division.id == card)
 			{
 				return true;
 			}
 		}
-		CardID[] array2 = troopCards;
-		foreach (CardID cardID in array2)
+		foreach (CardID cardID in troopCards)
 		{
 			if (cardID == card)
 			{
 				return true;
 			}
 		}
-		array2 = itemCards;
-		foreach (CardID cardID2 in array2)
+		foreach (CardID cardID in itemCards)
 		{
-			if (cardID2 == card)
+			if (cardID == card)
 			{
 				return true;
 			}
 		}
-		array2 = hiveWave1;
-		foreach (CardID cardID3 in array2)
+		foreach (CardID cardID in hiveWave1)
 		{
-			if (cardID3 == card)
+			if (cardID == card)
 			{
 				return true;
 			}
 		}
-		array2 = bossesWave1;
-		foreach (CardID cardID4 in array2)
+		foreach (CardID cardID in bossesWave1)
 		{
-			if (cardID4 == card)
+			if (cardID == card)
 			{
 				return true;
 			}
 		}
-		array2 = hiveWave2;
-		foreach (CardID cardID5 in array2)
+		foreach (CardID cardID in hiveWave2)
 		{
-			if (cardID5 == card)
+			if (cardID == card)
 			{
 				return true;
 			}
 		}
-		array2 = bossesWave2;
-		foreach (CardID cardID6 in array2)
+		foreach (CardID cardID in bossesWave2)
 		{
-			if (cardID6 == card)
+			if (cardID == card)
 			{
 				return true;
 			}
 		}
-		array2 = hiveWave3;
-		foreach (CardID cardID7 in array2)
+		foreach (CardID cardID in hiveWave3)
 		{
-			if (cardID7 == card)
+			if (cardID == card)
 			{
 				return true;
 			}
 		}
-		array2 = bossesWave3;
-		foreach (CardID cardID8 in array2)
+		foreach (CardID cardID in bossesWave3)
 		{
-			if (cardID8 == card)
+			if (cardID == card)
 			{
 				return true;
 			}
