@@ -14,7 +14,7 @@ public class AdvanceTroopAbility : Ability
 		{
 			// A private copy tied to this card, kept after it resolves so every advance can
 			// reapply it.
-			this.buff = (BuffAbility)Instantiate(buffAbility);
+			this.buff = Instantiate(buffAbility);
 			this.buff.card = this.card;
 			this.card.triggeredAbilities.Add(this.buff);
 			this.buff.autoDestroy = false;

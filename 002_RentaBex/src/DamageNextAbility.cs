@@ -4,21 +4,21 @@ public class DamageNextAbility : TriggeredAbility
 {
 	public override void Resolve(Card[] targets, int optionalParameter)
 	{
-		Card card = targets[1];
+		Card killedCard = targets[1];
 		// A killed card may already have left its slot, so the previous container is tried as a
 		// fallback.
-		LaneSlot laneSlot = card.container as LaneSlot;
+		LaneSlot laneSlot = killedCard.container as LaneSlot;
 		if (!laneSlot)
 		{
-			laneSlot = card.previousContainer as LaneSlot;
+			laneSlot = killedCard.previousContainer as LaneSlot;
 		}
 		if (!laneSlot)
 		{
 			Debug.LogError("Cant find killed card's slot");
 			return;
 		}
-		Card card2 = laneSlot.lane.NextTroop(card);
-		if (!card2)
+		Card nextTroop = laneSlot.lane.NextTroop(killedCard);
+		if (!nextTroop)
 		{
 			Debug.Log("No card to damage");
 			return;
@@ -28,8 +28,8 @@ public class DamageNextAbility : TriggeredAbility
 		{
 			// Damage equals the killed card's power and is credited to the killed card, not to
 			// this ability's card.
-			card2.TakeDamage(card, card.power);
+			nextTroop.TakeDamage(killedCard, killedCard.power);
 		}
-		base.Resolve(new Card[1] { card2 }, optionalParameter);
+		base.Resolve(new Card[1] { nextTroop }, optionalParameter);
 	}
 }

@@ -9,12 +9,12 @@ public class HavocAbility : TriggeredAbility
 	{
 		// When the card is in limbo, the slot it came from is used instead.
 		CardContainer cardContainer = ((card.container.type != ContainerType.LIMBO) ? card.container : card.previousContainer);
-		List<Card> list = new List<Card>(cardContainer.cards);
+		List<Card> containerCards = new List<Card>(cardContainer.cards);
 		// A fresh clone of the buff on every resolve; the field keeps the buff it was given.
 		BuffAbility buffAbility = Object.Instantiate(buff);
 		buffAbility.autoDestroy = true;
 		buffAbility.card = card;
-		buffAbility.Resolve(list.ToArray(), optionalParameter);
-		base.Resolve(list.ToArray(), optionalParameter);
+		buffAbility.Resolve(containerCards.ToArray(), optionalParameter);
+		base.Resolve(containerCards.ToArray(), optionalParameter);
 	}
 }

@@ -18,15 +18,15 @@ public class PlagueFlyAbility : TriggerBaseDmg
 		}
 		DivisionLane lane = hiveContainer.lane;
 		// Starts at 1. For example, 2 living front troops give damage times 3.
-		int num = 1;
+		int multiplier = 1;
 		foreach (LaneSlot nortecSlot in lane.nortecSlots)
 		{
-			if ((bool)nortecSlot[0] && nortecSlot[0].type == CardType.TROOP && nortecSlot[0].IsAlive)
+			if (nortecSlot[0] && nortecSlot[0].type == CardType.TROOP && nortecSlot[0].IsAlive)
 			{
-				num++;
+				multiplier++;
 			}
 		}
-		damage *= num;
+		damage *= multiplier;
 		base.Resolve(targets, optionalParameter);
 	}
 }
