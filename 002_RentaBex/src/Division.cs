@@ -471,9 +471,9 @@ public class Division : Card
     {
         get
         {
-            foreach (Division i in Game.instance.divisions)
+            foreach (Division division in Game.instance.divisions)
             {
-                if (i.id == id)
+                if (division.id == id)
                     return false;
             }
             return true;

@@ -270,14 +270,14 @@ public class DivisionView : CardView {
         // Falls back to the menu camera when there is no main camera.
         if(!wholeScreen)
             wholeScreen = GameObject.Find("MenuCam").GetComponent<Camera>();
-        Vector3 obj = wholeScreen.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 mouseWorldPosition = wholeScreen.ScreenToWorldPoint(Input.mousePosition);
 
         DivisionView view = Object.Instantiate<DivisionView>(UnityEngine.Resources.Load<DivisionView>(cardViewPath), Vector3.zero, Quaternion.identity);
         view.Card = card;
         view.interactable = false;
         view.transform.rotation = wholeScreen.transform.rotation;
         view.transform.Rotate(new Vector3(-90f,0f,0f));
-        view.transform.position = view.InstaZoomPosition(wholeScreen, obj);
+        view.transform.position = view.InstaZoomPosition(wholeScreen, mouseWorldPosition);
         view.transform.SetParent(wholeScreen.transform,true);
         return view;
     }
@@ -320,9 +320,9 @@ public class DivisionView : CardView {
             float w = division.abilitiesHeight[i];
             el.minWidth = w;
             var box = abilityColliders[i] as BoxCollider;
-            var delta = box.size;
-            delta.x = w;
-            box.size = delta;
+            var size = box.size;
+            size.x = w;
+            box.size = size;
         }
     }
 }

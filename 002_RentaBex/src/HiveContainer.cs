@@ -58,15 +58,15 @@ public class HiveContainer : CardContainer
 	{
 		// Re-adding a card already queued is taken as the moment to announce all pending
 		// advancements.
-		bool was = false;
+		bool wasQueued = false;
 		if( cards.Contains( c ) )
 		{
-			was = true;
+			wasQueued = true;
 		}
 
 		base.AddCard( c );
 
-		if( was )
+		if( wasQueued )
 		{
 			AdvanceCards();
 		}

@@ -28,14 +28,14 @@ public class OptionsMenu : Menu {
 	}
 
 	void OnEnable(){
-		float ar = (float) Screen.width * 1f / (Screen.height * 1f);
+		float aspectRatio = (float) Screen.width * 1f / (Screen.height * 1f);
 
 		// Screens no wider than 4:3 shift the options screen up 76 units.
-		int height = ar > 1.34f ? 0 : 76;
+		int yOffset = aspectRatio > 1.34f ? 0 : 76;
 
 		RectTransform t = optionsScreen.transform as RectTransform;
 
-		t.anchoredPosition = new Vector2( 0, height );
+		t.anchoredPosition = new Vector2( 0, yOffset );
 	}
 	void OptionsHandler( OptionsScreen os, string buttonName )
 	{

@@ -539,11 +539,11 @@ public class TextBox : Text
             // Corners are converted from this text's local space into the mask's local space.
             a = rectTransform.TransformPoint(a);
             a = mask.rectTransform.InverseTransformPoint(a);
-            bool insideMask = mask.Inside(a);
-            bool i2 = mask.Inside(mask.rectTransform.InverseTransformPoint(rectTransform.TransformPoint(b)));
-            bool i3 = mask.Inside(mask.rectTransform.InverseTransformPoint(rectTransform.TransformPoint(c)));
-            bool i4 = mask.Inside(mask.rectTransform.InverseTransformPoint(rectTransform.TransformPoint(d)));
-            return insideMask && i2 && i3 && i4;
+            bool aInside = mask.Inside(a);
+            bool bInside = mask.Inside(mask.rectTransform.InverseTransformPoint(rectTransform.TransformPoint(b)));
+            bool cInside = mask.Inside(mask.rectTransform.InverseTransformPoint(rectTransform.TransformPoint(c)));
+            bool dInside = mask.Inside(mask.rectTransform.InverseTransformPoint(rectTransform.TransformPoint(d)));
+            return aInside && bInside && cInside && dInside;
         }
         return inside;
     }
