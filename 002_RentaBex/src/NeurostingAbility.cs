@@ -7,24 +7,24 @@ public class NeurostingAbility : TriggeredAbility
 
 	public override void Resolve(Card[] targets, int optionalParameter)
 	{
-		List<Card> list = new List<Card>();
+		List<Card> resurrected = new List<Card>();
 		// Does nothing unless a troop kill was recorded by OnTriggered.
-		if ((bool)card && (bool)cardKilled && cardKilled.type == CardType.TROOP)
+		if (card && cardKilled && cardKilled.type == CardType.TROOP)
 		{
 			cardKilled.Ressurect();
 			Troop troop = cardKilled as Troop;
 			// The equipment list is copied before resurrection so the items can be put back on
 			// afterwards.
-			List<ItemCard> list2 = new List<ItemCard>(troop.equipment);
-			CardContainer cardContainer = ((card.container.type != ContainerType.LIMBO) ? card.container : card.previousContainer);
-			cardContainer.AddCard(troop);
+			List<ItemCard> equipment = new List<ItemCard>(troop.equipment);
+			CardContainer destination = ((card.container.type != ContainerType.LIMBO) ? card.container : card.previousContainer);
+			destination.AddCard(troop);
 			targets = new Card[1] { troop };
-			foreach (ItemCard item in list2)
+			foreach (ItemCard item in equipment)
 			{
 				troop.Equip(item);
 			}
-			list.Add(troop);
-			base.Resolve(list.ToArray(), optionalParameter);
+			resurrected.Add(troop);
+			base.Resolve(resurrected.ToArray(), optionalParameter);
 			// Cleared so the same kill is not brought back twice.
 			cardKilled = null;
 		}

@@ -8,12 +8,12 @@ public class PossessionAbility : TriggeredAbility
 
 	public override void Resolve(Card[] targets, int optionalParameter)
 	{
-		Card card = targets[1];
-		card.Ressurect();
+		Card possessed = targets[1];
+		possessed.Ressurect();
 		if (!keepsEquipment)
 		{
-			Troop troop = card as Troop;
-			if ((bool)troop)
+			Troop troop = possessed as Troop;
+			if (troop)
 			{
 				troop.UnequipAll();
 			}
@@ -26,15 +26,15 @@ public class PossessionAbility : TriggeredAbility
 		{
 			Debug.LogWarning("Problems for equipment");
 		}
-		CardContainer cardContainer = ((base.card.container.type != ContainerType.LIMBO) ? base.card.container : base.card.previousContainer);
-		cardContainer.AddCard(card);
-		if ((bool)troopBuff && troopBuff.CheckWeather())
+		CardContainer destination = ((card.container.type != ContainerType.LIMBO) ? card.container : card.previousContainer);
+		destination.AddCard(possessed);
+		if (troopBuff && troopBuff.CheckWeather())
 		{
 			BuffAbility buffAbility = Object.Instantiate(troopBuff);
-			buffAbility.card = card;
+			buffAbility.card = possessed;
 			buffAbility.autoDestroy = true;
-			buffAbility.Resolve(new Card[1] { card }, optionalParameter);
+			buffAbility.Resolve(new Card[1] { possessed }, optionalParameter);
 		}
-		base.Resolve(new Card[1] { card }, optionalParameter);
+		base.Resolve(new Card[1] { possessed }, optionalParameter);
 	}
 }

@@ -6,7 +6,7 @@ public class TriggerBaseDmg : TriggeredAbility
 	{
 		if (damage > 0)
 		{
-			if ((bool)fx)
+			if (fx)
 			{
 				fx.PlayOnBase(card);
 			}
