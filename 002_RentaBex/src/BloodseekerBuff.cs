@@ -7,7 +7,7 @@ public class BloodseekerBuff : BuffAbility, IEventListener
 {
 	private bool LaneHasDamagedTroop()
 	{
-		Card c = null;
+		Card troop = null;
 		
 		HiveContainer container = card.container as HiveContainer;
 		if (!container)
@@ -21,14 +21,14 @@ public class BloodseekerBuff : BuffAbility, IEventListener
 		// result ends the walk.
 		do
 		{
-			c = lane.NextTroop(c);
+			troop = lane.NextTroop(troop);
 			
-			if (c && c.damage > 0 && c.IsAlive)
+			if (troop && troop.damage > 0 && troop.IsAlive)
 			{
 				return true;
 			}
 		}
-		while (c);
+		while (troop);
 		return false;
 	}
 	

@@ -6,18 +6,18 @@ using System.Collections.Generic;
 /// </summary>
 public class LaneHealing : Healing {
     public override void Resolve(Card[] targets, int optionalParameter) {
-        List<Card> l = new List<Card>();
-        l.Add(targets[0]);
-        Card c = targets[0];
+        List<Card> healed = new List<Card>();
+        healed.Add(targets[0]);
+        Card target = targets[0];
 
         // The first target must sit in a LaneSlot, or this throws.
-        LaneSlot containerSlot = c.container as LaneSlot;
-        foreach (LaneSlot s in containerSlot.lane.nortecSlots) {
-            if (s[0] != c && s[0] != null) {
-                l.Add(s[0]);
+        LaneSlot containerSlot = target.container as LaneSlot;
+        foreach (LaneSlot slot in containerSlot.lane.nortecSlots) {
+            if (slot[0] != target && slot[0] != null) {
+                healed.Add(slot[0]);
             }
         }
 
-        base.Resolve(l.ToArray(), optionalParameter);
+        base.Resolve(healed.ToArray(), optionalParameter);
     }
 }

@@ -15,9 +15,9 @@ public class SwarmCallerAbility : TriggeredAbility
 		// Fires after an overrun, or after a combat this card attacked in and survived.
 		if (overrun || (card.lastCombat != null && card.lastCombat.nortecAttacks && card.IsAlive))
 		{
-			CardIDContainer cardIDContainer = Game.hiveDecks[2];
-			card.container.AddCard(cardIDContainer.GetTopCard());
-			card.container.AddCard(cardIDContainer.GetTopCard());
+			CardIDContainer hiveDeck = Game.hiveDecks[2];
+			card.container.AddCard(hiveDeck.GetTopCard());
+			card.container.AddCard(hiveDeck.GetTopCard());
 			base.Resolve(targets, optionalParameter);
 			// Discards itself after spawning two cards from hive deck 2.
 			card.Trash();

@@ -13,8 +13,8 @@ public class TunnelWormAbility : TriggeredAbility
 
 	protected bool RevealHandler(ProcCtx ctx)
 	{
-		CardIDContainer cardIDContainer = Game.hiveDecks[1];
-		Card topCard = cardIDContainer.GetTopCard();
+		CardIDContainer hiveDeck = Game.hiveDecks[1];
+		Card topCard = hiveDeck.GetTopCard();
 		container.AddCard(topCard);
 		Log("[C_FULL]'s ability triggered");
 		return true;

@@ -7,11 +7,11 @@ public class VindicatorAbility : TriggeredAbility
 
     protected override bool ProcHandler(ProcCtx ctx)
     {
-        var hc = card.container as LaneSlot;
-        if (!hc)
+        var slot = card.container as LaneSlot;
+        if (!slot)
             return false;
 
-        lane = hc.lane;
+        lane = slot.lane;
         // Half the equipped troop's hp, rounded up: hp 7 gives 4 damage, hp 1 gives 1.
         dmg = Mathf.CeilToInt(((ItemCard)card).equipee.hp / 2f);
         return base.ProcHandler(ctx);
@@ -41,7 +41,7 @@ public class VindicatorAbility : TriggeredAbility
         }
 
         // Assumes every target sits in a HiveContainer; any other container makes this cast throw.
-        var lane2 = ((HiveContainer)card.container).lane;
-        return lane == lane2;
+        var targetLane = ((HiveContainer)card.container).lane;
+        return lane == targetLane;
     }
 }
