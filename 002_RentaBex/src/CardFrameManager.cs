@@ -131,14 +131,14 @@ public class CardFrameManager : MonoBehaviour
 
         transform.position = Position;
 
-        GameObject o = new GameObject("Frame Generator Camera");
+        GameObject cameraObject = new GameObject("Frame Generator Camera");
 
-        generatorCamera = o.AddComponent<Camera>();
-        Transform t = generatorCamera.transform;
+        generatorCamera = cameraObject.AddComponent<Camera>();
+        Transform cameraTransform = generatorCamera.transform;
 
-        t.parent = transform;
-        t.rotation = Quaternion.LookRotation(Vector3.down);
-        t.localPosition = new Vector3(0f, 5f, 0f);
+        cameraTransform.parent = transform;
+        cameraTransform.rotation = Quaternion.LookRotation(Vector3.down);
+        cameraTransform.localPosition = new Vector3(0f, 5f, 0f);
 
         generatorCamera.orthographic = true;
         generatorCamera.orthographicSize = OrthographicSize;

@@ -621,13 +621,13 @@ public class InGameUI : MonoBehaviour, IEventListener
                 switch (c.type)
                 {
                     case CardType.ITEM:
-                        ItemCard ic = c as ItemCard;
-                        if (!ic.IsEquipment && ic.CanPlay)
+                        ItemCard item = c as ItemCard;
+                        if (!item.IsEquipment && item.CanPlay)
                         {
                             actionButtonText.text = "PLAY CARD";
                             actionButton.SetActive(true);
                         }
-                        else if (ic.IsEquipment && ic.activeAbility && ic.activeAbility.CanBePlayed)
+                        else if (item.IsEquipment && item.activeAbility && item.activeAbility.CanBePlayed)
                         {
                             actionButtonText.text = "USE ABILITY";
                             actionButton.SetActive(true);
@@ -729,31 +729,31 @@ public class InGameUI : MonoBehaviour, IEventListener
             Card c = v.Card;
             if (c.container.type == ContainerType.EXPLORE)
             {
-                DashboardDeck hd = c.container as DashboardDeck;
+                DashboardDeck deck = c.container as DashboardDeck;
                 int idx = -1;
                 if (c.type == CardType.ITEM)
                 {
-                    idx = Game.itemDecks.IndexOf(hd);
+                    idx = Game.itemDecks.IndexOf(deck);
                     idx++;
                     // Item decks wrap over the whole list. With 3 item decks, moving from 2 goes
                     // to 0.
                     if (idx == Game.itemDecks.Count) idx = 0;
-                    hd = Game.itemDecks[idx];
+                    deck = Game.itemDecks[idx];
                 }
                 else
                 {
-                    idx = Game.troopDecks.IndexOf(hd);
+                    idx = Game.troopDecks.IndexOf(deck);
                     idx++;
                     // Troop decks before index 3 are skipped: stepping forward past the end wraps
                     // to 3, not 0, and any index below 3 is raised to 3. With 6 troop decks,
                     // moving from 5 goes to 3.
                     if (idx == Game.troopDecks.Count) idx = 3;
                     if (idx < 3) idx = 3;
-                    hd = Game.troopDecks[idx];
+                    deck = Game.troopDecks[idx];
                 }
-                if (hd.TopCard)
+                if (deck.TopCard)
                 {
-                    GameController.FullZoom(hd.TopCard.view);
+                    GameController.FullZoom(deck.TopCard.view);
                 }
             }
             else if (c.container.type != ContainerType.DECK)
@@ -774,28 +774,28 @@ public class InGameUI : MonoBehaviour, IEventListener
             Card c = v.Card;
             if (c.container.type == ContainerType.EXPLORE)
             {
-                DashboardDeck hd = c.container as DashboardDeck;
+                DashboardDeck deck = c.container as DashboardDeck;
                 int idx = -1;
                 if (c.type == CardType.ITEM)
                 {
-                    idx = Game.itemDecks.IndexOf(hd);
+                    idx = Game.itemDecks.IndexOf(deck);
                     idx--;
                     if (idx < 0) idx = Game.itemDecks.Count - 1;
-                    hd = Game.itemDecks[idx];
+                    deck = Game.itemDecks[idx];
                 }
                 else
                 {
-                    idx = Game.troopDecks.IndexOf(hd);
+                    idx = Game.troopDecks.IndexOf(deck);
                     idx--;
                     // Stepping back below index 3 wraps to the last troop deck, so browsing cycles
                     // only over indices 3 to Count-1. From index 3 it goes to Count-1.
                     if (idx < 3) idx = Game.troopDecks.Count - 1;
-                    hd = Game.troopDecks[idx];
+                    deck = Game.troopDecks[idx];
                 }
                 // As in DidClickNext, an empty deck has no top card to zoom.
-                if (hd.TopCard)
+                if (deck.TopCard)
                 {
-                    GameController.FullZoom(hd.TopCard.view);
+                    GameController.FullZoom(deck.TopCard.view);
                 }
             }
             else if (c.container.type != ContainerType.DECK)

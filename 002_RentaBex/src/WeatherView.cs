@@ -39,12 +39,12 @@ public class WeatherView : CardView
     protected override Sprite CenterPiece()
         {
         string path = "CardArt/" + Card.FolderForID(card.id) + card.id.ToString();
-        Sprite s = Resources.Load<Sprite>(path);
+        Sprite sprite = Resources.Load<Sprite>(path);
 
-        if(!s)
+        if(!sprite)
             Debug.LogWarning("CenterPiece missing for path: " + path);
 
-        return s;
+        return sprite;
         }
     #endregion
 
