@@ -463,8 +463,8 @@ public class Ability : MonoBehaviour
 		
 		if(index < 0 && card.type == CardType.DIVISION)
 		{
-			Division d = card as Division;
-			index = d.IndexOfAbility(this);
+			Division division = card as Division;
+			index = division.IndexOfAbility(this);
 			
 			divisionAbility = true;
 		}

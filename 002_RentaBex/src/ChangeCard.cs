@@ -31,11 +31,11 @@ public class ChangeCard : TriggeredAbility
 	{
 		// When this card enters a lane it turns into its alternate card.
 		if ( c == card && container.type == ContainerType.LANE && op == ContainerOperation.ADDED ) {
-			HandContainer h = card.previousContainer as HandContainer;
+			HandContainer hand = card.previousContainer as HandContainer;
 			SwapCards();
 			// Only the player who played it from their own hand, or a solo game, has the undo
 			// stack rewritten.
-			if ( Game.soloPlay || (h && h.owner.controller.IsMe) ) {
+			if ( Game.soloPlay || (hand && hand.owner.controller.IsMe) ) {
 				GameController.instance.ReplaceUndoStack(card, card.alternateCard);
 			}
 		}

@@ -27,9 +27,9 @@ public static class Options
 		/// <summary>
 		/// Lets a parameter be used directly as its value, reading PlayerPrefs each time.
 		/// </summary>
-		public static implicit operator T( BaseParam<T> isTrue )
+		public static implicit operator T( BaseParam<T> param )
 		{
-			return isTrue.Value;
+			return param.Value;
 		}
 	}
 

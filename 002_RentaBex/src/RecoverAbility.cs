@@ -44,7 +44,7 @@ public class RecoverAbility : Ability {
 			foreach( Card card in targets) {
 				// Each recovered card gets its own copy of the deploy trigger, so one card's
 				// trigger can be removed without touching the others.
-				RecoverAndDeployAbility deployAbility = (RecoverAndDeployAbility) GameObject.Instantiate(this.deployAbility);
+				RecoverAndDeployAbility deployAbility = GameObject.Instantiate(this.deployAbility);
 				deployAbility.card = card;
 				card.triggeredAbilities.Add(deployAbility);
 
