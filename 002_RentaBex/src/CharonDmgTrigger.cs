@@ -5,25 +5,25 @@ public class CharonDmgTrigger : DmgOnTrigger
 {
 	public override void Resolve(Card[] targets, int optionalParameter)
 	{
-		Card c = (card as ItemCard).equipee;
+		Card equipee = (card as ItemCard).equipee;
 		// From a lane slot the target is hiveLane[1]; from the hive it is the next troop after the
 		// last combat's nortec card.
-		LaneSlot ls = c.container as LaneSlot;
-		var list = new List<Card>();
+		LaneSlot ls = equipee.container as LaneSlot;
+		var nextTargets = new List<Card>();
 		if (ls) {
 			if ( ls.lane.hiveLane[1] ) {
-				list.Add(ls.lane.hiveLane[1]);
+				nextTargets.Add(ls.lane.hiveLane[1]);
 			}
 		}
 		else {
-			HiveContainer hc = c.container as HiveContainer;
-			Card next = hc.lane.NextTroop(c.lastCombat.nortecCard);
+			HiveContainer hc = equipee.container as HiveContainer;
+			Card next = hc.lane.NextTroop(equipee.lastCombat.nortecCard);
 			if ( next ) {
-				list.Add(next);
+				nextTargets.Add(next);
 			}
 		}
-		if ( list.Count > 0 ) {
-			base.Resolve(list.ToArray(), optionalParameter);
+		if ( nextTargets.Count > 0 ) {
+			base.Resolve(nextTargets.ToArray(), optionalParameter);
 		}
 	}
 

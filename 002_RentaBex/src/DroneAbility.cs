@@ -21,12 +21,12 @@ public class DroneAbility : TriggeredAbility
 		// Falls back to the previous container when the card has already left its hive; with
 		// neither, this throws.
 		hiveContainer.lane.Division.DrawDebuff++;
-		if ((bool)fx)
+		if (fx)
 		{
 			fx.PlayOnBase(card);
 		}
-		List<Card> list = new List<Card>();
+		List<Card> noTargets = new List<Card>();
 		// The base resolve gets an empty target list, since only the division is affected.
-		base.Resolve(list.ToArray(), optionalParameter);
+		base.Resolve(noTargets.ToArray(), optionalParameter);
 	}
 }

@@ -19,13 +19,13 @@ public class EaterOfHopeAbility : TriggeredAbility
 			hiveContainer = this.card.previousContainer as HiveContainer;
 		}
 		lane = hiveContainer.lane;
-		Card card = lane.NextTroop();
+		Card troop = lane.NextTroop();
 		// Skips non-troop cards; with no troop in the lane, nothing triggers.
-		while ((bool)card && card.type != CardType.TROOP)
+		while (troop && troop.type != CardType.TROOP)
 		{
-			card = lane.NextTroop(card);
+			troop = lane.NextTroop(troop);
 		}
-		if (!card)
+		if (!troop)
 		{
 			return false;
 		}

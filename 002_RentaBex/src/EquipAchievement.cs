@@ -32,8 +32,8 @@ public class EquipAchievement : Achievement
             // A troop counts when it is played already carrying three or more pieces.
             if (card.type == CardType.TROOP)
             {
-                var tr = card as Troop;
-                if (tr.equipment.Count >= 3)
+                var troop = card as Troop;
+                if (troop.equipment.Count >= 3)
                 {
                     base.Notify(n, data);
                 }

@@ -4,13 +4,13 @@ public class KillAbility : TriggeredAbility
 	{
 		if (PhotonNetwork.isMasterClient)
 		{
-			foreach (Card card in targets)
+			foreach (Card target in targets)
 			{
-				if (card != base.card)
+				if (target != base.card)
 				{
 					// Damage of current HP plus armor is enough to kill; this card never targets
 					// itself.
-					card.TakeDamage(base.card, card.currentHP + card.armorValue, false);
+					target.TakeDamage(base.card, target.currentHP + target.armorValue, false);
 				}
 			}
 		}

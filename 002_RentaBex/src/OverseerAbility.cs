@@ -12,29 +12,29 @@ public class OverseerAbility : TriggeredAbility
 
 	public override void Resolve(Card[] targets, int optionalParameter)
 	{
-		Card card = targets[targetIndex];
+		Card target = targets[targetIndex];
 		if (burnTarget)
 		{
-			card.Burn();
+			target.Burn();
 		}
-		Card card2 = null;
+		Card enemy = null;
 		List<CardID> cards = Game.hiveDecks[0].cards;
 		// Scans backward and takes the last matching entry in the first hive deck; if none is
 		// found, a new card is made.
-		for (int num = cards.Count - 1; num >= 0; num--)
+		for (int i = cards.Count - 1; i >= 0; i--)
 		{
-			if (cards[num] == enemyID)
+			if (cards[i] == enemyID)
 			{
-				card2 = Game.hiveDecks[0].GetCard(num);
+				enemy = Game.hiveDecks[0].GetCard(i);
 				break;
 			}
 		}
-		if (!card2)
+		if (!enemy)
 		{
-			card2 = Card.InstantiateByID(enemyID);
+			enemy = Card.InstantiateByID(enemyID);
 		}
-		card2.revealed = true;
-		base.card.container.AddCard(card2);
-		base.Resolve(new Card[1] { card }, optionalParameter);
+		enemy.revealed = true;
+		base.card.container.AddCard(enemy);
+		base.Resolve(new Card[1] { target }, optionalParameter);
 	}
 }

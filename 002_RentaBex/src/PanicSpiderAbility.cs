@@ -13,17 +13,17 @@ public class PanicSpiderAbility : TriggeredDamageAbility
 				hiveContainer = base.card.previousContainer as HiveContainer;
 			}
 			DivisionLane lane = hiveContainer.lane;
-			Card card = this.targets[0];
-			List<Card> list = new List<Card>();
-			CardContainer container = card.container;
+			Card target = this.targets[0];
+			List<Card> slotCards = new List<Card>();
+			CardContainer container = target.container;
 			// Empties the target's whole slot, carried items included.
 			while (container.Count > 0)
 			{
-				list.Add(container[0]);
+				slotCards.Add(container[0]);
 				container.RemoveCard(container[0]);
 			}
 			// When the back slot is occupied, slots 1 to 3 shift forward by one to make room.
-			if ((bool)lane.nortecSlots[3][0])
+			if (lane.nortecSlots[3][0])
 			{
 				for (int i = 0; i < 3; i++)
 				{
@@ -31,9 +31,9 @@ public class PanicSpiderAbility : TriggeredDamageAbility
 					laneSlot.ShiftTo(lane.nortecSlots[i]);
 				}
 			}
-			foreach (Card item in list)
+			foreach (Card slotCard in slotCards)
 			{
-				lane.nortecSlots[3].AddCard(item);
+				lane.nortecSlots[3].AddCard(slotCard);
 			}
 			base.Resolve(this.targets.ToArray(), optionalParameter);
 		}

@@ -21,8 +21,8 @@ public class ReturnToHandOnTrigger : TriggeredAbility {
 
 		// A zero or negative optionalParameter makes the trigger resolve without moving any cards.
 		if(PhotonNetwork.isMasterClient && optionalParameter > 0) {
-			foreach(Card card in targets) {
-				this.card.owner.hand.AddCard(card);
+			foreach(Card target in targets) {
+				this.card.owner.hand.AddCard(target);
 			}
 		}
 
@@ -59,20 +59,20 @@ public class ReturnToHandOnTrigger : TriggeredAbility {
 		// also return the equipment
 		if(dmgSource.type == CardType.TROOP) {
 			Troop troopCard = dmgSource as Troop;
-			foreach(ItemCard card in troopCard.equipment) {
+			foreach(ItemCard equipment in troopCard.equipment) {
 				// in case this trigger was filtered based on the traits the unit has
 				if(this.allowedTraits.Count > 0) {
 
 
-					foreach(ItemTrait t in card.traits) {
+					foreach(ItemTrait t in equipment.traits) {
 						if(this.allowedTraits.Contains(t)) {
-							toBeReturned.Add(card);
+							toBeReturned.Add(equipment);
 							break;
 						}
 					}
 
 				}
-				else toBeReturned.Add(card);
+				else toBeReturned.Add(equipment);
 			}
 		}
 

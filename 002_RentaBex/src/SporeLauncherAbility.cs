@@ -14,20 +14,20 @@ public class SporeLauncherAbility : TriggeredAbility
 		DivisionLane lane = hiveContainer.lane;
 		// Passing true searches the lane in reverse order, hitting up to two troops.
 		Card prev = lane.NextTroop(null, true);
-		List<Card> list = new List<Card>();
-		if ((bool)prev)
+		List<Card> hitTroops = new List<Card>();
+		if (prev)
 		{
-			list.Add(prev);
+			hitTroops.Add(prev);
 			prev = lane.NextTroop(prev, true);
-			if ((bool)prev)
+			if (prev)
 			{
-				list.Add(prev);
+				hitTroops.Add(prev);
 			}
 		}
-		foreach (Card item in list)
+		foreach (Card troop in hitTroops)
 		{
-			item.TakeDamage(base.card, damage);
+			troop.TakeDamage(base.card, damage);
 		}
-		base.Resolve(list.ToArray(), optionalParameter);
+		base.Resolve(hitTroops.ToArray(), optionalParameter);
 	}
 }

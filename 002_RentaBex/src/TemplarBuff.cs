@@ -71,8 +71,8 @@ public class TemplarBuff : TriggeredAbility {
 
 
 		// check if the templar has another weapon equipped
-		foreach(ItemCard e in templar.equipee.equipment) {
-			if(e.IsWeapon) return true;
+		foreach(ItemCard item in templar.equipee.equipment) {
+			if(item.IsWeapon) return true;
 		}
 
 		return false;
@@ -83,9 +83,9 @@ public class TemplarBuff : TriggeredAbility {
 		// raised.
 		if(buffed || !templar.equipee) return;
 
-		Card c = templar.equipee;
-		c.power += powerBuff;
-		buffed = c;
+		Card equipee = templar.equipee;
+		equipee.power += powerBuff;
+		buffed = equipee;
 	}
 
 	protected virtual void Remove() {

@@ -19,13 +19,13 @@ public class TriggeredDamageAbility : TriggeredAbility
 		}
 		if (PhotonNetwork.isMasterClient)
 		{
-			int num = damage + weatherBonus.CurrentBonus;
+			int totalDamage = damage + weatherBonus.CurrentBonus;
 			foreach (Card target in this.targets)
 			{
 				// Zero or negative totals from the weather bonus deal no damage.
-				if (num > 0)
+				if (totalDamage > 0)
 				{
-					target.TakeDamage(card, num);
+					target.TakeDamage(card, totalDamage);
 				}
 			}
 		}
@@ -40,22 +40,22 @@ public class TriggeredDamageAbility : TriggeredAbility
 			hiveContainer = base.card.previousContainer as HiveContainer;
 		}
 		DivisionLane lane = hiveContainer.lane;
-		Card card = lane.NextTroop(null, reverse);
-		List<Card> list = new List<Card>();
-		if ((bool)card)
+		Card troop = lane.NextTroop(null, reverse);
+		List<Card> troops = new List<Card>();
+		if (troop)
 		{
-			list.Add(card);
+			troops.Add(troop);
 			// numTargets sets the cap on how many troops are collected.
 			for (int i = 1; i < numTargets; i++)
 			{
-				card = lane.NextTroop(card, reverse);
-				if (!card)
+				troop = lane.NextTroop(troop, reverse);
+				if (!troop)
 				{
 					break;
 				}
-				list.Add(card);
+				troops.Add(troop);
 			}
 		}
-		targets = list;
+		targets = troops;
 	}
 }
