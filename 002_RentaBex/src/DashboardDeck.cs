@@ -29,16 +29,16 @@ public class DashboardDeck : CardContainer
 		}
 		for (int i = 0; i < cardCount; i++)
 		{
-			GameObject gameObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(card_id), Vector3.zero, Quaternion.identity, 0, null);
-			Card component = gameObject.GetComponent<Card>();
-			AddCard(component);
+			GameObject cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(card_id), Vector3.zero, Quaternion.identity, 0, null);
+			Card card = cardObject.GetComponent<Card>();
+			AddCard(card);
 			if (stateToLoad != null)
 			{
 				// Saved states are matched to new cards by index; missing entries leave the card
 				// at its defaults.
 				if (stateToLoad.cards.Count > i)
 				{
-					component.LoadState(stateToLoad.cards[i]);
+					card.LoadState(stateToLoad.cards[i]);
 				}
 				else
 				{

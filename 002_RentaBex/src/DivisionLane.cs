@@ -52,8 +52,8 @@ public class DivisionLane : Photon.MonoBehaviour, IEventListener {
     }
 
     void Awake() {
-        foreach(LaneSlot lane in nortecSlots) {
-            lane.lane = this;
+        foreach(LaneSlot slot in nortecSlots) {
+            slot.lane = this;
         }
     }
 
@@ -101,10 +101,10 @@ public class DivisionLane : Photon.MonoBehaviour, IEventListener {
             int lowestHealth = int.MaxValue;
             Card lowestCard = null;
             for(int j = (!reverse ? 0 : (this.nortecSlots.Count - 1)); (!reverse ? j < this.nortecSlots.Count : j >= 0); j += (!reverse ? 1 : -1)) {
-                Card c2 = this.nortecSlots[j][0];
-                if(c2 && c2.currentHP < lowestHealth) {
-                    lowestHealth = c2.currentHP;
-                    lowestCard = c2;
+                Card frontCard = this.nortecSlots[j][0];
+                if(frontCard && frontCard.currentHP < lowestHealth) {
+                    lowestHealth = frontCard.currentHP;
+                    lowestCard = frontCard;
                 }
             }
             return lowestCard;
@@ -112,53 +112,53 @@ public class DivisionLane : Photon.MonoBehaviour, IEventListener {
             // Finds the slot whose front card is c; with c null, or c not in any slot, the scan
             // starts from the first slot.
             int j = 0;
-            Card c2 = this.nortecSlots[j][0];
+            Card frontCard = this.nortecSlots[j][0];
             if(c == null)
-                c2 = null;
-            while(c2 != c) {
+                frontCard = null;
+            while(frontCard != c) {
                 j++;
                 if(j >= this.nortecSlots.Count) {
                     j = -1;
                     break;
                 }
-                c2 = this.nortecSlots[j][0];
+                frontCard = this.nortecSlots[j][0];
             }
-            c2 = null;
+            frontCard = null;
             if(c == null) {
                 j = -1;
             }
             // Returns the first occupied slot after c's slot, or null when none follows.
             for(int k = j + 1; k < this.nortecSlots.Count; k++) {
-                c2 = this.nortecSlots[k][0];
-                if(c2)
+                frontCard = this.nortecSlots[k][0];
+                if(frontCard)
                     break;
             }
-            return c2;
+            return frontCard;
         } else { 
             // Reverse search assumes exactly four slots (indexes 0 to 3); j = 4 makes the
             // following loop start from the last slot.
             int j = 3;
-            Card c2 = this.nortecSlots[j][0];
+            Card frontCard = this.nortecSlots[j][0];
             if(c == null)
-                c2 = null;
-            while(c2 != c) {
+                frontCard = null;
+            while(frontCard != c) {
                 j--;
                 if(j < 0) {
                     j = 4;
                     break;
                 }
-                c2 = this.nortecSlots[j][0];
+                frontCard = this.nortecSlots[j][0];
             }
-            c2 = null;
+            frontCard = null;
             if(c == null) {
                 j = 4;
             }
             for(int k = j - 1; k >= 0; k--) {
-                c2 = this.nortecSlots[k][0];
-                if(c2)
+                frontCard = this.nortecSlots[k][0];
+                if(frontCard)
                     break;
             }
-            return c2;
+            return frontCard;
         }
     }
 
@@ -207,8 +207,8 @@ public class DivisionLane : Photon.MonoBehaviour, IEventListener {
 
     public bool IsEmpty {
         get {
-            foreach(var lane in nortecSlots) {
-                if(lane.Count != 0)
+            foreach(var slot in nortecSlots) {
+                if(slot.Count != 0)
                     return false;
             }
             return true;

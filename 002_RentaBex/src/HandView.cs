@@ -85,7 +85,6 @@ public class HandView : CardContainerView
 	public override Vector3 ScaleForCard(Card c)
 	{	
 		Vector3 targetScale = Vector3.one * 0.7f;
-		Vector3 a = Vector3.Lerp (targetScale, (Vector3.one * 0.5f), getScaleFactor);
-		return a;
+		return Vector3.Lerp (targetScale, (Vector3.one * 0.5f), getScaleFactor);
 	}
 }

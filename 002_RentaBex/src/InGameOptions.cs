@@ -31,9 +31,9 @@ public class InGameOptions : MonoBehaviour
         StartCoroutine(FadeCanvas(1));
 
         RectTransform rt = optionsScreen.transform as RectTransform;
-        float ar = Screen.width * 1f / Screen.height;
+        float aspectRatio = Screen.width * 1f / Screen.height;
         // Wider screens shift the options screen down by 76 units.
-        float bonus = ar > 1.34f ? -76 : 0;
+        float bonus = aspectRatio > 1.34f ? -76 : 0;
         rt.anchoredPosition = new Vector2(0, bonus);
     }
 
@@ -60,11 +60,11 @@ public class InGameOptions : MonoBehaviour
     {
         // Counts elapsed time; t can pass 1 on the last frame, which Mathf.Lerp clamps to the
         // target alpha.
-        float startTime = 0;
-        while (startTime <= fadeTime)
+        float elapsed = 0;
+        while (elapsed <= fadeTime)
         {
-            startTime += Time.deltaTime;
-            float t = startTime / fadeTime;
+            elapsed += Time.deltaTime;
+            float t = elapsed / fadeTime;
             canvasGroup.alpha = Mathf.Lerp(1 - targetAlpha, targetAlpha, t);
             yield return null;
         }

@@ -21,9 +21,9 @@ public class NameSelectionDialog : DialogBox {
 
     protected override void OnEnable () {
         base.OnEnable();
-        string n = Player.LocalPlayerName;
-        if (n != null)
-            nameInput.text = n;
+        string localName = Player.LocalPlayerName;
+        if (localName != null)
+            nameInput.text = localName;
     }
 
     protected override void OnDisable () {

@@ -609,9 +609,9 @@ public class NordadexManager : MonoBehaviour
         UpdateLobbyPlayers();
     }
 
-    private void ServerConnection_AsyncBuddyAddedEvent(AsyncBuddyAddedRequest ayncBuddyAddedRequest)
+    private void ServerConnection_AsyncBuddyAddedEvent(AsyncBuddyAddedRequest asyncBuddyAddedRequest)
     {
-        buddies.Add(ayncBuddyAddedRequest.added_buddy);
+        buddies.Add(asyncBuddyAddedRequest.added_buddy);
         UpdateLobbyPlayers();
         CoreApplication.Instance.AnalyticsManager.FriendAdd(buddies.Count);
     }

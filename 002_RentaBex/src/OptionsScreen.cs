@@ -76,8 +76,8 @@ public class OptionsScreen : MonoBehaviour {
         SoundManager.LinearAudioVolume = vol;
     }
 
-    public void ZoomSensitivity (float vol) {
-        Options.zoomSensitivity.Value = vol;
+    public void ZoomSensitivity (float sensitivity) {
+        Options.zoomSensitivity.Value = sensitivity;
     }
 
     public void SkipToggleChanged (bool val) {

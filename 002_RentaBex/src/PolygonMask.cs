@@ -25,10 +25,10 @@ public class PolygonMask : MonoBehaviour {
             return;
         }
 
-        var rt = (transform as RectTransform).pivot;
+        var pivot = (transform as RectTransform).pivot;
         var rect = (transform as RectTransform).rect;
 
-        var rtOffset = new Vector2((0.5f - rt.x) * rect.width, (0.5f - rt.y) * rect.height);
+        var rtOffset = new Vector2((0.5f - pivot.x) * rect.width, (0.5f - pivot.y) * rect.height);
         // The pivot offset is reset to zero, so gizmos draw the points exactly as stored.
         rtOffset = Vector2.zero;
 

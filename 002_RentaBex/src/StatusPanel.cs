@@ -116,13 +116,13 @@ public class StatusPanel : MonoBehaviour {
                 // Only with a display time of 0 does a slow frame catch up. E.g. deltaTime 0.05
                 // and charTime 0.02 add 2 extra characters that frame, limited by what is left.
                 if (currentMsg.displayTime == 0f) {
-                    int n = (int)(Time.deltaTime / charTime);
+                    int extraChars = (int)(Time.deltaTime / charTime);
                     i++;
 
                     int remains = currentMsg.message.Length - i;
-                    n = n > remains ? remains : n;
-                    statusLabel.text += currentMsg.message.Substring(i, n);
-                    i += (n - 1);
+                    extraChars = extraChars > remains ? remains : extraChars;
+                    statusLabel.text += currentMsg.message.Substring(i, extraChars);
+                    i += (extraChars - 1);
                 }
                 yield return null;
             }

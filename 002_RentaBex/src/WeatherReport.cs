@@ -48,14 +48,14 @@ public struct WeatherBonus
 		{
 			// Weather flags can combine, so every active bonus adds up; for example fog and night
 			// with bonuses 1 and 2 give 3.
-			int b = 0; Weather weather = Game.currentWeather;
+			int bonus = 0; Weather weather = Game.currentWeather;
 			if( weather.IsFog() )
-				b += fogBonus;
+				bonus += fogBonus;
 			if( weather.IsMonsoon() )
-				b += monsoonBonus;
+				bonus += monsoonBonus;
 			if( weather.IsNight() )
-				b += nightBonus;
-			return b;
+				bonus += nightBonus;
+			return bonus;
 		}
 	}
 }
