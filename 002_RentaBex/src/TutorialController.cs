@@ -134,15 +134,15 @@ public class TutorialController : MonoBehaviour, IEventListener
         Options.hoverZoomMode.Value = false;
         // Trigger counts never carry over from the previous step.
         currentTriggerCount = 0;
-        TutorialStep t = CurrentStep;
+        TutorialStep step = CurrentStep;
 
-        tutorialText.text = t.text;
+        tutorialText.text = step.text;
         tutorialScroll.verticalNormalizedPosition = 1;
-        btNext.gameObject.SetActive(t.skippable);
+        btNext.gameObject.SetActive(step.skippable);
         // Skippable steps are advanced with the Next button, so game input is switched off while
         // they show.
-        gameController.enabled = !t.skippable;
-        gameController.ControlEnabled(!t.skippable);
+        gameController.enabled = !step.skippable;
+        gameController.ControlEnabled(!step.skippable);
 
         // Deferred with delay 0 so undo history is cleared after this step's setup has run.
         AppController.QueueDelayedAction(() =>
@@ -150,16 +150,16 @@ public class TutorialController : MonoBehaviour, IEventListener
         gameController.ClearUndo();
         },0);
 
-        inGameUI.ShowDoneButton(!t.hidesDoneButton);
+        inGameUI.ShowDoneButton(!step.hidesDoneButton);
 
-        if (t.bringsUIToFront)
+        if (step.bringsUIToFront)
             inGameUI.BringToFront();
         else
             inGameUI.SendToBack();
             
         // Removed again in Notify once the step completes.
-        if (t.completionTrigger != Notification.NONE)
-            NotificationCenter.AddListener(this, t.completionTrigger);
+        if (step.completionTrigger != Notification.NONE)
+            NotificationCenter.AddListener(this, step.completionTrigger);
 
         CustomInitStep();
 
@@ -284,10 +284,10 @@ public class TutorialController : MonoBehaviour, IEventListener
             case 19:
                 // Step 18 placed the Ranger with its shotgun in slot 0, so equipment[0] exists
                 // here.
-                Troop t = Division.activeDivision.lane.nortecSlots[0][0] as Troop;
-                t.view.enabled = true;
-                t.view.interactable = true;
-                t.equipment[0].view.interactable = t.equipment[0].view.enabled = false;
+                Troop troop = Division.activeDivision.lane.nortecSlots[0][0] as Troop;
+                troop.view.enabled = true;
+                troop.view.interactable = true;
+                troop.equipment[0].view.interactable = troop.equipment[0].view.enabled = false;
                 foreach (Card c in Division.activeDivision.hand)
                     {
                     if (c.id == CardID.MILITIA)
@@ -320,9 +320,9 @@ public class TutorialController : MonoBehaviour, IEventListener
                     }
                 break;
             case 31:
-                t = Division.activeDivision.lane.nortecSlots[0][0] as Troop;
-                t.view.enabled = true;
-                t.equipment[0].view.interactable = t.equipment[0].view.enabled = true;
+                troop = Division.activeDivision.lane.nortecSlots[0][0] as Troop;
+                troop.view.enabled = true;
+                troop.equipment[0].view.interactable = troop.equipment[0].view.enabled = true;
                 break;
             case 38:
                 Division.activeDivision.lane.nortecSlots[0][0].view.interactable = Division.activeDivision.lane.nortecSlots[0][0].view.enabled = true;
@@ -428,9 +428,9 @@ public class TutorialController : MonoBehaviour, IEventListener
 
                 actDivLane = Game.instance.CurrentDivision.lane;
 
-                foreach (LaneSlot deployedCardList in actDivLane.nortecSlots)
+                foreach (LaneSlot slot in actDivLane.nortecSlots)
                     {
-                    foreach (Card c in deployedCardList.cards)
+                    foreach (Card c in slot.cards)
                         {
                         c.damage = c.hp;
                         }
@@ -465,10 +465,10 @@ public class TutorialController : MonoBehaviour, IEventListener
                     }
 
                 DashboardDeck dashboardDeck = Game.itemDecks[4];
-                Card c2 = dashboardDeck.TopCard;
+                Card topItem = dashboardDeck.TopCard;
 
-                c2.view.Enabled = true;
-                c2.view.interactable = true;
+                topItem.view.Enabled = true;
+                topItem.view.interactable = true;
                 break;
             case 55:
                 foreach (Card c in Division.activeDivision.hand)
@@ -501,7 +501,7 @@ public class TutorialController : MonoBehaviour, IEventListener
         {
         bool stepIsComplete = true;
         Card c;
-        Troop t;
+        Troop troop;
         switch (currentStep)
             {
             case 9:
@@ -533,10 +533,10 @@ public class TutorialController : MonoBehaviour, IEventListener
                     }
                 else
                     {
-                    t = c as Troop;
+                    troop = c as Troop;
                     // The troop must carry the shotgun as its first equipment, not merely any
                     // equipment.
-                    if (t.equipment.Count <= 0 || t.equipment[0].id != CardID.MKIII_PLASMA_ARC_SHOTGUN)
+                    if (troop.equipment.Count <= 0 || troop.equipment[0].id != CardID.MKIII_PLASMA_ARC_SHOTGUN)
                         {
                         stepIsComplete = false;
                         }
@@ -604,9 +604,9 @@ public class TutorialController : MonoBehaviour, IEventListener
             case 47:
                 bool hasArmor = false;
                 // Null entries in the slot are skipped.
-                foreach (Card c2 in weaponsAI.lane.nortecSlots[0].cards)
+                foreach (Card slotCard in weaponsAI.lane.nortecSlots[0].cards)
                     {
-                    if (c2 && c2.id == CardID.TSP_LIFEGUARD_ARMOR)
+                    if (slotCard && slotCard.id == CardID.TSP_LIFEGUARD_ARMOR)
                         {
                         hasArmor = true;
                         }
@@ -649,20 +649,19 @@ public class TutorialController : MonoBehaviour, IEventListener
         gameController.OnQuit += OnQuit;
         inGameUI = gameController.inGameUI;
 
-        CardView[] v = FindObjectsOfType<CardView>();
-        foreach (CardView c in v)
+        foreach (CardView view in FindObjectsOfType<CardView>())
             {
-            c.interactable = false;
-            c.enabled = false;
+            view.interactable = false;
+            view.enabled = false;
             }
 
         GameObject cardObject;
-        Card c1;
+        Card card;
         // TopCard is null on an empty deck, which ends the loop.
-        while((c1 = Division.activeDivision.deck.TopCard))
+        while((card = Division.activeDivision.deck.TopCard))
             {
-            Division.activeDivision.deck.RemoveCard(c1);
-            c1.RemoveFromGame();
+            Division.activeDivision.deck.RemoveCard(card);
+            card.RemoveFromGame();
             }
 
         // Cards are added in this order and the deck is built bottom to top, so the order fixes
@@ -670,58 +669,58 @@ public class TutorialController : MonoBehaviour, IEventListener
         for (int i = 0; i < 1; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.MILITIA), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            Division.activeDivision.deck.AddCard(card);
             }
         for(int i = 0; i < 3; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.XENOSATHEM), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            Division.activeDivision.deck.AddCard(card);
             }
         for (int i = 0; i < 1; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.MED_PACK), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            Division.activeDivision.deck.AddCard(card);
             }
         for(int i =0; i < 2; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.MILITIA), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            Division.activeDivision.deck.AddCard(card);
             }
         for (int i = 0; i < 2; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.MED_PACK), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            Division.activeDivision.deck.AddCard(card);
             }
         for (int i = 0; i < 2; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.XENOSATHEM), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            Division.activeDivision.deck.AddCard(card);
             }
         // These four copies get no wave value.
         for (int i = 0; i < 4; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.XENOSATHEM), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            Division.activeDivision.deck.AddCard(card);
             }
         for (int i = 0; i < 2; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.MILITIA), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            Division.activeDivision.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            Division.activeDivision.deck.AddCard(card);
             }
 
         // Hive wave 1 gets 16 cards: 4 hounds, 8 swarmers, 1 overseer, 1 smoker and 2 gatherers.
@@ -763,32 +762,32 @@ public class TutorialController : MonoBehaviour, IEventListener
         inGameUI.InitDivisionPanels();
         TutorialGame.OrderDivisionsForCombat(1);
 
-        Card c1;
-        while ((c1 = weaponsAI.deck.TopCard))
+        Card card;
+        while ((card = weaponsAI.deck.TopCard))
             {
-            weaponsAI.deck.RemoveCard(c1);
-            c1.RemoveFromGame();
+            weaponsAI.deck.RemoveCard(card);
+            card.RemoveFromGame();
             }
         GameObject cardObject;
         for (int i = 0; i < 2; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.XENOSATHEM), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            weaponsAI.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            weaponsAI.deck.AddCard(card);
             }
         for(int i = 0; i < 2; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.MILITIA), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            weaponsAI.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            weaponsAI.deck.AddCard(card);
             }
         for(int i = 0; i < 2; i++)
             {
             cardObject = PhotonNetwork.InstantiateSceneObject(Card.PathForID(CardID.MKII_SPARK_JUMPER_ASSAULT_RIFLE), Vector3.zero, Quaternion.identity, 0, null);
-            c1 = cardObject.GetComponent<Card>();
-            c1.wave = 1;
-            weaponsAI.deck.AddCard(c1);
+            card = cardObject.GetComponent<Card>();
+            card.wave = 1;
+            weaponsAI.deck.AddCard(card);
             }
         // Drawing to 6 takes the whole 6-card deck, so step 46 finds both rifles and both militia
         // in hand.
