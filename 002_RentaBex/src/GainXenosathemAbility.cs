@@ -4,7 +4,7 @@ public class GainXenosathemAbility : TriggeredAbility
 	public GainXenosathemAbility()
 	{
 	}
-	int Xenoshatem 
+	int Xenosathem 
 	{
 		get 
 		{
@@ -16,7 +16,7 @@ public class GainXenosathemAbility : TriggeredAbility
 	{
 		if(PhotonNetwork.isMasterClient)
 		{
-			card.Owner.Xenosathem += Xenoshatem;
+			card.Owner.Xenosathem += Xenosathem;
 		}
 		base.Resolve(targets, optionalParameter);
 	}

@@ -1711,7 +1711,7 @@ public class GameController : MonoBehaviour, IEventListener
         }
         else if (n == Notification.CARD_BURNED)
         {
-            Card burnedCard = ((PhotonView)data).GetComponent<Card>(); ;
+            Card burnedCard = ((PhotonView)data).GetComponent<Card>();
 
             if (highlightedHiveCards.Contains(burnedCard))
             {

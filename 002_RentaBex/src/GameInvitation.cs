@@ -30,8 +30,8 @@ public class GameInvitation
 	public ExpansionID CoreID
 	{
 		get {
-			int comaIndex = expansions.IndexOf(',');
-			string first = comaIndex > 0 ? expansions.Substring(0, comaIndex) : expansions;
+			int commaIndex = expansions.IndexOf(',');
+			string first = commaIndex > 0 ? expansions.Substring(0, commaIndex) : expansions;
 			return (ExpansionID) int.Parse(first);
 		}
 	}

@@ -103,7 +103,7 @@ public class SoloLobby : Menu {
 		
 		foreach (Expansion ex in expansions) {
 			// Expansion id 0 is skipped, so no icon is shown for it.
-			if (ex.id == ExpansionID.NONE)
+			if (ex.id == 0)
 				continue;
 			
 			Image expImg = Instantiate( expIconPrefab );
