@@ -51,7 +51,7 @@ public class SoloGameTests
     }
 
     /// <summary>New game, solo, at a difficulty (0 easy, 1 normal, 2 hard), with the first slot's division picked in the dialog.</summary>
-    static void CreateSoloGame(int difficulty, int division)
+    internal static void CreateSoloGame(int difficulty, int division)
     {
         Act("click " + Menu + "MainMenu/NewGame", "wait 1", "click " + Menu + "NewGame/SoloPlay", "wait 1",
             "select " + Menu + "CreateGameDialog(Clone)/Layout/Difficulty " + difficulty, "click " + Menu + "CreateGameDialog(Clone)/OK", "wait 0.5");
@@ -66,7 +66,7 @@ public class SoloGameTests
             "click " + Menu + "LobbyDivisionDialog(Clone)/Confirm", "wait 1");
     }
 
-    static void StartGame()
+    internal static void StartGame()
     {
         Play.Do("click " + Menu + "SoloLobby/StartGame");
         Until(() => Game.currentPhase == GamePhase.ACQUIRE && InGameUI.instance && InGameUI.instance.canvas.enabled);

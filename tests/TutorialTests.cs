@@ -22,6 +22,14 @@ public class TutorialTests
     static Card InHand(CardID id) => Div.hand.cards.First(c => c.id == id);
     static string DoubleClick(Card c) { string p = AbilityTests.PathOf(c); return Play.Do("click " + p, "click " + p, "wait 0.3"); }
 
+    /// <summary>Boots, answers the privacy question and opens the tutorial from the New Game menu, up to its first step.</summary>
+    static void OpenTutorial()
+    {
+        Play.Start("AppController");
+        Play.Do("wait 3", "click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1", "click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/Tutorial");
+        for (int i = 0; i < 40 && (!Tut || Step < 0); i++) Play.Do("wait 0.5");
+    }
+
     /// <summary>Plays a resource first, else buys the dashboard card.</summary>
     static void Buy(Card card)
     {
@@ -80,9 +88,7 @@ public class TutorialTests
     [Fact]
     public void TutorialPlaysFromTheNewGameMenuToTheMainMenu()
     {
-        Play.Start("AppController");
-        Play.Do("wait 3", "click MenuCanvas/ConfirmDialog(Clone)/Button1", "wait 1", "click MenuCanvas/MainMenu/NewGame", "wait 1", "click MenuCanvas/NewGame/Tutorial");
-        for (int i = 0; i < 40 && (!Tut || Step < 0); i++) Play.Do("wait 0.5");
+        OpenTutorial();
         Assert.Equal("Tutorial", PhotonNetwork.room.name);
         Assert.IsType<TutorialGame>(Game.instance);
         Assert.Equal(new[] { ExpansionID.ONSLAUGHT }, Game.instance.Expansions.Select(e => e.id));
@@ -137,18 +143,14 @@ public class TutorialTests
     public void ATutorialQuitPartwayLeavesTheNextSoloGamesHandPlayable()
     {
         const string Menu = "MenuCanvas/";
-        Play.Start("AppController");
-        Play.Do("wait 3", "click " + Menu + "ConfirmDialog(Clone)/Button1", "wait 1", "click " + Menu + "MainMenu/NewGame", "wait 1", "click " + Menu + "NewGame/Tutorial");
-        for (int i = 0; i < 40 && (!Tut || Step < 0); i++) Play.Do("wait 0.5");
+        OpenTutorial();
         while (Step < 9) Play.Do("click " + UI + "TutorialPanel(Clone)/Next", "wait 0.2");   // step 9 waits for a card played
         Play.Do("click " + UI + "MenuButton", "wait 0.5", "click " + UI + "InGameOptions/OptionsScreen(Clone)/Quit", "wait 0.5", "click " + UI + "ConfirmDialog(Clone)/Button1", "wait 5");
         Assert.True(Play.Find(Menu + "MainMenu").activeInHierarchy);
 
         UnityEngine.Purchasing.StoreStandIn.MarkPaid(ExpansionManager.GetByID(ExpansionID.ONSLAUGHT).unibillID);
-        Play.Do("click " + Menu + "MainMenu/NewGame", "wait 1", "click " + Menu + "NewGame/SoloPlay", "wait 1", "click " + Menu + "CreateGameDialog(Clone)/OK", "wait 2",
-            "click " + Menu + "SoloLobby/Slot1/Division/Select", "wait 0.5", "click " + Menu + "LobbyDivisionDialog(Clone)/Divisions/DivisionSelectionButton(Clone)[1]",
-            "click " + Menu + "LobbyDivisionDialog(Clone)/Confirm", "wait 1", "click " + Menu + "SoloLobby/StartGame");
-        for (int i = 0; i < 300 && !(Game.currentPhase == GamePhase.ACQUIRE && InGameUI.instance && InGameUI.instance.canvas.enabled); i++) Play.Do("wait 0.1");
+        SoloGameTests.CreateSoloGame(1, 1);
+        SoloGameTests.StartGame();
         Assert.IsNotType<TutorialGame>(Game.instance);
         Assert.All(Div.hand.cards, c => Assert.True(c.view.interactable && c.view.enabled));
         Play.Do("drag " + AbilityTests.PathOf(Div.hand.cards.First(c => c.type == CardType.RESOURCE)) + " " + Table, "wait 0.5");
